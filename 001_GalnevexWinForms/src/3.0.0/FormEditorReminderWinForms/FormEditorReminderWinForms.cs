@@ -1,0 +1,13 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+using Galnevex.Library;
+namespace Galnevex.WinForms
+{
+    public class FormEditorReminder : FormEditor
+    {
+        public FormEditorReminder()
+        {
+            Editor = new EditorReminder();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Galnevex.WinForms
+{
+    public enum PrinterGraphicsType
+    {
+        Preview,
+        Printer
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galnevex.WinForms
+{
+    public enum ExportStatus
+    {
+        Exported,
+        Canceled,
+        Error,
+        DiskFull,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Galnevex.WinForms
+{
+    internal enum FormWindowHostMode
+    {
+        None,
+        Internal,
+        External,
+    };
+}

@@ -1,0 +1,9 @@
+namespace Galnevex.WinForms
+{
+    public enum ImportStatus
+    {
+        Imported,
+        Canceled,
+        Error,
+    }
+}

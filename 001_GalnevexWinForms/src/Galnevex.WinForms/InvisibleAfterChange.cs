@@ -1,0 +1,4 @@
+namespace Galnevex.WinForms
+{
+    public delegate void InvisibleAfterChange(long id);
+}

@@ -1,0 +1,16 @@
+using Galnevex.Library;
+using System.Windows.Forms;
+
+namespace Galnevex.WinForms
+{
+    public class VisualStylesManager
+    {
+        private void groupBox1_Paint(object sender, PaintEventArgs e)
+        {
+
+        }
+        public static void Apply(Control control)
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Galnevex.WinForms
+{
+    public class PrintOrientation : System.Collections.ObjectModel.Collection<Galnevex.Library.DataFieldListItem>
+    {
+        #region constants
+        public const int Portrait = 0;
+        public const int Landscape = 1;
+        #endregion 
+        public PrintOrientation()
+        {
+            this.Add(new Galnevex.Library.DataFieldListItem(Portrait, "Pionowa"));
+            this.Add(new Galnevex.Library.DataFieldListItem(Landscape, "Pozioma"));
+        }
+
+    }
+}

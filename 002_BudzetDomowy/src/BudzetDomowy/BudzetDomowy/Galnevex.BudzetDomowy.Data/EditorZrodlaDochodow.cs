@@ -1,0 +1,23 @@
+using Galnevex.Library.Data;
+
+namespace Galnevex.BudzetDomowy.Data
+{
+    /// <summary>
+    /// Klasa obługująca redagowanie źródeł dochodów.
+    /// </summary>
+    public class EditorZrodlaDochodow : Editor
+    {
+        /// <summary>
+        /// Konstruktor inicjujący klasę.
+        /// </summary>
+        public EditorZrodlaDochodow()
+        {
+            this.TableName = "ZRODLO";
+            this.DescriptionColumnName = "IDENTYFIKATOR";
+            this.ImageFileName = "wydatkistale.png";
+            this.AddSection("Dane podstawowe");
+            this.AddDataField("Nazwa źródła dochodów", "IDENTYFIKATOR", EditorFieldType.Text, true, 0, "", null);
+            this.AddDataField("Opis", "OPIS", EditorFieldType.Memo, true, 0, "", null);
+        }
+    }
+}

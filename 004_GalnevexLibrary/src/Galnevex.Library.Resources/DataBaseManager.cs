@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+
+namespace Galnevex.Library.Data
+{
+    public class DataBaseManager
+    {
+        public static void CreateDataBasesList(string directory)
+        {
+            string[] fileNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
+            dataBaseItems = new DataBaseItem[Count];
+
+            int i = 0;
+            foreach (string fileName in fileNames)
+            {
+                if (fileName != TemplateFileName)
+                {
+                    string databaseName = Path.GetFileName(fileName);
+                    databaseName = databaseName.Substring(0, databaseName.Length - 3);
+                    if (databaseName == "database")
+                    {
+                        if(GetSingularDataName(1, true) == "profil")
+                            databaseName = "Mój profil";
+                        else
+                            databaseName = "Moja " + GetSingularDataName(1, true);
+                    }
+                    dataBaseItems[i++] = new DataBaseItem(fileName, databaseName, File.GetLastWriteTime(fileName));
+                }
+            }
+        }
+
+        public static void SetNames(
+            string singulars,
+            string plurars
+            )
+        {
+            DataBaseManager.singulars = singulars;
+            DataBaseManager.plurars = plurars;
+        }
+
+        public static DataBaseItem[] DataBaseItems
+        {
+            get
+            {
+                return dataBaseItems;
+            }
+        }
+
+        public static DataBaseItem LastUsedDataBase
+        {
+            get
+            {
+                DateTime maxDataTime = new DateTime(2000, 1, 1);
+                DataBaseItem selectedDataBaseItem = null;
+                foreach(DataBaseItem dataBaseItem in dataBaseItems)
+                {
+                    if(dataBaseItem.DateTime > maxDataTime)
+                    {
+                        maxDataTime = dataBaseItem.DateTime;
+                        selectedDataBaseItem = dataBaseItem;
+                    }
+                }
+
+                return selectedDataBaseItem;
+            }
+        }
+
+
+        public static DataBaseItem CurrentDataBase
+        {
+            get
+            {
+                foreach (DataBaseItem dataBaseItem in dataBaseItems)
+                    if (Path.GetFileName(dataBaseItem.FileName) == Path.GetFileName(DataBase.FileName))
+                        return dataBaseItem;
+
+                return null;
+            }
+        }
+
+        public static bool DataBaseExists(string fileName)
+        {
+            foreach (DataBaseItem dataBaseItem in dataBaseItems)
+                if (Path.GetFileName(dataBaseItem.FileName) == Path.GetFileName(fileName))
+                    return true;
+
+            return false;
+        }
+
+        public static string GetSingularDataName(int instance, bool toLower)
+        {
+            string[] singularDataNames = singulars.Split(',');
+            if(toLower)
+                return singularDataNames[instance - 1].Trim().ToLower();
+            else
+                return singularDataNames[instance - 1].Trim();
+
+        }
+
+        public static string GetPlurarDataName(int instance, bool toLower)
+        {
+            string[] plurarDataNames = plurars.Split(',');
+            if (toLower)
+                return plurarDataNames[instance - 1].Trim().ToLower();
+            else
+                return plurarDataNames[instance - 1].Trim();
+        }
+
+        /// Ilość baz danych
+        public static int Count
+        {
+            get
+            {
+                string[] fileNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
+                if (!File.Exists(TemplateFileName))
+                    return fileNames.Length;
+                else
+                    return fileNames.Length - 1;
+
+            }
+        }
+
+
+        private static DataBaseItem[] dataBaseItems;
+
+        public static string ImageFileName
+        {
+            get
+            {
+                return imageFileName;
+            }
+            set
+            {
+                imageFileName = value;
+            }
+        }
+
+        public static string TemplateFileName
+        {
+            get
+            {
+                return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + System.Reflection.Assembly.GetEntryAssembly().GetName().Name + ".db";
+            }
+        }
+
+        public static string SingleDataBaseName
+        {
+            get
+            {
+                string[] aNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
+
+                foreach (string aName in aNames)
+                    if (aName != TemplateFileName)
+                        return aName;
+
+                return "";
+            }
+        }
+
+        private static string singulars = "Baza danych, Bazy danych, Bazie danych, Bazę danych, Bazą danych, Bazie danych";
+        private static string plurars = "Bazy danych, Baz danych, Bazom danych, Bazy danych, Bazami danych, Bazach danych";
+
+        private static string imageFileName = "database.png";
+    }
+}

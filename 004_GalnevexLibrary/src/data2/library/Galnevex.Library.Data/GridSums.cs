@@ -1,0 +1,65 @@
+using System.Collections;
+using System.Collections.ObjectModel;
+
+namespace Galnevex.Library.Data {
+  public class GridSums {
+
+    Collection<GridSum> gridSums;
+    string tableName;
+    string where;
+
+    public GridSums() {
+      gridSums = new Collection<GridSum>();
+    }
+
+    public void Add(GridSum gridSum) {
+      gridSums.Add(gridSum);
+    }
+
+    public void Clear() {
+      gridSums.Clear();
+    }
+
+    public IEnumerator GetEnumerator() {
+      return gridSums.GetEnumerator();
+    }
+
+    public GridSum this[int index] {
+      get { return gridSums[index]; }
+    }
+
+    public GridSum this[string columnName] {
+      get {
+        foreach (var column in gridSums)
+          if (column.ColumnName == columnName)
+            return column;
+        return null;
+      }
+    }
+
+    public void Calculate() {
+      foreach (GridSum gridSum in gridSums) {
+        string w = DataFunctions.Bracket(where);
+        if (w.Length > 0 && gridSum.Where.Length > 0)
+          w += " AND " + DataFunctions.Bracket(gridSum.Where);
+        gridSum.Value = Utils.ToDecimal(DataFunctions.Function("TOTAL", gridSum.ColumnName, tableName, w));
+      }
+    }
+
+    public int Count {
+      get { return gridSums.Count; }
+    }
+
+    public string TableName {
+      get { return tableName; }
+      set { tableName = value; }
+    }
+
+    public string Where {
+      get { return where; }
+      set { where = value; }
+    }
+
+  }
+
+}
