@@ -1,4 +1,4 @@
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System;
 using System.Data;
 using System.Data.Odbc;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO.Ports;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 
 namespace Galnevex.WinForms
 {

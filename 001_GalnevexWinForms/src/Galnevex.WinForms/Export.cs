@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 
 namespace Galnevex.WinForms
 {
@@ -99,7 +99,7 @@ namespace Galnevex.WinForms
                     byte[] database;
                     byte[] version = BitConverter.GetBytes((ushort) Utils.ToInt(Utils.Version));
 
-                    if (DataBase.DataBaseEngine == Library.DataBaseEngine.MicrosoftAccessDAO)
+                    if (DataBase.DataBaseEngine == Library.Data.DataBaseEngine.MicrosoftAccessDAO)
                     {
                         string tempFile = "temp.mdb";
                         if (File.Exists(tempFile))

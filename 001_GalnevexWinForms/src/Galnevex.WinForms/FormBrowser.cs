@@ -3,7 +3,7 @@ using System.Data;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -51,7 +51,7 @@ namespace Galnevex.WinForms
         protected Panel panelTopLine;
         protected Timer timerChange;
         protected Timer timerFilter;
-        private Galnevex.Library.Browser browser;
+        private Galnevex.Library.Data.Browser browser;
         private DataGridViewManager dataGridViewManager;
         private ListViewDetailsManager listViewDetailsManager;
         protected Panel panelChooseTopLine;
@@ -201,7 +201,7 @@ namespace Galnevex.WinForms
             AddToolStripMenuItem(toolStripMenuItemData, "&Eksport danych...", "export.png", ExportClick, "");
             AddToolStripMenuItem(toolStripMenuItemData, "&Import danych...", "import.png", ImportClick, "");
             AddToolStripMenuSeparator(toolStripMenuItemData);
-            if (Library.License.IsMultiDataBase)
+            if (Library.Data.License.IsMultiDataBase)
             {
                 toolStripMenuItemLastUsingDataBases = AddToolStripMenuItem(toolStripMenuItemData, "I&nne firmy...", "database.mdb", null, "");
                 AddDataBaseList();
@@ -1162,7 +1162,7 @@ namespace Galnevex.WinForms
                     statusStrip.Items.Add(new ToolStripSeparator());
                 if (gridInformation.ImageFileName != "")
                 {
-                    if (gridInformation.Text.IndexOf("Identyfikator firmy") == 0 && Library.License.IsMultiDataBase)
+                    if (gridInformation.Text.IndexOf("Identyfikator firmy") == 0 && Library.Data.License.IsMultiDataBase)
                         statusStrip.Items.Add(gridInformation.Text + ":", Schemas.Image(gridInformation.ImageFileName, 16, 16, true), DataBaseRenameClick);
                     else
                         statusStrip.Items.Add(gridInformation.Text + ":", Schemas.Image(gridInformation.ImageFileName, 16, 16, true));
@@ -1170,7 +1170,7 @@ namespace Galnevex.WinForms
                 else
                     statusStrip.Items.Add(gridInformation.Text + ":");
                 ToolStripItem p;
-                if (gridInformation.Text.IndexOf("Identyfikator firmy") == 0 && Library.License.IsMultiDataBase)
+                if (gridInformation.Text.IndexOf("Identyfikator firmy") == 0 && Library.Data.License.IsMultiDataBase)
                     p = statusStrip.Items.Add(gridInformation.Value, null, DataBaseRenameClick);
                 else
                     p = statusStrip.Items.Add(gridInformation.Value);
@@ -1204,7 +1204,7 @@ namespace Galnevex.WinForms
             }
             toolStripMenuItemCopy.Enabled = dataGridViewManager.ButtonsEnabled;
             if (Browser.IsPaste)
-                toolStripMenuItemPaste.Enabled = !Library.Clipboard.IsEmpty;
+                toolStripMenuItemPaste.Enabled = !Library.Data.Clipboard.IsEmpty;
             if (Browser.IsSelectAll)
                 toolStripMenuItemSelectAll.Enabled = dataGridViewManager.ButtonsEnabled;
             if (Browser.IsViewSummary)

@@ -1,9 +1,9 @@
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using View = Galnevex.Library.View;
-using Clipboard = Galnevex.Library.Clipboard;
+using View = Galnevex.Library.Data.View;
+using Clipboard = Galnevex.Library.Data.Clipboard;
 
 namespace Galnevex.WinForms
 {

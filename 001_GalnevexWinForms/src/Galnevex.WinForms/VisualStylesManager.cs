@@ -1,4 +1,4 @@
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System.Windows.Forms;
 
 namespace Galnevex.WinForms

@@ -1,6 +1,6 @@
 namespace Galnevex.WinForms
 {
-    public class PrintOrientation : System.Collections.ObjectModel.Collection<Galnevex.Library.DataFieldListItem>
+    public class PrintOrientation : System.Collections.ObjectModel.Collection<Galnevex.Library.Data.DataFieldListItem>
     {
         #region constants
         public const int Portrait = 0;
@@ -8,8 +8,8 @@ namespace Galnevex.WinForms
         #endregion 
         public PrintOrientation()
         {
-            this.Add(new Galnevex.Library.DataFieldListItem(Portrait, "Pionowa"));
-            this.Add(new Galnevex.Library.DataFieldListItem(Landscape, "Pozioma"));
+            this.Add(new Galnevex.Library.Data.DataFieldListItem(Portrait, "Pionowa"));
+            this.Add(new Galnevex.Library.Data.DataFieldListItem(Landscape, "Pozioma"));
         }
 
     }

@@ -4,15 +4,13 @@ using System.Windows.Forms;
 using System.Data.Common;
 using System.Threading;
 
-using Galnevex.Library;
+using Galnevex.Library.Data;
 
 using System.Windows;
 
 using MySql.Data.MySqlClient;
 using System.IO.Compression;
 
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.WinForms;
 
 using System.Net.NetworkInformation;
 using System.Drawing.Imaging;

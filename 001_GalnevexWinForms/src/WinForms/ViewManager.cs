@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
-using Galnevex.Library;
+using Galnevex.Library.Data;
 
 namespace Galnevex.WinForms
 {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 namespace Galnevex.WinForms
 {
     public class FormReminder: FormWindow

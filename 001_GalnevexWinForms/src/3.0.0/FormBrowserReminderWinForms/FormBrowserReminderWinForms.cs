@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 namespace Galnevex.WinForms
 {
     public class FormBrowserReminder: FormBrowser

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 namespace Galnevex.WinForms
 {
     public class FormEditorReminder : FormEditor

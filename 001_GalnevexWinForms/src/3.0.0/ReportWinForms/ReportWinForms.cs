@@ -3,10 +3,10 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 namespace Galnevex.WinForms
 {
-    public class Report: Galnevex.Library.Report
+    public class Report: Galnevex.Library.Data.Report
     {
         double rp1 = 133;
         double rp2 = 97;

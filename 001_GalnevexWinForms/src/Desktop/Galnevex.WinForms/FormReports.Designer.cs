@@ -11,7 +11,7 @@ namespace Galnevex.WinForms
 {
     public class FormReports : FormView
     {
-        Galnevex.Library.Reports reports;
+        Galnevex.Library.Data.Reports reports;
         private bool locked;
         private ToolStripMenuItem toolStripMenuItemTable;
         private ToolStripMenuItem toolStripMenuItemChart;
@@ -83,8 +83,8 @@ namespace Galnevex.WinForms
 
         protected override void LoadSettings()
         {
-            tabControl.SelectedIndex = Library.Settings.ReadUserInt(Name, tabControl.Name, 1);
-            panelSumFrame.Visible = Library.Settings.ReadUserBool(Name, panelSumFrame.Name, true);
+            tabControl.SelectedIndex = Library.Data.Settings.ReadUserInt(Name, tabControl.Name, 1);
+            panelSumFrame.Visible = Library.Data.Settings.ReadUserBool(Name, panelSumFrame.Name, true);
         }
 
         protected override void SaveSettings()
@@ -92,11 +92,11 @@ namespace Galnevex.WinForms
             base.SaveSettings();
             reports.SaveSettings();
 
-            Library.Settings.WriteUserInt(Name, tabControl.Name, tabControl.SelectedIndex);
-            Library.Settings.WriteUserBool(Name, panelSumFrame.Name, panelSumFrame.Visible);
+            Library.Data.Settings.WriteUserInt(Name, tabControl.Name, tabControl.SelectedIndex);
+            Library.Data.Settings.WriteUserBool(Name, panelSumFrame.Name, panelSumFrame.Visible);
 
-            Library.Settings.WriteUserInt(Name, "Column0.Width", dataGridView.Columns[0].Width);
-            Library.Settings.WriteUserInt(Name, "Column1.Width", dataGridView.Columns[1].Width);
+            Library.Data.Settings.WriteUserInt(Name, "Column0.Width", dataGridView.Columns[0].Width);
+            Library.Data.Settings.WriteUserInt(Name, "Column1.Width", dataGridView.Columns[1].Width);
         }
 
         private void FormReportsLoad(object sender, EventArgs e)
@@ -145,7 +145,7 @@ namespace Galnevex.WinForms
             AddToolStripMenuItem(toolStripMenuItemEdit, "Z&aznacz wszystko", "selectall.png", SelectAllClick, "A, Control");
 
             toolStripMenuItemType = AddToolStripMenuItem(toolStripMenuItemView, "Rodzaj zestawienia", null, TabPageChange, "");
-            foreach (var s in (Array)Galnevex.Library.Reports.ReportsList)
+            foreach (var s in (Array)Galnevex.Library.Data.Reports.ReportsList)
             {
                 ToolStripMenuItem i = toolStripMenuItemType.DropDownItems.Add(s.ToString()) as ToolStripMenuItem;
                 i.CheckOnClick = true;
@@ -191,8 +191,8 @@ namespace Galnevex.WinForms
 
             Open();
 
-            dataGridView.Columns[0].Width = Library.Settings.ReadUserInt(Name, "Column0.Width", 480);
-            dataGridView.Columns[1].Width = Library.Settings.ReadUserInt(Name, "Column1.Width", 160);
+            dataGridView.Columns[0].Width = Library.Data.Settings.ReadUserInt(Name, "Column0.Width", 480);
+            dataGridView.Columns[1].Width = Library.Data.Settings.ReadUserInt(Name, "Column1.Width", 160);
         }
 
         private void ToolStripMenuItemTypeChanged(object sender, EventArgs e)
@@ -307,7 +307,7 @@ namespace Galnevex.WinForms
 
             pictureBox.Refresh();
 
-            labelSum.Text = Library.Utils.ToCurrencyString(reports.Sum, 2) + " " + reports.Unit;
+            labelSum.Text = Library.Data.Utils.ToCurrencyString(reports.Sum, 2) + " " + reports.Unit;
         }
 
         private void FormReportsResize(object sender, EventArgs e)
@@ -390,14 +390,14 @@ namespace Galnevex.WinForms
             }
 
             locked = true;
-            reports.BeginDate = Library.Utils.ToDateTime(reports.BeginDate);
-            reports.EndDate = Library.Utils.ToDateTime(reports.EndDate);
+            reports.BeginDate = Library.Data.Utils.ToDateTime(reports.BeginDate);
+            reports.EndDate = Library.Data.Utils.ToDateTime(reports.EndDate);
             toolStripComboBoxPeriod.SelectedIndex = reports.Period;
             locked = false;
             Open();
         }
 
-        public Galnevex.Library.Reports Reports
+        public Galnevex.Library.Data.Reports Reports
         {
             get
             {
@@ -408,7 +408,7 @@ namespace Galnevex.WinForms
                 reports = value;
                 Text = reports.Title;
                 toolStripComboBoxType.Items.Clear();
-                toolStripComboBoxType.Items.AddRange(Galnevex.Library.Reports.ReportsList);
+                toolStripComboBoxType.Items.AddRange(Galnevex.Library.Data.Reports.ReportsList);
                 toolStripComboBoxPeriod.Items.AddRange(reports.PeriodList);
             }
         }
@@ -418,7 +418,7 @@ namespace Galnevex.WinForms
             monthCalendarEnd.Visible = false;
             monthCalendarEnd.Enabled = false;
             monthCalendarBegin.Parent = tabControl.SelectedTab;
-            monthCalendarBegin.SelectionStart = Library.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
+            monthCalendarBegin.SelectionStart = Library.Data.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
             monthCalendarBegin.Visible = true;
             monthCalendarBegin.Enabled = true;
             monthCalendarBegin.BringToFront();
@@ -429,7 +429,7 @@ namespace Galnevex.WinForms
             monthCalendarBegin.Visible = false;
             monthCalendarBegin.Enabled = false;
             monthCalendarEnd.Parent = tabControl.SelectedTab;
-            monthCalendarEnd.SelectionStart = Library.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
+            monthCalendarEnd.SelectionStart = Library.Data.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
             monthCalendarEnd.Visible = true;
             monthCalendarEnd.Enabled = true;
             monthCalendarEnd.BringToFront();
@@ -441,8 +441,8 @@ namespace Galnevex.WinForms
             monthCalendarBegin.Visible = false;
             monthCalendarBegin.Enabled = false;
             toolStripTextBoxBeginDate.Text = monthCalendarBegin.SelectionStart.ToString("yyyy-MM-dd");
-            reports.BeginDate = Library.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
-            reports.EndDate = Library.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
+            reports.BeginDate = Library.Data.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
+            reports.EndDate = Library.Data.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
             toolStripComboBoxPeriod.SelectedIndex = reports.Period;
             locked = false;
             Open();
@@ -454,8 +454,8 @@ namespace Galnevex.WinForms
             monthCalendarEnd.Visible = false;
             monthCalendarEnd.Enabled = false;
             toolStripTextBoxEndDate.Text = monthCalendarEnd.SelectionStart.ToString("yyyy-MM-dd");
-            reports.BeginDate = Library.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
-            reports.EndDate = Library.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
+            reports.BeginDate = Library.Data.Utils.ToDateTime(toolStripTextBoxBeginDate.Text);
+            reports.EndDate = Library.Data.Utils.ToDateTime(toolStripTextBoxEndDate.Text);
             toolStripComboBoxPeriod.SelectedIndex = reports.Period;
             locked = false;
             Open();
@@ -509,7 +509,7 @@ namespace Galnevex.WinForms
             {
                 if (dataGridView.SelectedRows[i].Cells[0].Value is DateTime)
                 {
-                    s += Library.Utils.ToDateString(dataGridView.SelectedRows[i].Cells[0].Value);
+                    s += Library.Data.Utils.ToDateString(dataGridView.SelectedRows[i].Cells[0].Value);
                 }
                 else
                 {
@@ -517,7 +517,7 @@ namespace Galnevex.WinForms
                 }
 
                 s += "\t";
-                s += Library.Utils.ToDoubleStringDot(dataGridView.SelectedRows[i].Cells[1].Value, 2).Replace(".", ",");
+                s += Library.Data.Utils.ToDoubleStringDot(dataGridView.SelectedRows[i].Cells[1].Value, 2).Replace(".", ",");
                 s += "\r\n";
             }
 
@@ -545,7 +545,7 @@ namespace Galnevex.WinForms
 
         private void SaveToFileClick(object sender, EventArgs e)
         {
-            string s = Library.Controller.SaveFileBox("Zapisz wykres", "Portable Network Graphics (*.png)|*.png|Joint Photographic Experts Group (*.jpg)|*.jpg|Graphics Interchange Format (*.gif)|*.gif|Bitmap (*.bmp)|*.bmp", "png", reports.Title);
+            string s = Library.Data.Controller.SaveFileBox("Zapisz wykres", "Portable Network Graphics (*.png)|*.png|Joint Photographic Experts Group (*.jpg)|*.jpg|Graphics Interchange Format (*.gif)|*.gif|Bitmap (*.bmp)|*.bmp", "png", reports.Title);
 
             if (!string.IsNullOrEmpty(s))
             {
@@ -555,7 +555,7 @@ namespace Galnevex.WinForms
                     case ".jpg": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                     case ".gif": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Gif); break;
                     case ".bmp": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Bmp); break;
-                    default: Library.Controller.Error("Nieobsługiwany format."); break;
+                    default: Library.Data.Controller.Error("Nieobsługiwany format."); break;
                 }
             }
         }

@@ -1,4 +1,4 @@
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -101,7 +101,7 @@ namespace Galnevex.WinForms {
 			AddToolStripMenuItem(toolStripMenuItemData, "&Eksport danych...", "export.png", new EventHandler(ExportClick), "");
 			AddToolStripMenuItem(toolStripMenuItemData, "&Import danych...", "import.png", new EventHandler(ImportClick), "");
 			AddToolStripMenuSeparator(toolStripMenuItemData);
-			if(Galnevex.Library.License.IsMultiDataBase) {
+			if(Galnevex.Library.Data.License.IsMultiDataBase) {
 				toolStripMenuItemLastUsingDataBases = AddToolStripMenuItem(toolStripMenuItemData, "I&nne firmy...", "database.png", null, "");
 				AddDataBaseList();
 				AddToolStripMenuSeparator(toolStripMenuItemData);
@@ -236,7 +236,7 @@ namespace Galnevex.WinForms {
 				toolStripMenuItemPrint.Enabled = treeViewManager.ButtonsEnabled;
 			}
 			toolStripMenuItemCopy.Enabled = treeViewManager.ButtonsEnabled;
-			if(tree.IsPaste) toolStripMenuItemPaste.Enabled = !Galnevex.Library.Clipboard.IsEmpty;
+			if(tree.IsPaste) toolStripMenuItemPaste.Enabled = !Galnevex.Library.Data.Clipboard.IsEmpty;
 			timer.Stop();
 			listViewDetailsManager.Refresh();
 			timer.Start();

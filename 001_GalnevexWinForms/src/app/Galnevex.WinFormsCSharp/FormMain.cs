@@ -1,4 +1,4 @@
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace Galnevex.WinForms
     public class FormMain : FormWindow
     {
         private FormWelcome formWelcome;
-        private Library.Main main;
+        private Library.Data.Main main;
         private MenuStrip hostedMenuStrip;
         private int redrawSuspendCount;
         private bool windowPlacementAppliedBeforeShow;
@@ -35,14 +35,14 @@ namespace Galnevex.WinForms
         private Timer timerLicense;
         private Timer timerUpdated;
 
-        public FormMain(Library.Main main)
+        public FormMain(Library.Data.Main main)
         {
             Utils.IsWinForms = true;
             Schemas.SetDPI(this);
             PrintImageDriver.Instance = new PrintImageDriverImage();
             License.Initialize();
 
-            if (Galnevex.Library.License.RegisterPortable())
+            if (Galnevex.Library.Data.License.RegisterPortable())
             {
                 FormMessageBox.Information("Licencja portable zarejestrowana.");
                 Environment.Exit(0);
@@ -95,7 +95,7 @@ namespace Galnevex.WinForms
             this.StartPosition = FormStartPosition.Manual;
             ApplyWindowPlacementFromSettings();
             windowPlacementAppliedBeforeShow = true;
-            this.Text = Library.Main.Subtitle;
+            this.Text = Library.Data.Main.Subtitle;
 
             this.toolStrip.CanOverflow = false;
             this.toolStrip.ImageScalingSize = new Size(Schemas.Scale(32), Schemas.Scale(32));
@@ -158,7 +158,7 @@ namespace Galnevex.WinForms
                 if (object.ReferenceEquals(main.DefaultOption, option) && defaultOpen) FormController.ShowInternal(option.Type, this);
             }
 
-            if (Galnevex.Library.License.IsMultiDataBase)
+            if (Galnevex.Library.Data.License.IsMultiDataBase)
             AddToolStripButton("Przełącz firmę", "database.png", this.OnClickDataBase).Tag = menuIndex++;
 
             this.FormMainSizeChanged(null, null);
@@ -217,7 +217,7 @@ namespace Galnevex.WinForms
 
         private void OnClickDataBase(object sender, EventArgs e)
         {
-            if (!Library.Main.CheckLocked())
+            if (!Library.Data.Main.CheckLocked())
             {
                 FormDataBase formDataBase = new FormDataBase(false);
                 formDataBase.ShowDialog();
@@ -296,14 +296,14 @@ namespace Galnevex.WinForms
                 License.Update();
                 if (License.IsIllegal)
                 {
-                    Galnevex.Library.Links.GoToBuyUpdates();
+                    Galnevex.Library.Data.Links.GoToBuyUpdates();
                     Environment.Exit(1);
                 }
             }
-            else if (Galnevex.Library.License.IsPiracy)
+            else if (Galnevex.Library.Data.License.IsPiracy)
             {
                 FormMessageBox.Error("Twój klucz aktywacyjny został użyty na większej liczbie komputerów niż wynika to z zakupionej licencji. Najprawdopodobniej padłeś ofiarą piractwa. Po kliknięciu \"Ok\" otworzy się strona internetowa producenta programu z częściowo wypełnionym formularzem kontaktowym. Wypełnij i wyślij formularz opisując zaistniałą sytuację.");
-                Galnevex.Library.Links.GoToPiracy();
+                Galnevex.Library.Data.Links.GoToPiracy();
                 Environment.Exit(1);
             }
 
@@ -645,7 +645,7 @@ namespace Galnevex.WinForms
             }
         }
 
-        public Library.Main Main
+        public Library.Data.Main Main
         {
             get { return this.main; }
         }

@@ -4,7 +4,7 @@ using System.Data.OleDb;
 using System.IO;
 using System.Collections.Generic;
 
-using Galnevex.Library;
+using Galnevex.Library.Data;
 using System.Reflection;
 using Microsoft.Win32;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Galnevex.Library;
+using Galnevex.Library.Data;
 
 namespace Galnevex.WinForms
 {

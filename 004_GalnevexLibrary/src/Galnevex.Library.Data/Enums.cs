@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+
+namespace Galnevex.Library.Data
+{
+    // Typy kolumn siatki. Nazwy z dwóch generacji biblioteki są aliasami jednej wartości.
+    public enum GridColumnType
+    {
+        String, Text = String, LongText, Integer, Float, Decimal, Currency, Money = Currency, Rate,
+        Date, Time, DateTime, Boolean, Check = Boolean, List, Hidden,
+        Float0, Float1, Float2, Float3, Float4, Float5, Float6, Float7, Float8, Float9
+    }
+
+    // Typy pól edytora. Nazwy z dwóch generacji biblioteki są aliasami jednej wartości.
+    public enum EditorFieldType
+    {
+        String, Text = String, LongText, Memo = LongText, Comment = LongText,
+        Integer, TextBoxIntegerPositive = Integer, Float, Numeric, TextBoxNumeric = Numeric,
+        Currency, Money = Currency, CurrencyReadOnly, Label,
+        Date, Time, DateTime, Boolean, Check = Boolean, CheckBox = Boolean, Logical = Boolean, BooleanLongText,
+        List, Button, Search, Hidden, Internal, File,
+        NIP, CompanyNIP, NIPUE, PrefixUE, REGON, PESEL, IBAN, BankAccount = IBAN, EMail,
+        PostCode, PostalCode = PostCode, City
+    }
+
+    public enum EditorMode
+    {
+        None, Insert, Add = Insert, InsertLink, Update, View, Open,
+        Commited, Refresh = Commited, STORE = Commited, Rollbacked
+    }
+
+    public enum EditorGridPreferencesMode { Grid, Details }
+
+    public enum DataBaseEngine
+    {
+        SQLite, MySQL, MySql = MySQL, MicrosoftAccessDAO, AccessEngine, Microsoft_Access
+    }
+
+    public enum ClipboardMethod { Copy, Cut }
+
+    public enum AccountingViewPeriod { Monthly, Quarterly, Yearly }
+
+    public enum GridWhere { Default, Filter, User }
+
+    [Flags]
+    public enum OptionActions
+    {
+        None = 0,
+        Browse = 1,
+        Browser = Browse,
+        Insert = 2,
+        Edit = 4,
+        InsertUpdate = Insert | Edit,
+        InsertLink = 8,
+        FilteredAdd = 16,
+        Open = 32,
+        Print = 64,
+        Prev = 128,
+        ShowDialog = 256,
+        Single = 512,
+        Unique = 1024,
+        CreateGrid = 2048,
+        CreateTree = 4096,
+        CreateForm = 8192,
+        RegularOption = 16384,
+        CheckOption = 32768,
+        RadioOption = 65536,
+        AllActions = Browse | InsertUpdate | Print
+    }
+
+    public delegate void EditorFieldChanged(EditorField editorField);
+
+    public delegate void EventDelegate();
+
+    public delegate void SetDataRowDelegate(DataRow dataRow);
+}

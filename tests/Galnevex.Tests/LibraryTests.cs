@@ -1,0 +1,9 @@
+using Galnevex.Library.Data;
+using Xunit;
+
+namespace Galnevex.Tests
+{
+    public class LibraryTests
+    {
+    }
+}
