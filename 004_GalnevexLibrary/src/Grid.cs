@@ -348,6 +348,14 @@ namespace Galnevex.Library.Data
 		}
 
 		/// <summary>
+		/// Przelicza sumy zaznaczonych wierszy
+		/// </summary>
+		protected override void SelectionChanged()
+		{
+			gridSums.CalculateSelected(SelectedRows);
+		}
+
+		/// <summary>
 		/// Metoda ładowania ustawień tabeli
 		/// </summary>
 		public override void LoadSettings()

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Galnevex.WinForms
 {
-    public partial class FormManager
+    public partial class FormController
     {
         static FormWindow lastFormWindow;
         static Type lastType;
@@ -32,24 +32,18 @@ namespace Galnevex.WinForms
                     }
                 }
 
-                formWindow.MdiParent = parentWindow;
+                if (formWindow is FormEditor)
+                {
+                    OpenEditor(formWindow as FormEditor);
+                    parentWindow.ResumeLayout();
+                    return;
+                }
 
-                formWindow.ControlBox = false;
-                formWindow.WindowState = FormWindowState.Minimized;
-                formWindow.WindowState = FormWindowState.Maximized;
-                formWindow.BringToFront();
-                formWindow.Show();
+                FormMain.ReplaceHostedWindow(lastFormWindow, formWindow);
 
                 if (formWindow is FormBrowser)
                     (formWindow as FormBrowser).AdjustDataGridViews();
 
-                if (lastFormWindow != null)
-                {
-                    lastFormWindow.Close();
-
-                    lastFormWindow.Dispose();
-                    lastFormWindow = formWindow;
-                }
                 lastFormWindow = formWindow;
                 lastType = type;
             }
@@ -70,11 +64,12 @@ namespace Galnevex.WinForms
                 }
                 if (formWindow is FormEditor)
                 {
-                    (formWindow as FormEditor).Open();
+                    OpenEditor(formWindow as FormEditor);
                 }
                 else
                 {
-                    formWindow.ShowDialog();
+                    using (FormWindowHost formWindowHost = new FormWindowHost(formWindow))
+                        formWindowHost.ShowDialog();
                 }
             }
         }
@@ -174,7 +169,7 @@ namespace Galnevex.WinForms
                         Option option = tsmi.Tag as Option;
                         tsmi.Text = option.Text;
                         tsmi.Checked = option.Check;
-                        FormManager.MenuStripOpened(tsmi.DropDownItems);
+                        FormController.MenuStripOpened(tsmi.DropDownItems);
                     }
                 }
             }
@@ -190,9 +185,51 @@ namespace Galnevex.WinForms
             FormMain.Hide();
             DataBase.Close();
             DataBase.Open(fileName);
-            FormMain.Restart();
+            FormMain.Restart(false, true);
             FormMain.OpenDefaultWindow();
             FormMain.Show();
+        }
+
+        public static FormWindow CreateWindow(Type type)
+        {
+            if (type == null)
+                return null;
+
+            if (type == typeof(BrowserReminder))
+                return new FormBrowserReminder();
+
+            if (type == typeof(EditorReminder))
+                return new FormEditorReminder();
+
+            if (typeof(Browser).IsAssignableFrom(type))
+                return new FormBrowser() { Browser = Activator.CreateInstance(type) as Browser };
+
+            if (typeof(Tree).IsAssignableFrom(type))
+                return new FormTree() { Tree = Activator.CreateInstance(type) as Tree };
+
+            if (typeof(Reports).IsAssignableFrom(type))
+                return new FormReports() { Reports = Activator.CreateInstance(type) as Reports };
+
+            if (typeof(Editor).IsAssignableFrom(type))
+                return new FormEditor() { Editor = Activator.CreateInstance(type) as Editor };
+
+            return null;
+        }
+
+        public static FormWindow GetWindowParent(Control control)
+        {
+            while (control != null && !(control is FormWindow))
+                control = control.Parent;
+
+            return control as FormWindow;
+        }
+
+        private static void OpenEditor(FormEditor formEditor)
+        {
+            if (formEditor.Editor is Configuration)
+                formEditor.Update(0);
+            else
+                formEditor.Open();
         }
         public static FormMain FormMain { get => formMain; set => formMain = value; }
     }

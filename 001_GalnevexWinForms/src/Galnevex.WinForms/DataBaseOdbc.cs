@@ -15,6 +15,14 @@ namespace Galnevex.WinForms
 		
 		private int transactionCount;
 
+		public DataBaseOdbc() { }
+
+		public DataBaseOdbc(string connectionString)
+		{
+			connection = new OdbcConnection(connectionString);
+			connection.Open();
+		}
+
 		public override void Open(string dataBaseName)
 		{
 			if (connection != null) return;

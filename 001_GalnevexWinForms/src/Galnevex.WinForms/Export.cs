@@ -187,7 +187,7 @@ namespace Galnevex.WinForms
         /// <returns>Zwraca nazwę pliku archiwum.</returns>
         public string GetAutoFileName()
         {
-            return Settings.ReadString("Program", "BackupDirectory") + @"\" + Utils.ToFileName(Main.Subtitle + " kopia danych dla " + Settings.ReadString("DaneFirmy", "NazwaFirmy") + " z dnia " + Utils.ToDateTimeString(DateTime.Now)) + ".zbd";
+            return Path.Combine(Settings.ReadString("Program", "BackupDirectory"), Utils.ToFileName(Main.Subtitle + " kopia danych dla " + Settings.ReadString("DaneFirmy", "Nazwa") + " z dnia " + Utils.ToDateTimeString(DateTime.Now)) + ".zbd");
         }
 
         /// <summary>

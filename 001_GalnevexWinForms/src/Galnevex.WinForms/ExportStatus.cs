@@ -3,6 +3,7 @@ namespace Galnevex.WinForms
     public enum ExportStatus
     {
         Exported,
+        Unchanged = Exported,
         Canceled,
         Error,
         DiskFull,

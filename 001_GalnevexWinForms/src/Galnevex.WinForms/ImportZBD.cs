@@ -19,7 +19,7 @@ namespace Galnevex.WinForms
 
     public class ImportZBD
     {
-        private DataBaseODBC odbc;
+        private DataBaseOdbc odbc;
         private DataTable configuration;
         private FormProgress formProgress;
         private ZBD zbd;
@@ -46,7 +46,7 @@ namespace Galnevex.WinForms
 
         private void Connect()
         {
-            this.odbc = new DataBaseODBC("Driver={Microsoft Access Driver (*.mdb)};DBQ=" + this.MDBFileName + ";UID=;PWD=;");
+            this.odbc = new DataBaseOdbc("Driver={Microsoft Access Driver (*.mdb)};DBQ=" + this.MDBFileName + ";UID=;PWD=;");
             if (this.TableExists("NAGLOWEK") && (!this.TableExists("INWENTARYZACJA_NAGLOWEK")))
                 this.zbd = ZBD.Rachunek;
             else

@@ -163,7 +163,7 @@ namespace Galnevex.WinForms
             }
         }
 
-        public ToolStripMenuItem CreateContextMenuStrip(EventHandler onClick, string text, string imageFileName, string shortCut)
+        public static ToolStripMenuItem CreateContextMenuStrip(EventHandler onClick, string text, string imageFileName, string shortCut)
         {
             ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(text);
             if (onClick != null)

@@ -146,6 +146,17 @@ namespace Galnevex.Library.Data
         }
 
         /// <summary>
+        /// Dodaj pole tekstowe do ostatnio utworzonej sekcji.
+        /// </summary>
+        /// <param name="caption">Etykieta pola w edytorze.</param>
+        /// <param name="columnName">Nazwa kolumny w tabeli.</param>
+        /// <param name="required">Jeżeli true, wpisanie wartości pola jest wymagane.</param>
+        public void AddDataField(string caption, string columnName, bool required = false)
+        {
+            AddDataField(caption, columnName, EditorFieldType.String, required);
+        }
+
+        /// <summary>
         /// Dodaj pole danych do ostatnio utworzonej sekcji.
         /// </summary>
         /// <param name="caption">Etykieta pola w edytorze, tytuł przycisku otwierającego dialog wyboru.</param>

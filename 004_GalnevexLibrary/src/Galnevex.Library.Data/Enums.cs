@@ -33,7 +33,7 @@ namespace Galnevex.Library.Data
 
     public enum DataBaseEngine
     {
-        SQLite, MySQL, MySql = MySQL, MicrosoftAccessDAO, AccessEngine, Microsoft_Access
+        SQLite, MySQL, MySql = MySQL, MicrosoftAccessDAO, AccessEngine = MicrosoftAccessDAO, Microsoft_Access = MicrosoftAccessDAO
     }
 
     public enum ClipboardMethod { Copy, Cut }

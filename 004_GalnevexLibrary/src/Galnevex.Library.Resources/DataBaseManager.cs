@@ -5,7 +5,7 @@ namespace Galnevex.Library.Data
 {
     public class DataBaseManager
     {
-        public static void CreateDataBasesList(string directory)
+        public static void CreateDataBasesList(string directory = "")
         {
             string[] fileNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
             dataBaseItems = new DataBaseItem[Count];
@@ -26,6 +26,46 @@ namespace Galnevex.Library.Data
                     }
                     dataBaseItems[i++] = new DataBaseItem(fileName, databaseName, File.GetLastWriteTime(fileName));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Wykryj silnik bazy danych na podstawie znacznika Driver w pliku connection.xml w katalogu programu (domyślnie SQLite).
+        /// </summary>
+        public static void DetectDataBaseEngine()
+        {
+            dataBaseEngine = DataBaseEngine.SQLite;
+
+            string configPath = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "connection.xml");
+            if (File.Exists(configPath))
+            {
+                XMLParser xmlParser = new XMLParser();
+                xmlParser.Load(configPath);
+
+                if (xmlParser.GetNextPart("ConnectionConfig"))
+                {
+                    switch (xmlParser["Driver"])
+                    {
+                        case "MySQL":
+                            dataBaseEngine = DataBaseEngine.MySQL;
+                            break;
+                        case "ACE":
+                        case "ACE OLEDB":
+                            dataBaseEngine = DataBaseEngine.AccessEngine;
+                            break;
+                        case "ODBC":
+                            dataBaseEngine = DataBaseEngine.Microsoft_Access;
+                            break;
+                    }
+                }
+            }
+        }
+
+        public static DataBaseEngine DataBaseEngine
+        {
+            get
+            {
+                return dataBaseEngine;
             }
         }
 
@@ -139,7 +179,7 @@ namespace Galnevex.Library.Data
         {
             get
             {
-                return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + System.Reflection.Assembly.GetEntryAssembly().GetName().Name + ".db";
+                return Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), System.Reflection.Assembly.GetEntryAssembly().GetName().Name + ".db");
             }
         }
 
@@ -161,5 +201,7 @@ namespace Galnevex.Library.Data
         private static string plurars = "Bazy danych, Baz danych, Bazom danych, Bazy danych, Bazami danych, Bazach danych";
 
         private static string imageFileName = "database.png";
+
+        private static DataBaseEngine dataBaseEngine = DataBaseEngine.SQLite;
     }
 }

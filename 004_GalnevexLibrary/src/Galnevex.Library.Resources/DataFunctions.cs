@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Text.RegularExpressions;
 
 namespace Galnevex.Library.Data
 {
@@ -179,6 +180,18 @@ namespace Galnevex.Library.Data
         public static string WhereNotIdentity(string table, long id)
         {
             return Identity(table) + " <> " + id.ToString();
+        }
+
+        /// <summary>
+        /// Nazwa pierwszej tabeli po FROM w zapytaniu; pusty tekst, gdy zapytanie jej nie ma.
+        /// </summary>
+        public static string TableName(string query)
+        {
+            Match match = Regex.Match(query, @"\bFROM\s+([^\s,;()]+)", RegexOptions.IgnoreCase);
+            if (match.Success)
+                return match.Groups[1].Value.Trim('`', '[', ']');
+            else
+                return "";
         }
 
         public static string FieldName(string field)

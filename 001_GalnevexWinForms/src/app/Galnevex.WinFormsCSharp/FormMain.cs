@@ -384,7 +384,7 @@ namespace Galnevex.WinForms
                     folder.SelectedPath = Settings.ReadString("Program", "BackupDirectory2", "");
                     if (folder.ShowDialog() == DialogResult.OK)
                     {
-                        string fileName = folder.SelectedPath + "\\" + Path.GetFileName(export.GetAutoFileName());
+                        string fileName = Path.Combine(folder.SelectedPath, Path.GetFileName(export.GetAutoFileName()));
 
                         if (export.ExportToFile(fileName) == ExportStatus.Unchanged)
                         {
@@ -427,7 +427,7 @@ namespace Galnevex.WinForms
             {
                 FormEditor formEditor = FormController.CreateWindow(main.Configuration) as FormEditor;
                 formEditor.Update(0);
-                if (formEditor.Editor.EditorMode == EditorMode.None) FormMessageBox.Warning("Dane początkowe można uzupełnić później klikając \"Konfiguracja\".");
+                if (formEditor.Editor.EditorMode == EditorMode.Rollbacked) FormMessageBox.Warning("Dane początkowe można uzupełnić później klikając \"Konfiguracja\".");
             }
 
             RefreshButtons(defaultOpen);

@@ -221,6 +221,16 @@ namespace Galnevex.Library.Data {
       get { return gridColumns.Count; }
     }
 
+    public int VisibleCount {
+      get {
+        int count = 0;
+        foreach (GridColumn gridColumn in gridColumns)
+          if (gridColumn.Visible)
+            count++;
+        return count;
+      }
+    }
+
     public bool IsLoadSettings {
       get {return isLoadSettings; }
     }

@@ -38,6 +38,10 @@ namespace Galnevex.Library.Data {
       set { this.value = value; }
     }
 
+    public decimal FilteredValue { get; set; }
+
+    public decimal SelectedValue { get; set; }
+
     public override string ToString() {
       return Utils.ToCurrencyString(value) + " " + unit;
     }

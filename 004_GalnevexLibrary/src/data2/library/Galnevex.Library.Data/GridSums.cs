@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Data;
 
 namespace Galnevex.Library.Data {
   public class GridSums {
@@ -45,6 +46,22 @@ namespace Galnevex.Library.Data {
         gridSum.Value = Utils.ToDecimal(DataFunctions.Function("TOTAL", gridSum.ColumnName, tableName, w));
       }
     }
+
+    public void FilteredReset() {
+      foreach (GridSum gridSum in gridSums)
+        gridSum.FilteredValue = 0;
+    }
+
+    public void CalculateSelected(Collection<DataRow> dataRows) {
+      foreach (GridSum gridSum in gridSums) {
+        gridSum.SelectedValue = 0;
+        if (gridSum.ColumnName != "")
+          foreach (DataRow dataRow in dataRows)
+            gridSum.SelectedValue += Utils.ToDecimal(dataRow[gridSum.ColumnName]);
+      }
+    }
+
+    public bool Filtered { get; set; }
 
     public int Count {
       get { return gridSums.Count; }

@@ -19,9 +19,9 @@ namespace Galnevex.Library.Data
         private DateTime dateBegin;
         private DateTime dateEnd;
 
-        protected abstract void DrawBar(int left, int height);
+        protected abstract void DrawBar(double left, double height, double sign);
 
-        protected abstract void DrawHorizontalLabel(int left, int height, string argument, double value);
+        protected abstract void DrawHorizontalLabel(double left, double height, string argument, double value);
 
         protected abstract void DrawVerticalLabel();
 

@@ -272,6 +272,12 @@ namespace Galnevex.Library.Data
             return this.treeRightBottom as TreeDate;
         }
 
+        public bool LockedOpen
+        {
+            get { return this.lockedOpen; }
+            set { this.lockedOpen = value; }
+        }
+
         public Tree TreeLeftTop
         {
             get { return this.treeLeftTop; }

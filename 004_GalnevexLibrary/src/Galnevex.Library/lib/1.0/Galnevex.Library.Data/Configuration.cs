@@ -35,6 +35,11 @@ namespace Galnevex.Library.Data
             }
         }
 
+        public void AddDataField(string caption, string section, string key)
+        {
+            this.AddDataField(caption, section, key, EditorFieldType.String);
+        }
+
         public void AddDataField(string caption, string section, string key, EditorFieldType editorFieldType, bool required = false)
         {
             this.AddDataField(caption, section + "." + key, editorFieldType, required);
@@ -95,6 +100,8 @@ namespace Galnevex.Library.Data
                 ExplodeParam(editorField.ColumnName, out section, out key);
                 Settings.WriteString(section, key, this[editorField.ColumnName].AsString);
             }
+
+            Settings.Post();
         }
 
         public virtual void ExtendUsers(EditorUsers users)

@@ -20,8 +20,8 @@ namespace Galnevex.Library.Data
         public static void Rename(string fileName)
         {
             Close();
-            File.Move(DataBase.fileName, Path.GetDirectoryName(DataBase.fileName) + fileName);
-            DataBase.fileName = fileName;
+            fileName = Path.Combine(Path.GetDirectoryName(DataBase.fileName), fileName);
+            File.Move(DataBase.fileName, fileName);
             Open(fileName);
         }
 
@@ -35,6 +35,7 @@ namespace Galnevex.Library.Data
 
         public static void Close()
         {
+            Settings.Close();
             dataBaseDriver.Close();
         }
 
@@ -46,7 +47,9 @@ namespace Galnevex.Library.Data
         public static void Commit()
         {
             dataBaseDriver.Commit();
-            synchronizer.Commit();
+
+            if (synchronizer != null)
+                synchronizer.Commit();
         }
 
         public static void Rollback()
@@ -64,9 +67,9 @@ namespace Galnevex.Library.Data
             return dataBaseDriver.Select(query);
         }
 
-        public static DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0)
+        public static DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0)
         {
-            return dataBaseDriver.Select(fields, from, where, orderBy, groupBy, limit);
+            return dataBaseDriver.Select(fields, from, where, orderBy, groupBy, limit, offset);
         }
 
         public static DataRow TopSelect(string fields, string from, string where = "", string orderBy = "", string groupBy = "")
@@ -92,7 +95,9 @@ namespace Galnevex.Library.Data
         public static void Delete(string tableName, long id)
         {
             Delete(tableName, DataFunctions.WhereIdentity(tableName, id));
-            synchronizer.Delete(tableName, id);
+
+            if (synchronizer != null)
+                synchronizer.Delete(tableName, id);
         }
 
         public static void DeleteCascade(string tableName, long id)
@@ -150,6 +155,16 @@ namespace Galnevex.Library.Data
         public static DataSet DataSet
         {
             get { return dataBaseDriver.DataSet; }
+        }
+
+        public static bool Active
+        {
+            get { return dataBaseDriver.IsActive(); }
+        }
+
+        public static DataBaseEngine DataBaseEngine
+        {
+            get { return dataBaseDriver.GetDataBaseEngine(); }
         }
 
         public static string FileName

@@ -5,6 +5,7 @@ namespace Galnevex.Library.Data
     public abstract class DataBaseDriver
     {
         protected DataSet dataSet;
+        private string dataBaseName;
 
         public DataBaseDriver()
         {
@@ -12,11 +13,20 @@ namespace Galnevex.Library.Data
             this.dataSet.EnforceConstraints = false;
         }
 
-        public abstract void Open(string fileName);
+        public virtual void Open(string fileName)
+        {
+            this.dataBaseName = fileName;
+        }
 
         public abstract void CreateDataSet();
 
-        public abstract void Close();
+        public virtual void Close()
+        {
+        }
+
+        public abstract bool IsActive();
+
+        public abstract bool IsTransaction();
 
         public abstract void BeginTransaction();
 
@@ -28,19 +38,29 @@ namespace Galnevex.Library.Data
 
         public abstract DataTable Select(string query);
 
-        public abstract DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0);
+        public abstract DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0);
 
         public abstract DataRow TopSelect(string fields, string from, string where = "", string orderBy = "", string groupBy = "");
 
+        public abstract object SimpleSelect(string field, string from, string where = "", string orderBy = "", string groupBy = "");
+
         public abstract void Delete(string tableName, string where = "");
 
-        public abstract DataRow Insert(DataTable dataTable);
+        public abstract DataRow Insert(DataTable dataTable, SetDataRowDelegate setDataRow = null);
 
-        public abstract DataRow Insert(string table);
+        public abstract DataRow Insert(string table, SetDataRowDelegate setDataRow = null);
 
         public abstract DataRow Update(string table, long id);
 
         public abstract void Post(DataRow dataRow);
+
+        public abstract DataBaseEngine GetDataBaseEngine();
+
+        protected void ClearDataSet()
+        {
+            this.dataSet.Relations.Clear();
+            this.dataSet.Tables.Clear();
+        }
 
         public void Delete(string tableName, long id)
         {
@@ -50,6 +70,11 @@ namespace Galnevex.Library.Data
         public DataSet DataSet
         {
             get { return this.dataSet; }
+        }
+
+        public string DataBaseName
+        {
+            get { return this.dataBaseName; }
         }
     }
 }

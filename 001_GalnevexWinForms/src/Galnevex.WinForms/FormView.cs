@@ -1,0 +1,225 @@
+using Galnevex.Library.Data;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Galnevex.WinForms
+{
+    public class FormView : FormWindow
+    {
+        public FormView()
+        {
+            LastImageList = new ImageList
+            {
+                ColorDepth = ColorDepth.Depth32Bit,
+                ImageSize = new Size(Schemas.Scale(16), Schemas.Scale(16))
+            };
+            LastParentControl = this;
+        }
+
+        public ImageList LastImageList { get; set; }
+        public ToolStripButton LastToolStripButton { get; set; }
+        public ToolStripDropDownButton LastToolStripDropDownButton { get; set; }
+        public ToolStripMenuItem LastToolStripMenuItem { get; set; }
+        public TabControl LastTabControl { get; set; }
+        public TabPage LastTabPage { get; set; }
+        public DataGridView LastDataGridView { get; set; }
+        public Control LastParentControl { get; set; }
+        public PictureBox LastPictureBox { get; set; }
+        public Label LastLabel { get; set; }
+
+        /// <summary>
+        /// Czy okno jest wyświetlane wewnątrz okna głównego programu.
+        /// </summary>
+        public bool IsInternalRender
+        {
+            get { return HostMode == FormWindowHostMode.Internal; }
+        }
+
+        public void SetIcon(string imageFileName)
+        {
+            Icon = Icon.FromHandle(((Bitmap)Schemas.Image(imageFileName, 16, 16, true)).GetHicon());
+        }
+
+        public int AddToImageList(string imageFileName)
+        {
+            LastImageList.Images.Add(Schemas.Image(imageFileName, 16, 16, true));
+            return LastImageList.Images.Count - 1;
+        }
+
+        private Image GetImage(string imageFileName)
+        {
+            return string.IsNullOrEmpty(imageFileName) ? null : Schemas.Image(imageFileName, 16, 16, true);
+        }
+
+        public ToolStripButton AddToolStripButton(ToolStrip toolStrip, string text, string toolTip, string imageFileName, EventHandler onClick)
+        {
+            LastToolStripButton = new ToolStripButton(text, GetImage(imageFileName), onClick)
+            {
+                ToolTipText = toolTip,
+                ImageScaling = ToolStripItemImageScaling.None
+            };
+            toolStrip.Items.Add(LastToolStripButton);
+            return LastToolStripButton;
+        }
+
+        public ToolStripDropDownButton AddToolStripDropDownButton(ToolStrip toolStrip, string text, string toolTip, string imageFileName, EventHandler onClick)
+        {
+            LastToolStripDropDownButton = new ToolStripDropDownButton(text, GetImage(imageFileName), onClick)
+            {
+                ToolTipText = toolTip,
+                ImageScaling = ToolStripItemImageScaling.None
+            };
+            toolStrip.Items.Add(LastToolStripDropDownButton);
+            return LastToolStripDropDownButton;
+        }
+
+        public ToolStripMenuItem AddToolStripMenuItem(ToolStripMenuItem toolStripMenuItem, string text, string imageFileName, EventHandler onClick, string shortCut)
+        {
+            LastToolStripMenuItem = ViewManager.CreateContextMenuStrip(onClick, text, imageFileName ?? "", shortCut);
+            toolStripMenuItem.DropDownItems.Add(LastToolStripMenuItem);
+            return LastToolStripMenuItem;
+        }
+
+        public ToolStripMenuItem AddToolStripMenuItem(ToolStrip toolStrip, string text, string imageFileName, EventHandler onClick, string shortCut)
+        {
+            LastToolStripMenuItem = ViewManager.CreateContextMenuStrip(onClick, text, imageFileName ?? "", shortCut);
+            toolStrip.Items.Add(LastToolStripMenuItem);
+            return LastToolStripMenuItem;
+        }
+
+        public void AddToolStripSeparator(ToolStrip toolStrip)
+        {
+            AddSeparator(toolStrip.Items);
+        }
+
+        public void AddToolStripMenuSeparator(ToolStripMenuItem toolStripMenuItem)
+        {
+            AddSeparator(toolStripMenuItem.DropDownItems);
+        }
+
+        private void AddSeparator(ToolStripItemCollection items)
+        {
+            if (items.Count > 0 && !(items[items.Count - 1] is ToolStripSeparator))
+                items.Add(new ToolStripSeparator());
+        }
+
+        public void AddTabPage(string text, string imageFileName)
+        {
+            LastTabPage = new TabPage(text);
+            if (!string.IsNullOrEmpty(imageFileName))
+                LastTabPage.ImageIndex = AddToImageList(imageFileName);
+            LastTabControl.TabPages.Add(LastTabPage);
+            LastParentControl = LastTabPage;
+        }
+
+        public void AddDataGridViewManager(int left, int top, int width, int height, Grid grid, bool autoOpen)
+        {
+            LastDataGridView = new DataGridView
+            {
+                Name = grid.Name,
+                Location = new Point(left, top),
+                Size = new Size(width, height)
+            };
+            LastParentControl.Controls.Add(LastDataGridView);
+            LastDataGridView.Tag = new DataGridViewManager(grid, LastDataGridView, autoOpen);
+        }
+
+        public DataGridViewManager GetDataGridViewManager(string name, int index)
+        {
+            foreach (Control control in Controls.Find(name, true))
+            {
+                if (control is DataGridView && control.Tag is DataGridViewManager && index-- == 0)
+                    return control.Tag as DataGridViewManager;
+            }
+            return null;
+        }
+
+        public Label GetLabel(string name)
+        {
+            foreach (Control control in Controls.Find(name, true))
+            {
+                if (control is Label)
+                    return control as Label;
+            }
+            return null;
+        }
+
+        public void AddPictureBox(int left, int top, string imageFileName, int width, int height)
+        {
+            LastPictureBox = new PictureBox
+            {
+                Location = new Point(left, top),
+                Size = new Size(Schemas.Scale(width), Schemas.Scale(height)),
+                Image = Schemas.Image(imageFileName, width, height, true),
+                SizeMode = PictureBoxSizeMode.CenterImage
+            };
+            LastParentControl.Controls.Add(LastPictureBox);
+        }
+
+        public void AddLabelLeft(int left, int top, string text)
+        {
+            LastLabel = new Label
+            {
+                Location = new Point(left, top),
+                Text = text,
+                AutoSize = true,
+                TextAlign = ContentAlignment.MiddleLeft
+            };
+            LastParentControl.Controls.Add(LastLabel);
+        }
+
+        /// <summary>
+        /// Zamyka okno, w którym wyświetlany jest widok.
+        /// </summary>
+        public void CloseViewWindow()
+        {
+            WindowForm.Close();
+        }
+
+        public void ExportClick(object sender, EventArgs e)
+        {
+            new Export().ExportFromDialog();
+        }
+
+        public void ImportClick(object sender, EventArgs e)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog
+            {
+                Filter = "Zarchiwizowana Baza Danych (*.zbd)|*.zbd|Microsoft Database Engine (*.mdb)|*.mdb|SQLite (*.db)|*.db",
+                Title = "Import bazy danych"
+            };
+            if (openFileDialog.ShowDialog() != DialogResult.OK)
+                return;
+
+            switch (new Import().ImportFromFile(openFileDialog.FileName))
+            {
+                case ImportStatus.Imported:
+                    FormMessageBox.Information("Import bazy danych zakończył się powodzeniem.");
+                    FormController.FormMain.Restart(true, true);
+                    break;
+                case ImportStatus.Error:
+                    FormMessageBox.Error("Wystąpił błąd podczas importu bazy danych.");
+                    break;
+            }
+        }
+
+        public void DataBaseClick(object sender, EventArgs e)
+        {
+            DataBaseItem dataBaseItem = (sender as ToolStripMenuItem).Tag as DataBaseItem;
+            if (dataBaseItem.FileName != DataBase.FileName && !Main.CheckLocked())
+                FormController.ChangeDataBase(dataBaseItem.FileName);
+        }
+
+        public void DataBaseChangeClick(object sender, EventArgs e)
+        {
+            if (!Main.CheckLocked())
+                new FormDataBase(false).ShowDialog();
+        }
+
+        public void AboutClick(object sender, EventArgs e)
+        {
+            FormMessageBox.Information(Main.Title + "\r\nWersja: " + Application.ProductVersion);
+        }
+    }
+}

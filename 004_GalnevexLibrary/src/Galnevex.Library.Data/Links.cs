@@ -1,0 +1,52 @@
+using System.Diagnostics;
+
+namespace Galnevex.Library.Data
+{
+    /// <summary>
+    /// Strony internetowe producenta otwierane w przeglądarce; adres strony pochodzi z ustawienia Links.Url
+    /// (bez ustawienia strony nie są otwierane)
+    /// </summary>
+    public static class Links
+    {
+        /// <summary>
+        /// Metoda otwierająca stronę zakupu licencji
+        /// </summary>
+        public static void GoToBuyLicense()
+        {
+            GoTo("buy-license");
+        }
+
+        /// <summary>
+        /// Metoda otwierająca stronę zakupu aktualizacji
+        /// </summary>
+        public static void GoToBuyUpdates()
+        {
+            GoTo("buy-updates");
+        }
+
+        /// <summary>
+        /// Metoda otwierająca formularz zgłoszenia piractwa
+        /// </summary>
+        public static void GoToPiracy()
+        {
+            GoTo("piracy?code=" + System.Uri.EscapeDataString(License.Code));
+        }
+
+        /// <summary>
+        /// Metoda otwierająca stronę z opisem zmian w nowej wersji
+        /// </summary>
+        public static void GoToWhatsNew()
+        {
+            GoTo("whats-new?version=" + Utils.Version);
+        }
+
+        private static void GoTo(string page)
+        {
+            string url = Settings.ReadString("Links", "Url", "");
+            if (url != "")
+            {
+                Process.Start(url.TrimEnd('/') + "/" + page);
+            }
+        }
+    }
+}
