@@ -1,6 +1,8 @@
 using Galnevex.Library.Data;
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace Galnevex.WinForms
@@ -196,7 +198,7 @@ namespace Galnevex.WinForms
             {
                 case ImportStatus.Imported:
                     FormMessageBox.Information("Import bazy danych zakończył się powodzeniem.");
-                    FormController.FormMain.Restart(true, true);
+                    FormController.ChangeDataBase(DataBase.FileName);
                     break;
                 case ImportStatus.Error:
                     FormMessageBox.Error("Wystąpił błąd podczas importu bazy danych.");
@@ -217,9 +219,67 @@ namespace Galnevex.WinForms
                 new FormDataBase(false).ShowDialog();
         }
 
+        public void OperationRegisterClick(object sender, EventArgs e)
+        {
+            if (File.Exists(OperationRegister.FileName))
+                Process.Start(OperationRegister.FileName);
+            else
+                FormMessageBox.Information("Rejestr operacji jest pusty.");
+        }
+
+        public void RegisterClick(object sender, EventArgs e)
+        {
+            Links.GoToBuyLicense();
+        }
+
+        public void HelpClick(object sender, EventArgs e)
+        {
+            GoToPage("help");
+        }
+
+        public void HelpContextClick(object sender, EventArgs e)
+        {
+            GoToPage("help?topic=" + Uri.EscapeDataString(Name));
+        }
+
+        public void HelpFAQClick(object sender, EventArgs e)
+        {
+            GoToPage("faq");
+        }
+
+        public void GoToWebsiteClick(object sender, EventArgs e)
+        {
+            GoToPage("");
+        }
+
+        public void BuyExtensionsClick(object sender, EventArgs e)
+        {
+            GoToPage("extensions");
+        }
+
+        public void SuggestNewOptionClick(object sender, EventArgs e)
+        {
+            GoToPage("suggestion");
+        }
+
+        public void ReportMistakeClick(object sender, EventArgs e)
+        {
+            GoToPage("report-mistake");
+        }
+
         public void AboutClick(object sender, EventArgs e)
         {
             FormMessageBox.Information(Main.Title + "\r\nWersja: " + Application.ProductVersion);
+        }
+
+        /// <summary>
+        /// Otwiera stronę producenta pod adresem z ustawienia Links.Url (jak Links).
+        /// </summary>
+        private static void GoToPage(string page)
+        {
+            string url = Settings.ReadString("Links", "Url", "");
+            if (url != "")
+                Process.Start(url.TrimEnd('/') + "/" + page);
         }
     }
 }

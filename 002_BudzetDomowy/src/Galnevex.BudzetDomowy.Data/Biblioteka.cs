@@ -505,7 +505,8 @@ namespace Galnevex.BudzetDomowy.Data
 
 				Galnevex.Library.WebServices.PostCode Postcode = REST.PostCode(editorField.Value.ToString());
 
-				this["MIEJSCOWOSC"].Value = Postcode.City;
+				if (Postcode != null)
+					this["MIEJSCOWOSC"].Value = Postcode.City;
 			}
 		} 
     }
@@ -568,7 +569,8 @@ namespace Galnevex.BudzetDomowy.Data
 
 				Galnevex.Library.WebServices.IBAN IBAN = REST.IBAN(editorField.Value.ToString());
 
-				this["BANK"].Value = IBAN.Bank;
+				if (IBAN != null)
+					this["BANK"].Value = IBAN.Bank;
 			}
 		}
 	}

@@ -19,8 +19,6 @@ namespace Galnevex.Library.Data
             TableName = "KOPIA";
             Title = "Kopie danych";
             ImageFileName = "export.png";
-            IsInsert = false;
-            IsUpdate = false;
             IsDelete = false;
             IsPaste = false;
 

@@ -17,7 +17,7 @@ namespace Galnevex.Library.Data
         protected override void Create()
         {
             AddSection("Reorganizacja");
-            AddSeparator("Zatwierdź, aby uporządkować plik bazy danych. Może to potrwać kilka chwil.");
+            AddSeparator("Kliknij OK, aby uporządkować bazę danych.");
         }
 
         /// <summary>

@@ -204,7 +204,7 @@ namespace Galnevex.Library.Data
         /// <param name="title">Tytuł wydruku</param>
         /// <param name="createPrint">Metoda tworząca wydruk</param>
         /// <param name="mainPrint">Określa, czy to główny wydruk widoku</param>
-        public PrintItem AddPrint(string title, PrintDelegate createPrint, bool mainPrint = false)
+        public PrintItem AddPrint(string title, PrintDelegate createPrint, bool mainPrint)
         {
             PrintItem printItem = new PrintItem(title, createPrint) { PrintModule = this };
             printItems.Add(printItem);
@@ -225,17 +225,17 @@ namespace Galnevex.Library.Data
             details.Add(new GridColumn(caption, columnName, gridColumnType, visibleDesktop, 0, visibleCompact, 0));
         }
 
-        public void AddDetail(string caption, string columnName, string joinTableName, GridColumnType gridColumnType = GridColumnType.Text, bool visibleDesktop = true, bool visibleCompact = true)
+        public void AddDetail(string caption, string columnName, string joinTableName, GridColumnType gridColumnType, bool visibleDesktop, bool visibleCompact)
         {
             details.Add(new GridColumn(caption, columnName, joinTableName, gridColumnType, visibleDesktop, 0, visibleCompact, 0));
         }
 
-        public void AddDetail(int a, string caption, string sql, string columnName, GridColumnType gridColumnType = GridColumnType.Text, bool visibleDesktop = true, bool visibleCompact = true)
+        public void AddDetail(int a, string caption, string sql, string columnName, GridColumnType gridColumnType, bool visibleDesktop, bool visibleCompact)
         {
             details.Add(new GridColumn(0, caption, sql, columnName, gridColumnType, visibleDesktop, 0, visibleCompact, 0));
         }
 
-        public void AddDetail(string caption, string columnName, Collection<DataFieldListItem> dataFieldListItems, bool visibleDesktop = true, bool visibleCompact = true)
+        public void AddDetail(string caption, string columnName, Collection<DataFieldListItem> dataFieldListItems, bool visibleDesktop, bool visibleCompact)
         {
             details.Add(new GridColumn(caption, columnName, dataFieldListItems, visibleDesktop, 0, visibleCompact, 0));
         }

@@ -2,27 +2,16 @@ using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Net;
-using System.Text;
 using Galnevex.Library.Data;
 
 namespace Galnevex.Library.WebServices
 {
     /// <summary>
     /// Klient usług sieciowych: kursy walut NBP, kody pocztowe, banki po numerze konta, dane firm po NIP.
-    /// Adres usługi pochodzi z ustawienia WebServices.Url.
+    /// Adres usług pochodzi z ustawienia WebServices.Url (Internet.Address).
     /// </summary>
     public class REST
     {
-        private readonly string url;
-
-        /// <summary>
-        /// Konstruktor
-        /// </summary>
-        public REST()
-        {
-            url = Settings.ReadString("WebServices", "Url", "http://localhost:8765/");
-        }
-
         /// <summary>
         /// Funkcja pobierająca tabelę C kursów kupna i sprzedaży walut NBP z podanego dnia
         /// </summary>
@@ -134,11 +123,7 @@ namespace Galnevex.Library.WebServices
         {
             try
             {
-                using (WebClient webClient = new WebClient())
-                {
-                    webClient.Encoding = Encoding.UTF8;
-                    return new JSONParser(webClient.DownloadString(url.TrimEnd('/') + "/" + path));
-                }
+                return new JSONParser(Utils.StreamToString(Internet.Get(Internet.Address + path)));
             }
             catch (WebException)
             {

@@ -90,6 +90,8 @@ namespace Galnevex.Library.Data {
     }
 
     public void LoadSettings() {
+      if (dataTableView == null)
+        RefreshSettings();
       DataRow dataRowView;
       DataRow[] dataRows = dataTableView.Select("PATH = " + DataFunctions.Apostrophes(Name));
       if (dataRows.Length == 0) {
@@ -152,8 +154,6 @@ namespace Galnevex.Library.Data {
             dataRowColumn["CAPTION"] = gridColumn.Caption;
             dataRowColumn.EndEdit();
           }
-          if (SortColumn == gridColumn.AliasName)
-            sortId = Utils.ToLong(dataRowColumn["ID__VIEW_COLUMN"]);
         } else {
           if (!transaction) {
             DataBase.BeginTransaction();
@@ -169,6 +169,8 @@ namespace Galnevex.Library.Data {
           dataRowColumn["VISIBLE"] = gridColumn.Visible;
           dataTableColumn.Rows.Add(dataRowColumn);
         }
+        if (SortColumn == gridColumn.AliasName)
+          sortId = Utils.ToLong(dataRowColumn["ID__VIEW_COLUMN"]);
       }
 
       if (Utils.ToLong(dataRowView["ID__VIEW_COLUMN_SORT"]) != sortId ||
