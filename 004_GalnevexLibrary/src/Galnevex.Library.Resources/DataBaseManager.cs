@@ -7,6 +7,9 @@ namespace Galnevex.Library.Data
     {
         public static void CreateDataBasesList(string directory = "")
         {
+            if (Count == 0 && File.Exists(TemplateFileName))
+                CreateDataBase("database");
+
             string[] fileNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
             dataBaseItems = new DataBaseItem[Count];
 
@@ -67,6 +70,12 @@ namespace Galnevex.Library.Data
             {
                 return dataBaseEngine;
             }
+        }
+
+        /// Utwórz nową bazę danych z szablonu
+        public static void CreateDataBase(string name)
+        {
+            File.Copy(TemplateFileName, Path.Combine(Path.GetDirectoryName(TemplateFileName), name + ".db"));
         }
 
         public static void SetNames(

@@ -1,9 +1,0 @@
-using Galnevex.Library.Data;
-using Xunit;
-
-namespace Galnevex.Tests
-{
-    public class LibraryTests
-    {
-    }
-}
