@@ -3,6 +3,12 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Galnevex.slnx -v q -nologo
+# stand-ins for the outside services (stubs/services.py: HTTP on 8765, SMTP on 2525), stopped on exit
+export GALNEVEX_MAIL=$(mktemp -d)
+python3 stubs/services.py "$GALNEVEX_MAIL" >/dev/null 2>&1 &
+stubs=$!
+trap 'kill $stubs; rm -rf "$GALNEVEX_MAIL"' EXIT
+until (: </dev/tcp/localhost/8765) 2>/dev/null && (: </dev/tcp/localhost/2525) 2>/dev/null; do kill -0 $stubs; sleep 0.2; done
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp)
 set +e

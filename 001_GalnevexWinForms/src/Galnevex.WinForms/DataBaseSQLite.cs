@@ -7,10 +7,7 @@ namespace Galnevex.WinForms
 {
 	public class DataBaseSQLite : DataBaseDriver
 	{
-		public SqliteConnection Connection { get { return connection; } }
 		private SqliteConnection connection;
-
-		public SqliteTransaction Transaction { get { return transaction; } }
 		private SqliteTransaction transaction;
 
 		private int transactionCount;
@@ -155,7 +152,7 @@ namespace Galnevex.WinForms
 			return dataTable;
 		}
 
-		public override DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0)
+		private static string Query(string fields, string from, string where, string orderBy, string groupBy)
 		{
 			string query = "SELECT " + fields + " FROM " + from;
 
@@ -166,6 +163,12 @@ namespace Galnevex.WinForms
 				query += " GROUP BY " + groupBy;
 			if (!string.IsNullOrEmpty(orderBy))
 				query += " ORDER BY " + orderBy;
+			return query;
+		}
+
+		public override DataTable Select(string fields, string from, string where = "", string orderBy = "", string groupBy = "", int limit = 0, int offset = 0)
+		{
+			string query = Query(fields, from, where, orderBy, groupBy);
 			if (limit > 0)
 				query += " LIMIT " + limit.ToString() + " OFFSET " + offset.ToString();
 			return Select(query);
@@ -181,16 +184,7 @@ namespace Galnevex.WinForms
 
 		public override object SimpleSelect(string field, string from, string where = "", string orderBy = "", string groupBy = "")
 		{
-			string query = "SELECT " + field + " FROM " + from;
-			if (!string.IsNullOrEmpty(where))
-				query += " WHERE " + where;
-
-			if (!string.IsNullOrEmpty(groupBy))
-				query += " GROUP BY " + groupBy;
-			if (!string.IsNullOrEmpty(orderBy))
-				query += " ORDER BY " + orderBy;
-			query += " LIMIT 1";
-			using (SqliteCommand command = new SqliteCommand(query, this.connection, this.transaction))
+			using (SqliteCommand command = new SqliteCommand(Query(field, from, where, orderBy, groupBy) + " LIMIT 1", this.connection, this.transaction))
 				return command.ExecuteScalar();
 		}
 		#endregion

@@ -62,7 +62,6 @@ namespace Galnevex.WinForms
             this.dataGridView.ContextMenuStrip = ContextMenuStrip;
 
             CreateColumns();
-            this.dataGridView.DataSource = this.bindingSource;
 
             this.dataGridView.SelectionChanged += new EventHandler(SelectionChanged);
             this.dataGridView.CellFormatting += new DataGridViewCellFormattingEventHandler(CellFormatting);
@@ -70,6 +69,7 @@ namespace Galnevex.WinForms
             this.dataGridView.ColumnWidthChanged += new DataGridViewColumnEventHandler(ColumnWidthChanged);
             this.dataGridView.DataError += delegate(object sender, DataGridViewDataErrorEventArgs e) { e.ThrowException = false; };
             this.dataGridView.DoubleClick += new EventHandler(UpdateClick);
+            this.dataGridView.Resize += delegate(object sender, EventArgs e) { AutoAdjustIfProportional(); };
             this.dataGridView.Enter += delegate(object sender, EventArgs e) { SetSelectionColors(); };
             this.dataGridView.Leave += delegate(object sender, EventArgs e) { SetSelectionColors(); };
             SetSelectionColors();

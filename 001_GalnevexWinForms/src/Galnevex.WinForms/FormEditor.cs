@@ -441,7 +441,7 @@ namespace Galnevex.WinForms
                     ComboBox comboBox = new ComboBox()
                     {
                         DropDownStyle = editorField.IsEditable ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList,
-                        Size = new Size(editorField.Dictionary != null ? this.defaultWidth - height - Schemas.Scale(4) : this.defaultWidth, height)
+                        Size = new Size(editorField.Dictionary != null ? this.defaultWidth - Schemas.Scale(32) : this.defaultWidth, height)
                     };
                     this.FillList(comboBox, editorField);
                     comboBox.SelectedIndexChanged += new EventHandler(this.ControlValueChanged);
@@ -491,8 +491,8 @@ namespace Galnevex.WinForms
                 {
                     Text = "...",
                     Tag = editorField,
-                    Location = new Point(this.defaultWidth - height, 0),
-                    Size = new Size(height, control.Height)
+                    Location = new Point(this.defaultWidth - Schemas.Scale(28), 0),
+                    Size = new Size(Schemas.Scale(28), control.Height)
                 };
                 button.Click += new EventHandler(this.DictionaryClick);
                 panel.Controls.Add(control);

@@ -172,7 +172,7 @@ namespace Galnevex.WinForms
 
         private ToolStripButton AddButton(string text, string imageFileName, EventHandler onClick)
         {
-            ToolStripButton button = new ToolStripButton(text, imageFileName != null ? Schemas.Image(imageFileName, 16, 16, true) : null, onClick);
+            ToolStripButton button = new ToolStripButton(text, Schemas.Image(imageFileName, 16, 16, true), onClick);
             this.toolStrip.Items.Add(button);
             return button;
         }
@@ -189,12 +189,10 @@ namespace Galnevex.WinForms
             this.buttonSave = this.AddButton("&Zapisz...", "save.png", this.ButtonSaveClick);
             this.buttonMail = this.AddButton("&E-mail...", "www.png", this.ButtonMailClick);
             this.toolStrip.Items.Add(new ToolStripSeparator());
-            this.buttonPrevious = this.AddButton("", "poprzedni.png", this.ButtonPreviousClick);
-            this.buttonPrevious.ToolTipText = "Poprzednia strona";
+            this.buttonPrevious = this.AddButton("&Poprzednia", "poprzedni.png", this.ButtonPreviousClick);
             this.labelPage = new ToolStripLabel();
             this.toolStrip.Items.Add(this.labelPage);
-            this.buttonNext = this.AddButton("", "nastepny.png", this.ButtonNextClick);
-            this.buttonNext.ToolTipText = "Następna strona";
+            this.buttonNext = this.AddButton("&Następna", "nastepny.png", this.ButtonNextClick);
             this.toolStrip.Items.Add(new ToolStripSeparator());
             this.toolStrip.Items.Add(new ToolStripLabel("Orientacja:"));
             this.comboBoxOrientation = new ToolStripComboBox() { DropDownStyle = ComboBoxStyle.DropDownList };

@@ -86,6 +86,8 @@ namespace Galnevex.Library.Data
             }
 
             Settings.WriteInt("DataBase", "Version", newDataBaseVersion);
+            Settings.SetDefault("Printer", "FontFamily", "Arial");
+            Settings.SetDefault("Printer", "FontSize", "Średnia");
             SetDefaultSettings();
             Settings.Post();
 

@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Galnevex.BudzetDomowy.Data;
+using Galnevex.Library.Data;
+using Xunit;
+
+namespace Galnevex.Tests
+{
+    /// <summary>
+    /// Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrem drzewa.
+    /// </summary>
+    [Collection("DataBase")]
+    public class LibraryTests
+    {
+        private static string Ids(string where)
+        {
+            return string.Join(",", DataFunctions.StringList("ID_KATEGORIA", "KATEGORIA", where, "ID_KATEGORIA"));
+        }
+
+        [Fact]
+        public void WhereBuildersSelectTheMatchingRows()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command("INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 100), (2, 1, 'Prąd', 0), (3, 0, 'Żywność', 50), (4, 0, 'Auto \"VW\"', 0)");
+
+            Assert.Equal("1", Ids(DataFunctions.WhereEquals("IDENTYFIKATOR", "dom")));
+            Assert.Equal("4", Ids(DataFunctions.WhereEquals("IDENTYFIKATOR", "Auto \"VW\"")));
+            Assert.Equal("2", Ids(DataFunctions.WhereEquals("ID_KATEGORIA_ID", 1L)));
+            Assert.Equal("1,3,4", Ids(DataFunctions.WhereNotEquals("ID_KATEGORIA_ID", 1L)));
+            Assert.Equal("2,3,4", Ids(DataFunctions.WhereNotEquals("IDENTYFIKATOR", "dom")));
+            Assert.Equal("3", Ids(DataFunctions.WhereIdentity("KATEGORIA", 3)));
+            Assert.Equal("1,2,4", Ids(DataFunctions.WhereNotIdentity("KATEGORIA", 3)));
+            Assert.Equal("2,4", Ids(DataFunctions.Or(DataFunctions.Like("IDENTYFIKATOR", "rą"), DataFunctions.Like("IDENTYFIKATOR", "\"VW"))));
+            Assert.Equal("3", Ids(DataFunctions.And(DataFunctions.Or(DataFunctions.WhereIdentity("KATEGORIA", 1), DataFunctions.WhereIdentity("KATEGORIA", 3)), DataFunctions.WhereEquals("LIMIT_WYDATKOW", 50L))));
+            Assert.Equal("1", Ids(DataFunctions.And("", DataFunctions.WhereEquals("LIMIT_WYDATKOW", 100L), "")));
+            Assert.Equal("1,2,3,4", Ids(DataFunctions.And(DataFunctions.Or("", ""), "")));
+            Assert.Equal("1,3", Ids(DataFunctions.In("ID_KATEGORIA", "1, 3")));
+            Assert.Equal("1,3", Ids(DataFunctions.In("ID_KATEGORIA", "(SELECT ID_KATEGORIA FROM KATEGORIA WHERE LIMIT_WYDATKOW > 0)")));
+            Assert.Equal("2,4", Ids(DataFunctions.NotIn("ID_KATEGORIA", "1, 3")));
+        }
+
+        private class EditorKontrahent : Editor
+        {
+            public EditorKontrahent()
+            {
+                AddSection("Dane");
+                AddDataField("Nazwa", "NAZWA", EditorFieldType.String, true, 10);
+                AddDataField("Kod pocztowy", "KOD", EditorFieldType.String, false, 0, @"^\d{2}-\d{3}$");
+                AddDataField("NIP", "NIP", EditorFieldType.NIP);
+                AddDataField("PESEL", "PESEL", EditorFieldType.PESEL);
+                AddDataField("REGON", "REGON", EditorFieldType.REGON);
+                AddDataField("Konto", "KONTO", EditorFieldType.IBAN);
+                AddDataField("E-mail", "EMAIL", EditorFieldType.EMail);
+            }
+        }
+
+        [Theory]
+        [InlineData("NAZWA", "", "NAZWA")]
+        [InlineData("NAZWA", "Firma Budowlana", "NAZWA")]
+        [InlineData("KOD", "00-950", "")]
+        [InlineData("KOD", "00950", "KOD")]
+        [InlineData("NIP", "526-104-08-28", "")]
+        [InlineData("NIP", "5261040829", "NIP")]
+        [InlineData("PESEL", "44051401359", "")]
+        [InlineData("PESEL", "44051401358", "PESEL")]
+        [InlineData("REGON", "123456785", "")]
+        [InlineData("REGON", "123456786", "REGON")]
+        [InlineData("KONTO", "PL61 1090 1014 0000 0712 1981 2874", "")]
+        [InlineData("KONTO", "61109010140000071219812875", "KONTO")]
+        [InlineData("EMAIL", "jan.kowalski@example.pl", "")]
+        [InlineData("EMAIL", "jan.kowalski@example", "EMAIL")]
+        public void ValidateReportsTheWrongField(string columnName, string value, string wrongColumnName)
+        {
+            var editor = new EditorKontrahent();
+            editor.Open();
+            editor["NAZWA"].Value = "Firma";
+            editor[columnName].Value = value;
+
+            string message;
+            string column;
+            Assert.Equal(wrongColumnName == "", editor.Validate(out message, out column));
+            Assert.Equal(wrongColumnName, column);
+        }
+
+        [Fact]
+        public void JSONParserReadsValuesAndArrayObjects()
+        {
+            var parser = new JSONParser("{\"table\":\"C\",\"no\": \"012/C/NBP/2024\",\"count\":2,\"rates\":[{\"currency\":\"dolar amerykański\",\"code\":\"USD\",\"bid\":3.9412,\"ask\":4.0208,\"extra\":{\"a\":1}},{\"currency\":\"euro\",\"code\":\"EUR\",\"bid\":4.2836,\"ask\":4.3702}],\"end\":true}");
+
+            Assert.Equal("012/C/NBP/2024", parser["no"]);
+            Assert.Equal("2", parser["count"]);
+            Assert.Null(parser["missing"]);
+
+            var rates = new List<string>();
+            while (parser.GetNextPart("rates"))
+                rates.Add(parser["code"] + " " + parser["currency"] + " " + parser["bid"] + " " + parser["ask"]);
+            Assert.Equal(new[] { "USD dolar amerykański 3.9412 4.0208", "EUR euro 4.2836 4.3702" }, rates);
+        }
+
+        [Fact]
+        public void BrowserWydatkiJoinsDictionariesAndFiltersByCategoryTree()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0), (2, 1, 'Prąd', 0), (3, 2, 'Licznik', 0), (4, 0, 'Żywność', 0);
+                INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Sklep');
+                INSERT INTO PORTFEL (ID_PORTFEL, IDENTYFIKATOR) VALUES (1, 'Gotówka');
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, ID_MIEJSCE, ID_PORTFEL, OPIS, KWOTA) VALUES
+                    (1, '2024-01-05', 1, 1, 1, 'Farba', 100), (2, '2024-01-06', 2, 1, 1, 'Rachunek', 200),
+                    (3, '2024-02-07', 3, NULL, 1, 'Odczyt', 5), (4, '2024-02-08', 4, 1, 1, 'Chleb', 4)");
+
+            var browser = new BrowserWydatki();
+            browser.Open();
+            DataRow row = browser.DataTable.Select("ID_WYDATEK = 3")[0];
+            Assert.Equal("Licznik", row["KATEGORIA_IDENTYFIKATOR"]);
+            Assert.Equal(System.DBNull.Value, row["MIEJSCE_IDENTYFIKATOR"]);
+            Assert.Equal("Gotówka", row["PORTFEL_IDENTYFIKATOR"]);
+            Assert.Equal(4, browser.DataTable.Rows.Count);
+
+            Tree kategorie = browser.TreeLeftBottom;
+            kategorie.Select(new[] { kategorie.TreeElements.First(e => e.Text == "Dom") });
+            Assert.Equal("1,2,3", Rows(browser));
+            Assert.Equal(305m, browser.GridSums["KWOTA"].Value);
+
+            kategorie.Select(kategorie.TreeElements.Where(e => e.Text == "Licznik" || e.Text == "Żywność"));
+            Assert.Equal("3,4", Rows(browser));
+
+            browser.TreeLeftTop.Select(new[] { browser.TreeLeftTop.TreeElements.First(e => e.Id == "2024-02") });
+            kategorie.Select(new[] { kategorie.TreeElements.First(e => e.Text == "Prąd") });
+            Assert.Equal("3", Rows(browser));
+
+            kategorie.Select(new[] { kategorie.TreeElements[0] });
+            Assert.Equal("3,4", Rows(browser));
+        }
+
+        private static string Rows(Grid grid)
+        {
+            return string.Join(",", grid.DataTable.Rows.Cast<DataRow>().Select(r => r["ID_WYDATEK"].ToString()).OrderBy(s => s));
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Galnevex.Library.Data;
+using Galnevex.Library.WebServices;
+using Xunit;
+
+namespace Galnevex.Tests
+{
+    /// <summary>
+    /// Usługi zewnętrzne przez zastępczy serwer stubs/services.py, który test.sh uruchamia (HTTP na 8765, SMTP na 2525,
+    /// wiadomości w katalogu ze zmiennej GALNEVEX_MAIL). Dane odpowiedzi: stubs/*.json, stubs/*.csv.
+    /// </summary>
+    [Collection("DataBase")]
+    public class ServicesTests
+    {
+        private static readonly DateTime Wednesday = new DateTime(2024, 1, 3);
+        private static readonly DateTime Sunday = new DateTime(2024, 1, 7);
+
+        public ServicesTests()
+        {
+            TestDataBase.Open(TestDataBase.InwestorBudowlany);
+            Settings.WriteString("WebServices", "Url", "http://localhost:8765/");
+            Settings.WriteString("Mail", "Server", "localhost");
+            Settings.WriteInt("Mail", "Port", 2525);
+            Settings.WriteString("Main", "Email", "program@galnevex.example");
+        }
+
+        private static Browser BrowserWaluty(DateTime data)
+        {
+            Settings.WriteDate("Waluty", "Data", data);
+            return (Browser)Activator.CreateInstance(typeof(Galnevex.InwestorBudowlany.Data.InwestorBudowlany).Assembly.GetType("Galnevex.InwestorBudowlany.Data.BrowserWaluty"));
+        }
+
+        [Fact]
+        public void ExchangeRatesOfAWeekdayAndNoneOnSunday()
+        {
+            ExchangeRatesTableC table = new REST().NBPC(Wednesday);
+
+            Assert.Equal("003/C/NBP/2024", table.no);
+            Assert.Equal(13, table.rates.Count);
+            RateC usd = table.rates.Single(rate => rate.Code == "USD");
+            Assert.Equal("dolar amerykański", usd.Currency);
+            Assert.Equal(3.9665m, usd.Bid);
+            Assert.Equal(4.0466m, usd.Ask);
+            Assert.Null(new REST().NBPC(Sunday));
+        }
+
+        [Fact]
+        public void PostCodeAccountAndNipAreLookedUp()
+        {
+            REST rest = new REST();
+
+            Assert.Equal("Kraków", rest.PostCode("30-001").City);
+            Assert.Null(rest.PostCode("99-999"));
+            Assert.Equal("Santander Bank Polska", rest.IBAN("PL61 1090 1014 0000 0712 1981 2874").Bank);
+            Company company = rest.Company("677-210-43-00");
+            Assert.Equal("Dachy Kowalski s.c.", company.Nazwa);
+            Assert.Equal("ul. Długa 3", company.Adres);
+            Assert.Equal("30-001", company.KodPocztowy);
+            Assert.Equal("Kraków", company.Poczta);
+            Assert.Equal("www.kowalski.example", company.www);
+            Assert.Null(rest.Company("1234567890"));
+            Assert.Empty(rest.Backups(License.Code));
+        }
+
+        [Fact]
+        public void BrowserWalutyStoresTheRatesOfTheDayInWaluta()
+        {
+            BrowserWaluty(Wednesday);
+            BrowserWaluty(Wednesday.AddDays(1));
+
+            Assert.Equal(13, Utils.ToInt(DataBase.SimpleSelect("COUNT(*)", "WALUTA")));
+            DataRow usd = DataBase.TopSelect("*", "WALUTA", DataFunctions.WhereEquals("KOD", "USD"));
+            RateC rate = new REST().NBPC(Wednesday.AddDays(1)).rates.Single(r => r.Code == "USD");
+            Assert.Equal("dolar amerykański", usd["NAZWA"]);
+            Assert.Equal(rate.Ask, Utils.ToDecimal(usd["KUPNO"]));
+            Assert.Equal(rate.Bid, Utils.ToDecimal(usd["SPRZEDAZ"]));
+        }
+
+        [Fact]
+        public void PrintoutSentByEMailArrivesAtTheMailServer()
+        {
+            PrintImageDriver.Instance = new Galnevex.WinForms.PrintImageDriverImage();
+            Browser browser = BrowserWaluty(Wednesday);
+            browser.Open();
+            PrintItem printItem = browser.PrintItems.MainPrint;
+            printItem.CreatePrint();
+            SendMail sendMail = new SendMail(printItem, false);
+            sendMail.Open();
+            string marker = Guid.NewGuid().ToString("N");
+            sendMail["RECIPIENT"].Value = "inwestor@galnevex.example";
+            sendMail["CONTENT"].Value = marker;
+            sendMail.Commit();
+
+            string message = Directory.GetFiles(Environment.GetEnvironmentVariable("GALNEVEX_MAIL"), "*.eml").Select(File.ReadAllText).Single(text => text.Contains(marker));
+            Assert.Equal(EditorMode.STORE, sendMail.EditorMode);
+            Assert.Contains("From: program@galnevex.example", message);
+            Assert.Contains("To: inwestor@galnevex.example", message);
+            Assert.Contains("Subject: " + printItem.PrintManager.Title, message);
+            Assert.Contains(sendMail["FILENAME"].AsString, message);
+        }
+    }
+}
