@@ -40,6 +40,7 @@ namespace Galnevex.WinForms
             Utils.IsWinForms = true;
             Schemas.SetDPI(this);
             PrintImageDriver.Instance = new PrintImageDriverImage();
+            Reports.NewReport = () => new Report();
             License.Initialize();
 
             if (Galnevex.Library.Data.License.RegisterPortable())
