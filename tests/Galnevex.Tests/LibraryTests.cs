@@ -86,7 +86,7 @@ namespace Galnevex.Tests
         [Fact]
         public void JSONParserReadsValuesAndArrayObjects()
         {
-            var parser = new JSONParser("{\"table\":\"C\",\"no\": \"012/C/NBP/2024\",\"count\":2,\"rates\":[{\"currency\":\"dolar amerykański\",\"code\":\"USD\",\"bid\":3.9412,\"ask\":4.0208,\"extra\":{\"a\":1}},{\"currency\":\"euro\",\"code\":\"EUR\",\"bid\":4.2836,\"ask\":4.3702}],\"end\":true}");
+            var parser = new JSONParser("{\"table\":\"C\",\"no\": \"012/C/NBP/2024\",\"count\":2,\"rates\":[{\"extra\":{\"a\":1},\"currency\":\"dolar amerykański\",\"code\":\"USD\",\"bid\":3.9412,\"ask\":4.0208},{\"currency\":\"euro\",\"code\":\"EUR\",\"bid\":4.2836,\"ask\":4.3702}],\"end\":true}");
 
             Assert.Equal("012/C/NBP/2024", parser["no"]);
             Assert.Equal("2", parser["count"]);

@@ -82,12 +82,12 @@ namespace Galnevex.Tests
         public void ReportsBudzetDomowySumPerCategoryInPeriod()
         {
             TestDataBase.Open(TestDataBase.BudzetDomowy);
-            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0), (2, 1, 'Prąd', 0), (3, 0, 'Żywność', 0);
+            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0), (2, 1, 'Prąd', 0), (3, 0, 'Żywność', 0), (4, 2, 'Licznik', 0);
                 INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, KWOTA) VALUES
-                    (1, '2024-03-01', 1, 100), (2, '2024-03-15', 2, 50.5), (3, '2024-03-31', 3, 20), (4, '2024-04-01', 3, 999), (5, '2024-02-29', 1, 999)");
+                    (1, '2024-03-01', 1, 100), (2, '2024-03-15', 2, 50.5), (3, '2024-03-31', 3, 20), (4, '2024-04-01', 3, 999), (5, '2024-02-29', 1, 999), (6, '2024-03-20', 4, 7)");
 
-            Assert.Equal("Dom=100|Prąd=50.5|Żywność=20", Report(new BD.ReportsBudzetDomowy(), "Wydatki według kategorii"));
-            Assert.Equal("Dom=150.5|Prąd=50.5|Żywność=20", Report(new BD.ReportsBudzetDomowy(), "Wydatki według kategorii z uwzgl. podkategorii"));
+            Assert.Equal("Dom=100|Licznik=7|Prąd=50.5|Żywność=20", Report(new BD.ReportsBudzetDomowy(), "Wydatki według kategorii"));
+            Assert.Equal("Dom=157.5|Licznik=7|Prąd=57.5|Żywność=20", Report(new BD.ReportsBudzetDomowy(), "Wydatki według kategorii z uwzgl. podkategorii"));
         }
 
         [Fact]

@@ -109,7 +109,7 @@ namespace Galnevex.WinForms
 
             if (option.Type != null)
             {
-                if (option.OptionAction == OptionActions.ShowDialog)
+                if (option.OptionAction == OptionActions.ShowDialog || !typeof(Editor).IsAssignableFrom(option.Type))
                 {
                     ShowExternal(option.Type);
 

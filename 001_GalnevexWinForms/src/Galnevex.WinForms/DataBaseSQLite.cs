@@ -56,7 +56,6 @@ namespace Galnevex.WinForms
 				dataTable.Columns[0].AutoIncrementSeed = -1;
 				dataTable.Columns[0].AutoIncrementStep = -1;
 				dataTable.Columns[0].AutoIncrement = true;
-				dataTable.Columns[0].ReadOnly = true;
 			}
 		}
 
@@ -238,6 +237,9 @@ namespace Galnevex.WinForms
 					else
 					{
 						sqlParameters += "?";
+						// Nowy wpis jest pusty do zapisu edytora: kolumna tekstowa NOT NULL dostaje pusty tekst
+						if (dataRow[index] == DBNull.Value && !collection[index].AllowDBNull && collection[index].DataType == typeof(string))
+							dataRow[index] = "";
 						command.Parameters.AddWithValue("@" + collection[index].ColumnName, dataRow[index]);
 					}
 				}
@@ -252,9 +254,7 @@ namespace Galnevex.WinForms
 				id = LastInsertRowId();
 
 			dataRow.BeginEdit();
-			collection[0].ReadOnly = false;
 			dataRow[0] = id;
-			collection[0].ReadOnly = true;
 
 			dataRow.AcceptChanges();
 

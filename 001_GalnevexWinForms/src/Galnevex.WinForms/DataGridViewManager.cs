@@ -65,6 +65,7 @@ namespace Galnevex.WinForms
 
             this.dataGridView.SelectionChanged += new EventHandler(SelectionChanged);
             this.dataGridView.CellFormatting += new DataGridViewCellFormattingEventHandler(CellFormatting);
+            this.dataGridView.CellPainting += new DataGridViewCellPaintingEventHandler(CellPainting);
             this.dataGridView.ColumnHeaderMouseClick += new DataGridViewCellMouseEventHandler(ColumnHeaderMouseClick);
             this.dataGridView.ColumnWidthChanged += new DataGridViewColumnEventHandler(ColumnWidthChanged);
             this.dataGridView.DataError += delegate(object sender, DataGridViewDataErrorEventArgs e) { e.ThrowException = false; };
@@ -267,6 +268,18 @@ namespace Galnevex.WinForms
             }
         }
 
+        /// <summary>
+        /// Pole wyboru z wartości 0/1 kolumny (Mono rysuje zaznaczenie tylko dla wartości typu bool)
+        /// </summary>
+        private void CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.ColumnIndex < 0 || !(this.dataGridView.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn))
+                return;
+            e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
+            CheckBoxRenderer.DrawCheckBox(e.Graphics, new Point(e.CellBounds.X + (e.CellBounds.Width - 13) / 2, e.CellBounds.Y + (e.CellBounds.Height - 13) / 2), Utils.ToBool(e.Value) ? System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal : System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
+            e.Handled = true;
+        }
+
         private void ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             if (this.grid.SortLocked || e.Button != MouseButtons.Left)
@@ -364,6 +377,7 @@ namespace Galnevex.WinForms
             FormEditor form = FormController.CreateWindow(this.grid.Editor) as FormEditor;
             if (form == null)
                 return;
+            form.Editor.OwnerView = this.grid;
 
             if (!string.IsNullOrEmpty(this.grid.MasterTableName))
                 form.Editor[this.grid.MasterTableName.Identity()].Value = this.grid.FilterId;
@@ -392,6 +406,7 @@ namespace Galnevex.WinForms
             FormEditor form = FormController.CreateWindow(this.grid.Editor) as FormEditor;
             if (form == null)
                 return;
+            form.Editor.OwnerView = this.grid;
 
             long id = this.grid.Id;
             if (form.Update(id))

@@ -49,7 +49,7 @@ namespace Galnevex.WinForms
 
                 ms.Seek(0, SeekOrigin.Begin);
 
-                JSONParser jp = new JSONParser(Utils.StreamToString(Internet.Put("https://www.archive-service.example/webservices/earchive?action=upload&key=" + License.Code + "&filename=" + Path.GetFileName(fileName) + ".zip&hash=" + hash, ms)));
+                JSONParser jp = new JSONParser(Utils.StreamToString(Internet.Put(Internet.Address + "earchive?action=upload&key=" + License.Code + "&filename=" + Path.GetFileName(fileName) + ".zip&hash=" + hash, ms)));
                 if (Utils.ToInt(jp["Status"]) != 1)
                 {
                     return ExportStatus.Error;
@@ -128,7 +128,7 @@ namespace Galnevex.WinForms
                     bytes[7] = (byte) Main.Subtitle.Substring(1, 1)[0];
 
                     string directory = Path.GetDirectoryName(fileName);
-                    if (!Directory.Exists(directory))
+                    if (directory != "" && !Directory.Exists(directory))
                     {
                         Directory.CreateDirectory(directory);
                     }
@@ -146,7 +146,7 @@ namespace Galnevex.WinForms
                     // Zamykamy bazę danych.
                     DataBase.Close();
 
-                    File.Copy(DataBase.FileName, fileName);
+                    File.Copy(DataBase.FileName, fileName, true);
 
                     // Otwieramy bazę danych.
                     DataBase.Open(DataBase.FileName);

@@ -1262,6 +1262,7 @@ namespace Galnevex.WinForms
 
         private void DataGridViewSelectionChanged(object sender, EventArgs e)
         {
+            if (Disposing || IsDisposed) return;
             timerChange.Stop();
             timerChange.Start();
         }
@@ -1543,6 +1544,7 @@ namespace Galnevex.WinForms
             this.textBoxSmallFilter.Font = new System.Drawing.Font("Segoe UI", 9F);
             this.textBoxSmallFilter.Name = "textBoxSmallFilter";
             this.textBoxSmallFilter.Size = new System.Drawing.Size(199, 27);
+            this.textBoxSmallFilter.Control.MinimumSize = new System.Drawing.Size(199, 0);
             this.textBoxSmallFilter.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ToolButtonSmallFilterKeyDown);
             this.textBoxSmallFilter.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.ToolButtonSmallFilterKeyPress);
             this.textBoxSmallFilter.TextChanged += new System.EventHandler(this.ToolStripTextBoxSmallFilterTextChanged);

@@ -51,7 +51,7 @@ namespace Galnevex.WinForms
                 return false;
             }
 
-            File.Copy(DataBaseManager.TemplateFileName, Path.Combine(Path.GetDirectoryName(DataBaseManager.TemplateFileName), name + ".db"));
+            DataBaseManager.CreateDataBase(name);
             return true;
         }
 

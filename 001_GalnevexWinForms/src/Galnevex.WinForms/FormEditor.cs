@@ -582,6 +582,7 @@ namespace Galnevex.WinForms
             ToolStrip toolStrip = new ToolStrip()
             {
                 Dock = DockStyle.Top,
+                Font = this.Font,
                 GripStyle = ToolStripGripStyle.Hidden
             };
             tabPage.Controls.Add(dataGridView);

@@ -56,24 +56,22 @@ namespace Galnevex.WinForms
 
         public ToolStripButton AddToolStripButton(ToolStrip toolStrip, string text, string toolTip, string imageFileName, EventHandler onClick)
         {
-            LastToolStripButton = new ToolStripButton(text, GetImage(imageFileName), onClick)
-            {
-                ToolTipText = toolTip,
-                ImageScaling = ToolStripItemImageScaling.None
-            };
-            toolStrip.Items.Add(LastToolStripButton);
+            LastToolStripButton = AddToolStripItem(toolStrip, new ToolStripButton(text, GetImage(imageFileName), onClick), toolTip);
             return LastToolStripButton;
         }
 
         public ToolStripDropDownButton AddToolStripDropDownButton(ToolStrip toolStrip, string text, string toolTip, string imageFileName, EventHandler onClick)
         {
-            LastToolStripDropDownButton = new ToolStripDropDownButton(text, GetImage(imageFileName), onClick)
-            {
-                ToolTipText = toolTip,
-                ImageScaling = ToolStripItemImageScaling.None
-            };
-            toolStrip.Items.Add(LastToolStripDropDownButton);
+            LastToolStripDropDownButton = AddToolStripItem(toolStrip, new ToolStripDropDownButton(text, GetImage(imageFileName), onClick), toolTip);
             return LastToolStripDropDownButton;
+        }
+
+        private T AddToolStripItem<T>(ToolStrip toolStrip, T toolStripItem, string toolTip) where T : ToolStripItem
+        {
+            toolStripItem.ToolTipText = toolTip;
+            toolStripItem.ImageScaling = ToolStripItemImageScaling.None;
+            toolStrip.Items.Add(toolStripItem);
+            return toolStripItem;
         }
 
         public ToolStripMenuItem AddToolStripMenuItem(ToolStripMenuItem toolStripMenuItem, string text, string imageFileName, EventHandler onClick, string shortCut)
@@ -221,10 +219,24 @@ namespace Galnevex.WinForms
 
         public void OperationRegisterClick(object sender, EventArgs e)
         {
-            if (File.Exists(OperationRegister.FileName))
-                Process.Start(OperationRegister.FileName);
-            else
-                FormMessageBox.Information("Rejestr operacji jest pusty.");
+            using (Form form = new Form())
+            {
+                form.Text = "Rejestr operacji";
+                form.Size = new Size(Schemas.Scale(800), Schemas.Scale(500));
+                form.StartPosition = FormStartPosition.CenterParent;
+                form.ShowInTaskbar = false;
+                form.Controls.Add(new TextBox
+                {
+                    Dock = DockStyle.Fill,
+                    Multiline = true,
+                    ReadOnly = true,
+                    ScrollBars = ScrollBars.Both,
+                    WordWrap = false,
+                    Font = new Font(FontFamily.GenericMonospace, Schemas.TextScale(9)),
+                    Text = File.Exists(OperationRegister.FileName) ? File.ReadAllText(OperationRegister.FileName) : ""
+                });
+                form.ShowDialog();
+            }
         }
 
         public void RegisterClick(object sender, EventArgs e)
@@ -234,52 +246,42 @@ namespace Galnevex.WinForms
 
         public void HelpClick(object sender, EventArgs e)
         {
-            GoToPage("help");
+            Links.GoTo("help");
         }
 
         public void HelpContextClick(object sender, EventArgs e)
         {
-            GoToPage("help?topic=" + Uri.EscapeDataString(Name));
+            Links.GoTo("help?topic=" + Uri.EscapeDataString(Name));
         }
 
         public void HelpFAQClick(object sender, EventArgs e)
         {
-            GoToPage("faq");
+            Links.GoTo("faq");
         }
 
         public void GoToWebsiteClick(object sender, EventArgs e)
         {
-            GoToPage("");
+            Links.GoTo("");
         }
 
         public void BuyExtensionsClick(object sender, EventArgs e)
         {
-            GoToPage("extensions");
+            Links.GoTo("extensions");
         }
 
         public void SuggestNewOptionClick(object sender, EventArgs e)
         {
-            GoToPage("suggestion");
+            Links.GoTo("suggestion");
         }
 
         public void ReportMistakeClick(object sender, EventArgs e)
         {
-            GoToPage("report-mistake");
+            Links.GoTo("report-mistake");
         }
 
         public void AboutClick(object sender, EventArgs e)
         {
             FormMessageBox.Information(Main.Title + "\r\nWersja: " + Application.ProductVersion);
-        }
-
-        /// <summary>
-        /// Otwiera stronę producenta pod adresem z ustawienia Links.Url (jak Links).
-        /// </summary>
-        private static void GoToPage(string page)
-        {
-            string url = Settings.ReadString("Links", "Url", "");
-            if (url != "")
-                Process.Start(url.TrimEnd('/') + "/" + page);
         }
     }
 }

@@ -39,6 +39,12 @@ namespace Galnevex.WinForms
                     }
                 }
 
+                // Kopia musi zawierać bazę tego samego rodzaju; stare kopie w formacie Access przenosi ImportZBD (ExportImport.Import).
+                if (DataBase.DataBaseEngine == DataBaseEngine.SQLite && Encoding.ASCII.GetString(database, header, 15) != "SQLite format 3")
+                {
+                    return ImportStatus.Error;
+                }
+
                 // Zamykamy bazę danych, zastępujemy jej plik i otwieramy ją ponownie.
                 DataBase.Close();
                 using (FileStream fs = new FileStream(DataBase.FileName, FileMode.Create))

@@ -14,6 +14,7 @@ using System.IO.Compression;
 
 using System.Net.NetworkInformation;
 using System.Drawing.Imaging;
+using System.Text.RegularExpressions;
 
 namespace Galnevex.WinForms
 {
@@ -67,7 +68,7 @@ namespace Galnevex.WinForms
 		{
 			ClearDataSet();
 
-			DataTable t = DataBase.Select("*", "INFORMATION_SCHEMA.TABLES", "", "", "", 0, 0);
+			DataTable t = DataBase.Select("*", "INFORMATION_SCHEMA.TABLES", "TABLE_SCHEMA = DATABASE()", "", "", 0, 0);
 			foreach (DataRow r in t.Rows)
 			{
 				if (r["TABLE_TYPE"].ToString() == "BASE TABLE" && r["TABLE_SCHEMA"].ToString() != "performance_schema")
@@ -86,6 +87,10 @@ namespace Galnevex.WinForms
 			int count = Utils.ToInt(SimpleSelect("COUNT(*)", "INFORMATION_SCHEMA.COLUMNS", "TABLE_SCHEMA = DATABASE() AND TABLE_NAME = '" + dataTable.TableName.Replace("'", "''") + "' AND COLUMN_NAME = '" + dataTable.Columns[0].ColumnName.Replace("'", "''") + "' AND EXTRA LIKE '%auto_increment%'"));
 			if (count > 0)
 			{
+				// Tymczasowe identyfikatory nowych wierszy są ujemne, więc nie powtarzają identyfikatorów z bazy
+				// (krok przed początkiem, bo Load już włączył AutoIncrement od największego identyfikatora)
+				dataTable.Columns[0].AutoIncrementStep = -1;
+				dataTable.Columns[0].AutoIncrementSeed = -1;
 				dataTable.Columns[0].AutoIncrement = true;
 				dataTable.Columns[0].ReadOnly = true;
 			}
@@ -217,6 +222,10 @@ namespace Galnevex.WinForms
 			query = query.Replace("DATEVALUE(", "DATE(");
 			query = query.Replace("CCUR(", "(");
 
+			query = query.Replace("date('now')", "CURDATE()");
+			query = Regex.Replace(query, @"strftime\('([^']*)', ([^()]*)\)", "DATE_FORMAT($2, '$1')");
+			query = Regex.Replace(query, @"\bTOTAL\(([^()]*)\)", "IFNULL(SUM($1), 0)");
+
 			if(query.IndexOf("CREATE TABLE ") >= 0 || query.IndexOf("ALTER TABLE ") >= 0)
 			{
 				query = query.Replace(" YESNO", " BOOLEAN");
@@ -224,6 +233,9 @@ namespace Galnevex.WinForms
 				query = query.Replace(" CURRENCY", " DECIMAL(18,9)");
 				query = query.Replace(" MEMO", " MEDIUMTEXT");
 				query = query.Replace(" BLOB", " MEDIUMBLOB");
+				query = query.Replace(" INTEGER NOT NULL UNIQUE", " BIGINT NOT NULL AUTO_INCREMENT UNIQUE");
+				query = query.Replace(" INTEGER", " BIGINT");
+				query = query.Replace(" NUMERIC", " DECIMAL(18,9)");
 			}
 
 			if(query.IndexOf("Format(") > 0 && query.IndexOf(",'####-##')") > 0)

@@ -1,5 +1,6 @@
 using System;
 using Galnevex.Library.Data;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace Galnevex.BudzetDomowy.Data
@@ -90,6 +91,17 @@ namespace Galnevex.BudzetDomowy.Data
             Settings.SetDefault("Aplikacja", "Waluta", "zł");
             Settings.SetDefault("Wydatki", "PodpowiadanieDat", 2);
             Settings.SetDefault("Dochody", "PodpowiadanieDat", 1);
+        }
+
+        public override IEnumerable<Editor> StartEditors()
+        {
+            WydatkiStaleAutomat wydatkiStaleAutomat = new WydatkiStaleAutomat();
+            while (wydatkiStaleAutomat.Nastepny())
+            {
+                EditorWydatki editorWydatki = new EditorWydatki();
+                editorWydatki.WydatekStaly(wydatkiStaleAutomat.IdStale);
+                yield return editorWydatki;
+            }
         }
     }
 

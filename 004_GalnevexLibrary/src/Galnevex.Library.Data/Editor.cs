@@ -736,16 +736,20 @@ namespace Galnevex.Library.Data
         /// </summary>
         protected virtual void SaveData()
         {
+            if (dataRow == null)
+            {
+                return;
+            }
             foreach (EditorField field in this.Fields)
             {
-                if (field.ColumnName != null && field.ColumnName[0] != '#')
+                if (field.ColumnName != null && field.ColumnName[0] != '#' && !dataRow.Table.Columns[field.ColumnName].ReadOnly)
                 {
                     dataRow[field.ColumnName] = field.Value;
                 }
             }
             foreach (EditorField field in hiddenEditorSection.Fields)
             {
-                if (field.ColumnName != null && field.ColumnName[0] != '#')
+                if (field.ColumnName != null && field.ColumnName[0] != '#' && !dataRow.Table.Columns[field.ColumnName].ReadOnly)
                 {
                     dataRow[field.ColumnName] = field.Value;
                 }

@@ -40,7 +40,7 @@ namespace Galnevex.Library.Data
             GoTo("whats-new?version=" + Utils.Version);
         }
 
-        private static void GoTo(string page)
+        public static void GoTo(string page)
         {
             string url = Settings.ReadString("Links", "Url", "");
             if (url != "")

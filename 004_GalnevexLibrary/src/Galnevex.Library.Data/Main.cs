@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Galnevex.Library.Data
 {
@@ -84,10 +85,13 @@ namespace Galnevex.Library.Data
             {
                 DataBase.CreateDataSet();
             }
+            GridColumns.RefreshSettings();
 
             Settings.WriteInt("DataBase", "Version", newDataBaseVersion);
             Settings.SetDefault("Printer", "FontFamily", "Arial");
             Settings.SetDefault("Printer", "FontSize", "Średnia");
+            Settings.SetDefault("Printer", "FillHeaders", true);
+            Settings.SetDefault("Printer", "PrintFooter", true);
             SetDefaultSettings();
             Settings.Post();
 
@@ -123,6 +127,15 @@ namespace Galnevex.Library.Data
         /// </summary>
         protected virtual void SetDefaultSettings()
         {
+        }
+
+        /// <summary>
+        /// Edytory nowych wpisów otwierane po uruchomieniu programu i zalogowaniu (np. zaległe wydatki stałe);
+        /// kolejny edytor jest przygotowywany po zamknięciu poprzedniego
+        /// </summary>
+        public virtual IEnumerable<Editor> StartEditors()
+        {
+            yield break;
         }
 
         /// <summary>

@@ -51,6 +51,7 @@ namespace Galnevex.Library.Data
                     {
                         case "MySQL":
                             dataBaseEngine = DataBaseEngine.MySQL;
+                            connectionString = xmlParser["ConnectionString"];
                             break;
                         case "ACE":
                         case "ACE OLEDB":
@@ -196,6 +197,9 @@ namespace Galnevex.Library.Data
         {
             get
             {
+                if (dataBaseEngine == DataBaseEngine.MySQL)
+                    return connectionString;
+
                 string[] aNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
 
                 foreach (string aName in aNames)
@@ -212,5 +216,8 @@ namespace Galnevex.Library.Data
         private static string imageFileName = "database.png";
 
         private static DataBaseEngine dataBaseEngine = DataBaseEngine.SQLite;
+
+        /// Połączenie z serwerem MySQL z pliku connection.xml
+        private static string connectionString;
     }
 }

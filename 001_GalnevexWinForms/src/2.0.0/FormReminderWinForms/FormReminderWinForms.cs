@@ -113,6 +113,7 @@ namespace Galnevex.WinForms
             // dateTimePicker
             this.dateTimePicker.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
             this.dateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.dateTimePicker.CustomFormat = "yyyy-MM-dd";
             this.dateTimePicker.Location = new System.Drawing.Point(255, 229);
             this.dateTimePicker.Margin = new System.Windows.Forms.Padding(2, 3, 2, 3);
             this.dateTimePicker.Name = "dateTimePicker";

@@ -44,6 +44,14 @@ namespace Galnevex.WinForms
             font = new Font("Arial", Schemas.TextScale(8));
         }
         #region Private Functions
+        private void DrawVerticalString(string text, Brush brush, RectangleF rectangle)
+        {
+            System.Drawing.Drawing2D.GraphicsState state = graphics.Save();
+            graphics.TranslateTransform(rectangle.Right, rectangle.Top);
+            graphics.RotateTransform(90);
+            graphics.DrawString(text, font, brush, new RectangleF(0, 0, rectangle.Height, rectangle.Width));
+            graphics.Restore(state);
+        }
         private string GetLabel(DataRow dataRow)
         {
             string label = dataRow[0].ToString();
@@ -149,14 +157,14 @@ namespace Galnevex.WinForms
             if (labelHeight > 150)
             {
                 format.FormatFlags = StringFormatFlags.DirectionVertical;
-                graphics.DrawString(argument, font, new SolidBrush(Color.FromArgb(138, 138, 138)), (int)(marginLeft + left + barWidth / 2 - labelHeight / 2), (int)(this.height - marginBottom + 12), format);
+                DrawVerticalString(argument, new SolidBrush(Color.FromArgb(138, 138, 138)), new RectangleF((int)(marginLeft + left + barWidth / 2 - labelHeight / 2), (int)(this.height - marginBottom + 12), labelHeight, (float)marginBottom));
             }
             else
             {
                 format.FormatFlags = StringFormatFlags.DirectionRightToLeft | StringFormatFlags.DirectionVertical;
                 labelHeight = (int)graphics.MeasureString(argument, font, new SizeF(150, 150), format).Width;
                 RectangleF rectangle = new RectangleF((int)(marginLeft + left + barWidth / 2 - labelHeight / 2), (int)(this.height - marginBottom + 12), labelHeight, 150);
-                graphics.DrawString(argument, font, new SolidBrush(Color.FromArgb(138, 138, 138)), rectangle, format);
+                DrawVerticalString(argument, new SolidBrush(Color.FromArgb(138, 138, 138)), rectangle);
             }
         }
         protected override void DrawVerticalLabel()

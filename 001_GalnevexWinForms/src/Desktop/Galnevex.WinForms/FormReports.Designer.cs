@@ -328,6 +328,7 @@ namespace Galnevex.WinForms
             {
                 w = 450;
             }
+            w = Math.Max(w, Schemas.Scale(200));
 
             toolStripComboBoxType.Size = new Size(w, toolStripComboBoxType.Size.Height);
 
@@ -677,6 +678,7 @@ namespace Galnevex.WinForms
             toolStripTextBoxBeginDate.Name = "toolStripTextBoxBeginDate";
             toolStripTextBoxBeginDate.ReadOnly = true;
             toolStripTextBoxBeginDate.Size = new System.Drawing.Size(105, 31);
+            toolStripTextBoxBeginDate.Control.MinimumSize = new System.Drawing.Size(105, 0);
             toolStripTextBoxBeginDate.TextChanged += ToolStripTextBoxDateTextChanged;
             toolStripTextBoxBeginDate.Click += ToolStripButtonBeginDateClick;
             // 
@@ -702,6 +704,7 @@ namespace Galnevex.WinForms
             toolStripTextBoxEndDate.Name = "toolStripTextBoxEndDate";
             toolStripTextBoxEndDate.ReadOnly = true;
             toolStripTextBoxEndDate.Size = new System.Drawing.Size(105, 31);
+            toolStripTextBoxEndDate.Control.MinimumSize = new System.Drawing.Size(105, 0);
             toolStripTextBoxEndDate.TextChanged += ToolStripTextBoxDateTextChanged;
             toolStripTextBoxEndDate.Click += ToolStripButtonEndDateClick;
             // 

@@ -263,6 +263,7 @@ namespace Galnevex.WinForms
             {
                 item.Width = this.toolStrip.Width / this.toolStrip.Items.Count - 1;
             }
+            this.toolStrip.PerformLayout();
         }
 
         private void FormMainLoad(object sender, EventArgs e)
@@ -314,6 +315,10 @@ namespace Galnevex.WinForms
                 FormReminder formReminder = new FormReminder(reminder);
                 formReminder.ShowDialog();
             }
+
+            foreach (Editor editor in this.main.StartEditors())
+                using (FormEditor formEditor = new FormEditor() { Editor = editor })
+                    formEditor.Insert();
 
             if (!License.IsUpgraded && Internet.Check)
             {

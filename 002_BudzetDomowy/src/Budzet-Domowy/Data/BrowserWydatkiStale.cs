@@ -168,9 +168,9 @@ namespace Galnevex.BudzetDomowy.Data
                 DataRow row;
                 //Aktualizuje datę następnej płatności
                 if (licznik == dataTable.Rows.Count)
-                    row = DataBase.Update("STALE", Convert.ToInt64(dataTable.Rows[0]["ID_STALE"]));
+                    row = DataBase.Update("STALE", Convert.ToInt64(dataTable.Rows[licznik - 1]["ID_STALE"]));
                 else
-                    row = DataBase.Update("STALE", Convert.ToInt64(dataTable.Rows[licznik]["ID_STALE"]));
+                    row = DataBase.Update("STALE", Convert.ToInt64(dataTable.Rows[licznik - 1]["ID_STALE"]));
                 long czestotliwosc = Convert.ToInt64(row["CZESTOTLIWOSC"]);
                 switch (czestotliwosc - 1)
                 {

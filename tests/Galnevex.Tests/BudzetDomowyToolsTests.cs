@@ -1,0 +1,269 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using Galnevex.Library.Data;
+using Xunit;
+using BD = Galnevex.BudzetDomowy.Data;
+
+namespace Galnevex.Tests
+{
+    /// <summary>
+    /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (OK kalkulatora, Kursy walut NBP) i Konfiguracja przez klasy programu.
+    /// Kursy walut pytają zastępczy serwer stubs/services.py na localhost:8765 (uruchamia go test.sh).
+    /// </summary>
+    [Collection("DataBase")]
+    public class BudzetDomowyToolsTests
+    {
+        static BudzetDomowyToolsTests()
+        {
+            Reports.NewReport = () => new Galnevex.WinForms.Report();
+        }
+
+        private static long AddReminder(DateTime date, string description, bool enabled)
+        {
+            EditorReminder editor = new EditorReminder();
+            editor.Insert();
+            editor["DATE"].Value = date;
+            editor["DESCRIPTION"].Value = description;
+            editor["ENABLED"].Value = enabled;
+            editor.Commit();
+            return editor.Id;
+        }
+
+        [Fact]
+        public void ReminderAddedInEditorPopsUpWhenDueAndIsMovedByAWeek()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+            long id = AddReminder(DateTime.Today.AddDays(-2), "Zapłacić za prąd", true);
+            AddReminder(DateTime.Today, "Wyłączone", false);
+            AddReminder(DateTime.Today.AddDays(1), "Jutro", true);
+
+            Browser browser = new BrowserReminder();
+            browser.Open();
+            Assert.Equal(3, browser.DataTable.Rows.Count);
+
+            Reminder reminder = new Reminder();
+            Assert.True(reminder.Next());
+            Assert.Equal("Zapłacić za prąd", reminder.Description);
+            reminder.Save(ReminderPeriod.GetNextDate(ReminderPeriod.ZaTydzien), true);
+            Assert.False(reminder.Next());
+
+            Assert.Equal(DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"), DataBase.SimpleSelect("DATE", "_REMINDER", DataFunctions.WhereIdentity("_REMINDER", id)));
+            Assert.False(new Reminder().Next());
+        }
+
+        [Theory]
+        [InlineData(0, 0, 0, false)]
+        [InlineData(1, 1, 0, true)]
+        [InlineData(2, 7, 0, true)]
+        [InlineData(3, 0, 1, true)]
+        [InlineData(4, 0, 12, true)]
+        public void PeriodChosenInFormReminderMovesTheReminder(int comboIndex, int days, int months, bool enabled)
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            long id = AddReminder(DateTime.Today.AddDays(-1), "Przegląd samochodu", true);
+
+            // FormReminder: pozycja listy i okres GetNextDate(SelectedIndex + 1), aktywne gdy SelectedIndex > 0
+            Assert.Equal(comboIndex + 1, new ReminderPeriod()[comboIndex].Id);
+            Reminder reminder = new Reminder();
+            reminder.Next();
+            reminder.Save(ReminderPeriod.GetNextDate(comboIndex + 1), comboIndex > 0);
+
+            DataRow row = DataBase.TopSelect("*", "_REMINDER", DataFunctions.WhereIdentity("_REMINDER", id));
+            Assert.Equal(DateTime.Today.AddDays(days).AddMonths(months).ToString("yyyy-MM-dd"), row["DATE"]);
+            Assert.Equal(enabled, Utils.ToBool(row["ENABLED"]));
+            Assert.False(new Reminder().Next());
+        }
+
+        private static BD.ReportsBudzetDomowy OpenReport(string title, int sort, int direction)
+        {
+            BD.ReportsBudzetDomowy reports = new BD.ReportsBudzetDomowy();
+            reports.CurrentReportIndex = Array.IndexOf(Reports.ReportsList, title);
+            reports.BeginDate = new DateTime(2024, 3, 1);
+            reports.EndDate = new DateTime(2024, 3, 31);
+            reports.Sort = sort;
+            reports.Direction = direction;
+            reports.Open();
+            return reports;
+        }
+
+        private static void AddMarch2024()
+        {
+            DataBase.Command(@"INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Biedronka'), (2, 'Tauron'), (3, 'Orlen');
+                INSERT INTO ZRODLO (ID_ZRODLO, IDENTYFIKATOR) VALUES (1, 'Praca');
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_MIEJSCE, KWOTA) VALUES
+                    (1, '2024-03-02', 1, 120.5), (2, '2024-03-10', 2, 300), (3, '2024-03-20', 1, 79.5), (4, '2024-03-31', 3, 50), (5, '2024-04-01', 3, 999), (6, '2024-02-29', 2, 999);
+                INSERT INTO DOCHOD (ID_DOCHOD, DATA, ID_ZRODLO, KWOTA) VALUES (1, '2024-03-05', 1, 4000), (2, '2024-04-05', 1, 999)");
+        }
+
+        [Fact]
+        public void ReportSortedByValueDescendingHasItsSumChartAndPrint()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            AddMarch2024();
+
+            BD.ReportsBudzetDomowy reports = OpenReport("Wydatki według miejsc", 1, 1);
+            Assert.Equal(new[] { "Tauron", "Biedronka", "Orlen" }, reports.Report.DataTable.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            Assert.Equal(550m, reports.Sum);
+            Assert.Equal("zł", reports.Unit);
+
+            Bitmap chart = new Bitmap(800, 600);
+            reports.Report.PrepareChart(chart, 800, 600);
+            Assert.Contains(Enumerable.Range(0, 800).Select(x => chart.GetPixel(x, 450)), pixel => pixel.G > pixel.R + 40 && pixel.G > pixel.B + 40);
+
+            PrintImageDriver.Instance = new Galnevex.WinForms.PrintImageDriverImage();
+            Assert.Single(reports.PrintItem.CreatePrint().Render(false));
+        }
+
+        [Theory]
+        [InlineData("Wydatki według dni", 550, "zł")]
+        [InlineData("Wydatki według kategorii", 550, "zł")]
+        [InlineData("Procentowy udz. wydatków wg miejsc", 100, "%")]
+        [InlineData("Oszczędności według miesięcy", 3450, "zł")]
+        [InlineData("Dochody według źródeł", 4000, "zł")]
+        [InlineData("Nadch. wyd. stałe wg dni", 0, "zł")]
+        public void ReportSumCoversOnlyThePeriod(string title, double sum, string unit)
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            AddMarch2024();
+
+            BD.ReportsBudzetDomowy reports = OpenReport(title, 0, 0);
+
+            Assert.Equal((decimal)sum, Math.Round(reports.Sum, 6));
+            Assert.Equal(unit, reports.Unit);
+        }
+
+        [Fact]
+        public void PreviousMonthPeriodSetsTheDatesOfTheReport()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            BD.ReportsBudzetDomowy reports = new BD.ReportsBudzetDomowy();
+            DateTime begin = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+
+            reports.Period = 5;
+
+            Assert.Equal("Poprzedni miesiąc", reports.PeriodList[reports.Period]);
+            Assert.Equal(begin, reports.BeginDate);
+            Assert.Equal(begin.AddMonths(1).AddDays(-1), reports.EndDate);
+            reports.EndDate = reports.EndDate.AddDays(-1);
+            Assert.Equal(7, reports.Period);
+        }
+
+        [Fact]
+        public void CalculatorClosesWithOkWithoutWritingARow()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            Editor editor = new BD.KosztyPodrozy();
+            editor.Open();
+            editor["SREDNIA"].Value = "7";
+            editor["ILOSC"].Value = "350";
+            editor["CENA"].Value = "6,50";
+
+            editor.Commit();
+
+            Assert.Equal(EditorMode.Commited, editor.EditorMode);
+            Assert.Equal(159.25m, editor["KOSZT"].AsDecimal);
+        }
+
+        private static string Information(View view, string text)
+        {
+            foreach (GridInformation information in view.Informations)
+                if (information.Text == text)
+                    return information.Value;
+            return null;
+        }
+
+        [Fact]
+        public void KursyWalutMoveBetweenDaysAndShowNoRatesAtTheWeekend()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+            Settings.WriteString("WebServices", "Url", "http://localhost:8765/");
+            Settings.WriteDate("Waluty", "Data", new DateTime(2024, 1, 6));
+            Browser browser = (Browser)Activator.CreateInstance(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
+            browser.Open();
+            Assert.Equal("Brak notowań", Information(browser, "Numer tabeli kursowej"));
+            Assert.Empty(browser.DataTable.Rows.Cast<DataRow>());
+
+            browser.Options.Single(option => option.Caption == "Poprzedni").OnClick(null, EventArgs.Empty);
+
+            Assert.Equal("2024-01-05", Information(browser, "Data"));
+            Assert.Equal("005/C/NBP/2024", Information(browser, "Numer tabeli kursowej"));
+            Assert.Equal(13, browser.DataTable.Rows.Count);
+            browser.Options.Single(option => option.Caption == "Nastepny").OnClick(null, EventArgs.Empty);
+            Assert.Equal("2024-01-06", Settings.ReadString("Waluty", "Data"));
+            Assert.Empty(browser.DataTable.Rows.Cast<DataRow>());
+        }
+
+        [Fact]
+        public void ConfigurationSettingsTakeEffectInNewWindowsReportsAndPrints()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+            Configuration configuration = new BD.ConfigurationBudzetDomowy();
+            configuration.Update(0);
+            Assert.True(configuration["Printer.FillHeaders"].AsBoolean);
+            configuration["Aplikacja.Waluta"].Value = "PLN";
+            configuration["Wydatki.PodpowiadanieDat"].Value = BD.PodpowiadanieDat.Aktualna;
+            configuration["Main.Email"].Value = "jan.example.com";
+            string message, columnName;
+            Assert.False(configuration.Validate(out message, out columnName));
+            Assert.Equal("Main.Email", columnName);
+            configuration["Main.Email"].Value = "jan@example.com";
+            Assert.True(configuration.Validate(out message, out columnName));
+            configuration.Commit();
+
+            Assert.Equal("Kwota [PLN]", new BD.BrowserDochody().GridColumns["KWOTA"].Caption);
+            Assert.Equal("PLN", new BD.ReportsBudzetDomowy().Unit);
+            BD.EditorWydatki wydatek = new BD.EditorWydatki();
+            wydatek.Insert();
+            Assert.Equal(DateTime.Today, Utils.ToDateTime(wydatek["DATA"].Value).Date);
+            wydatek.Rollback();
+            Assert.Equal("jan@example.com", Settings.ReadString("Main", "Email"));
+        }
+
+        [Fact]
+        public void TopMarginOfPrintStyleMovesThePrintDown()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+            PrintImageDriver.Instance = new Galnevex.WinForms.PrintImageDriverImage();
+            AddReminder(DateTime.Today, "Zapłacić za prąd", true);
+            Func<int> firstInkedRow = () =>
+            {
+                Browser browser = new BrowserReminder();
+                browser.Open();
+                Bitmap page = (Bitmap)browser.PrintItems.MainPrint.CreatePrint().Render(false)[0];
+                return Enumerable.Range(0, page.Height).First(y => Enumerable.Range(0, page.Width).Any(x => page.GetPixel(x, y).R < 128));
+            };
+
+            Settings.WriteString("Printer", "MarginTop", "5");
+            int near = firstInkedRow();
+            Settings.WriteString("Printer", "MarginTop", "30");
+            int far = firstInkedRow();
+
+            Assert.InRange(far - near, 20, 2000);
+        }
+
+        [Fact]
+        public void NewUserGetsPermissionsAndLosesDeleteWhenSwitchedOff()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+            Configuration configuration = new BD.ConfigurationBudzetDomowy();
+            EditorUsers users = new EditorUsers { OwnerView = new GridUsers(configuration) };
+            users.Insert();
+            users["USERNAME"].Value = "jan";
+            users["ACTIVE"].Value = true;
+            users.Commit();
+
+            GridPermissions permissions = new GridPermissions { MasterTableName = "_USER", FilterId = users.Id };
+            permissions.Open();
+            Assert.Equal(4, permissions.DataTable.Rows.Count);
+            permissions.Id = Utils.ToLong(DataBase.SimpleSelect("ID__PERMISSION", "_PERMISSION", DataFunctions.And(DataFunctions.WhereEquals("ID__USER", users.Id), DataFunctions.WhereEquals("NAME", "DELETE"))));
+            permissions.EnableChange(null, EventArgs.Empty);
+
+            Assert.False(UserContext.Login());
+            Assert.True(UserContext.Login("jan", ""));
+            Assert.True(UserContext.IsInsertPermission && UserContext.IsUpdatePermission);
+            Assert.False(UserContext.IsDeletePermission);
+        }
+    }
+}
