@@ -2,7 +2,7 @@
 //     ImportExport.exe "<database of the program>" "<SQLite file>" "<program subtitle>"
 // The real program writes the program's database (of any engine) to the SQLite file. This stand-in handles the
 // engine used here, SQLite: it copies the database file to the given file. A database of another engine is refused.
-// Exit code 0 when written, -1 on error (Export treats a negative exit code as an error).
+// Exit code 0 when written, -1 on error (255 on Linux; Export treats an exit code other than 0 as an error).
 // The build puts ImportExport.exe next to each program (001_GalnevexWinForms/Program.targets), where Export starts it.
 using System;
 using System.IO;

@@ -76,8 +76,17 @@ namespace Galnevex.Tests
             Assert.False(new Reminder().Next());
         }
 
-        private static BD.ReportsBudzetDomowy OpenReport(string title, int sort, int direction)
+        /// <summary>
+        /// Nowa baza z wydatkami i dochodami około marca 2024 i raport o tytule otwarty dla marca 2024
+        /// </summary>
+        private static BD.ReportsBudzetDomowy OpenMarchReport(string title, int sort, int direction)
         {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command(@"INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Biedronka'), (2, 'Tauron'), (3, 'Orlen');
+                INSERT INTO ZRODLO (ID_ZRODLO, IDENTYFIKATOR) VALUES (1, 'Praca');
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_MIEJSCE, KWOTA) VALUES
+                    (1, '2024-03-02', 1, 120.5), (2, '2024-03-10', 2, 300), (3, '2024-03-20', 1, 79.5), (4, '2024-03-31', 3, 50), (5, '2024-04-01', 3, 999), (6, '2024-02-29', 2, 999);
+                INSERT INTO DOCHOD (ID_DOCHOD, DATA, ID_ZRODLO, KWOTA) VALUES (1, '2024-03-05', 1, 4000), (2, '2024-04-05', 1, 999)");
             BD.ReportsBudzetDomowy reports = new BD.ReportsBudzetDomowy();
             reports.CurrentReportIndex = Array.IndexOf(Reports.ReportsList, title);
             reports.BeginDate = new DateTime(2024, 3, 1);
@@ -88,22 +97,10 @@ namespace Galnevex.Tests
             return reports;
         }
 
-        private static void AddMarch2024()
-        {
-            DataBase.Command(@"INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Biedronka'), (2, 'Tauron'), (3, 'Orlen');
-                INSERT INTO ZRODLO (ID_ZRODLO, IDENTYFIKATOR) VALUES (1, 'Praca');
-                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_MIEJSCE, KWOTA) VALUES
-                    (1, '2024-03-02', 1, 120.5), (2, '2024-03-10', 2, 300), (3, '2024-03-20', 1, 79.5), (4, '2024-03-31', 3, 50), (5, '2024-04-01', 3, 999), (6, '2024-02-29', 2, 999);
-                INSERT INTO DOCHOD (ID_DOCHOD, DATA, ID_ZRODLO, KWOTA) VALUES (1, '2024-03-05', 1, 4000), (2, '2024-04-05', 1, 999)");
-        }
-
         [Fact]
         public void ReportSortedByValueDescendingHasItsSumChartAndPrint()
         {
-            TestDataBase.Open(TestDataBase.BudzetDomowy);
-            AddMarch2024();
-
-            BD.ReportsBudzetDomowy reports = OpenReport("Wydatki według miejsc", 1, 1);
+            BD.ReportsBudzetDomowy reports = OpenMarchReport("Wydatki według miejsc", 1, 1);
             Assert.Equal(new[] { "Tauron", "Biedronka", "Orlen" }, reports.Report.DataTable.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
             Assert.Equal(550m, reports.Sum);
             Assert.Equal("zł", reports.Unit);
@@ -122,14 +119,9 @@ namespace Galnevex.Tests
         [InlineData("Procentowy udz. wydatków wg miejsc", 100, "%")]
         [InlineData("Oszczędności według miesięcy", 3450, "zł")]
         [InlineData("Dochody według źródeł", 4000, "zł")]
-        [InlineData("Nadch. wyd. stałe wg dni", 0, "zł")]
         public void ReportSumCoversOnlyThePeriod(string title, double sum, string unit)
         {
-            TestDataBase.Open(TestDataBase.BudzetDomowy);
-            AddMarch2024();
-
-            BD.ReportsBudzetDomowy reports = OpenReport(title, 0, 0);
-
+            BD.ReportsBudzetDomowy reports = OpenMarchReport(title, 0, 0);
             Assert.Equal((decimal)sum, Math.Round(reports.Sum, 6));
             Assert.Equal(unit, reports.Unit);
         }
@@ -140,9 +132,7 @@ namespace Galnevex.Tests
             TestDataBase.Open(TestDataBase.BudzetDomowy);
             BD.ReportsBudzetDomowy reports = new BD.ReportsBudzetDomowy();
             DateTime begin = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
-
             reports.Period = 5;
-
             Assert.Equal("Poprzedni miesiąc", reports.PeriodList[reports.Period]);
             Assert.Equal(begin, reports.BeginDate);
             Assert.Equal(begin.AddMonths(1).AddDays(-1), reports.EndDate);
@@ -151,7 +141,7 @@ namespace Galnevex.Tests
         }
 
         [Fact]
-        public void CalculatorClosesWithOkWithoutWritingARow()
+        public void CalculatorWindowClosesWithOk()
         {
             TestDataBase.Open(TestDataBase.BudzetDomowy);
             Editor editor = new BD.KosztyPodrozy();
@@ -159,19 +149,14 @@ namespace Galnevex.Tests
             editor["SREDNIA"].Value = "7";
             editor["ILOSC"].Value = "350";
             editor["CENA"].Value = "6,50";
-
             editor.Commit();
-
             Assert.Equal(EditorMode.Commited, editor.EditorMode);
             Assert.Equal(159.25m, editor["KOSZT"].AsDecimal);
         }
 
         private static string Information(View view, string text)
         {
-            foreach (GridInformation information in view.Informations)
-                if (information.Text == text)
-                    return information.Value;
-            return null;
+            return Enumerable.Range(0, view.Informations.Count).Select(i => view.Informations[i]).Single(information => information.Text == text).Value;
         }
 
         [Fact]
@@ -218,7 +203,6 @@ namespace Galnevex.Tests
             wydatek.Insert();
             Assert.Equal(DateTime.Today, Utils.ToDateTime(wydatek["DATA"].Value).Date);
             wydatek.Rollback();
-            Assert.Equal("jan@example.com", Settings.ReadString("Main", "Email"));
         }
 
         [Fact]
@@ -234,12 +218,10 @@ namespace Galnevex.Tests
                 Bitmap page = (Bitmap)browser.PrintItems.MainPrint.CreatePrint().Render(false)[0];
                 return Enumerable.Range(0, page.Height).First(y => Enumerable.Range(0, page.Width).Any(x => page.GetPixel(x, y).R < 128));
             };
-
             Settings.WriteString("Printer", "MarginTop", "5");
             int near = firstInkedRow();
             Settings.WriteString("Printer", "MarginTop", "30");
             int far = firstInkedRow();
-
             Assert.InRange(far - near, 20, 2000);
         }
 

@@ -183,6 +183,7 @@ namespace Galnevex.WinForms
         public static void ChangeDataBase(String fileName)
         {
             FormMain.Hide();
+            FormMain.CloseHostedWindows();
             DataBase.Close();
             DataBase.Open(fileName);
             FormMain.Restart(false, true);

@@ -162,7 +162,7 @@ namespace Galnevex.WinForms
                     // Otwieramy bazę danych.
                     DataBase.Open(DataBase.FileName);
 
-                    if (process.ExitCode < 0)
+                    if (process.ExitCode != 0)
                     {
                         return ExportStatus.Error;
                     }

@@ -486,6 +486,7 @@ namespace Galnevex.Library.Data
             Create();
             isCreated = true;
             CopyTempToData();
+            LoadData();
             SetIdentityInSections();
             this.SetChangeNotify();
             modified = false;

@@ -1,0 +1,249 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Galnevex.Library.Data;
+using Galnevex.WinForms;
+using Xunit;
+using BD = Galnevex.BudzetDomowy.Data;
+
+namespace Galnevex.Tests
+{
+    /// <summary>
+    /// Kopie danych (Export / Import), kopia przy zamykaniu programu (BackupFrequency) i nowa baza z szablonu.
+    /// Eksport zapisuje w nagłówku wersję programu startowego, a szablon bazy nosi jego nazwę, więc te czynności biegną
+    /// w uruchomionym Budżecie Domowym (jak w StartTests); ProgramProbe wykonuje czynność, gdy pokaże się FormMain.
+    /// </summary>
+    [Collection("DataBase")]
+    public class BackupTests
+    {
+        private static AppDomain Run(string job, string folder)
+        {
+            string output = Path.Combine(TestDataBase.RootFolder, "002_BudzetDomowy", "Galnevex.BudzetDomowy.WinForms", "bin", "Debug", "net48");
+            foreach (string file in Directory.GetFiles(output))
+                if (!file.EndsWith(".db") || Path.GetFileName(file) == "Galnevex.BudzetDomowy.WinForms.db")
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.Copy(typeof(ProgramProbe).Assembly.Location, Path.Combine(folder, "Galnevex.Tests.dll"), true);
+
+            AppDomain domain = AppDomain.CreateDomain("BudzetDomowy", null, new AppDomainSetup { ApplicationBase = folder + Path.DirectorySeparatorChar });
+            domain.SetData("job", job);
+            domain.DoCallBack(ProgramProbe.Install);
+            domain.ExecuteAssembly(Path.Combine(folder, "Galnevex.BudzetDomowy.WinForms.exe"));
+            return domain;
+        }
+
+        private static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "galnevex-backup-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        private static byte[] Header(string subtitle)
+        {
+            byte[] header = new byte[258];
+            Encoding.ASCII.GetBytes("ZBD").CopyTo(header, 0);
+            Encoding.ASCII.GetBytes(subtitle).CopyTo(header, 6);
+            return header;
+        }
+
+        [Fact]
+        public void ExportToZbdThenImportRestoresTheExportedData()
+        {
+            string folder = NewFolder();
+            AppDomain domain = Run("ExportImport", folder);
+            try
+            {
+                Assert.Equal("Exported", domain.GetData("export"));
+                Assert.Equal("Żywność 99", domain.GetData("changed"));
+                Assert.Equal("Imported", domain.GetData("import"));
+                Assert.Equal("Żywność 45.5,Transport 210|2", domain.GetData("restored"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            byte[] bytes = File.ReadAllBytes(Path.Combine(folder, "kopie", "kopia.zbd"));
+            Assert.Equal("ZBD", Encoding.ASCII.GetString(bytes, 0, 3));
+            Assert.Equal("Bu", Encoding.ASCII.GetString(bytes, 6, 2));
+            Assert.Equal("SQLite format 3", Encoding.ASCII.GetString(bytes, 258, 15));
+        }
+
+        [Fact]
+        public void ImportRefusesCopiesOfAnotherProgramOrFormatAndKeepsTheData()
+        {
+            string folder = NewFolder();
+            string files = Directory.CreateDirectory(Path.Combine(folder, "pliki")).FullName;
+            string template = Path.Combine(TestDataBase.RootFolder, "003_InwestorBudowlanyData", "Galnevex.InwestorBudowlany.WinForms", "bin", "Debug", "net48", "Galnevex.InwestorBudowlany.WinForms.db");
+            // Kopia Inwestora Budowlanego ("In" w nagłówku), stara kopia z bazą Microsoft Access (przenosi ją tylko ImportZBD
+            // przez sterownik ODBC Accessa) i plik .db, który nie jest bazą SQLite.
+            File.WriteAllBytes(Path.Combine(files, "inwestor.zbd"), Header("In").Concat(File.ReadAllBytes(template)).ToArray());
+            File.WriteAllBytes(Path.Combine(files, "access.zbd"), Header("Bu").Concat(Encoding.ASCII.GetBytes("\0\u0001\0\0Standard Jet DB\0")).Concat(new byte[2048]).ToArray());
+            File.WriteAllText(Path.Combine(files, "notatka.db"), "to nie jest baza danych");
+
+            AppDomain domain = Run("Refuse", folder);
+            try
+            {
+                Assert.Equal("Error,Error,Error", domain.GetData("import"));
+                Assert.Equal("Żywność 45.5,Transport 210", domain.GetData("expenses"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void BackupFrequencyDecidesWhenABackupIsDue()
+        {
+            TestDataBase.ConnectBudzetDomowy();
+
+            // Nigdy niewykonana czynność jest należna; domyślnie kopia co 1 dzień, eksport na nośnik co 30 dni, 0 - nigdy.
+            Assert.True(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            BackupFrequency.ConfirmAction("BackupOnClose");
+            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
+            Assert.True(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            Settings.WriteInt("BackupFrequency", "BackupOnClose", 7);
+            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-7));
+            Assert.True(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            Settings.WriteInt("BackupFrequency", "BackupOnClose", 0);
+            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            Settings.WriteDate("BackupFrequency", "CopyDate", DateTime.Today.AddDays(-29));
+            Assert.False(BackupFrequency.CheckTimeAction("Copy"));
+            Settings.WriteDate("BackupFrequency", "CopyDate", DateTime.Today.AddDays(-30));
+            Assert.True(BackupFrequency.CheckTimeAction("Copy"));
+        }
+
+        [Fact]
+        public void ClosingTheProgramWritesTheDueBackupIntoTheBackupDirectory()
+        {
+            string folder = NewFolder();
+            AppDomain.Unload(Run("Close", folder));
+
+            string[] backups = Directory.GetFiles(Path.Combine(folder, "Kopie danych"));
+            Assert.Single(backups);
+            Assert.StartsWith("Budżet Domowy kopia danych dla ", Path.GetFileName(backups[0]));
+            Assert.EndsWith(".zbd", backups[0]);
+            TestDataBase.Close();
+            DataBase.DataBaseDriver = new DataBaseSQLite();
+            DataBase.Open(Path.Combine(folder, "database.db"));
+            Assert.Equal(DateTime.Today, Settings.ReadDate("BackupFrequency", "BackupOnCloseDate", DateTime.MinValue));
+            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
+            DataBase.Close();
+        }
+
+        [Fact]
+        public void NewDataBaseMadeFromTheTemplateOpensWithTheProgramsTables()
+        {
+            string folder = NewFolder();
+            AppDomain domain = Run("NewDataBase", folder);
+            try
+            {
+                Assert.Equal(Path.Combine(folder, "Nowa firma.db"), domain.GetData("fileName"));
+                Assert.Equal("Mój profil|Nowa firma", domain.GetData("dataBases"));
+                Assert.Equal("11", domain.GetData("version"));
+                Assert.Subset(((string)domain.GetData("tables")).Split('|').ToHashSet(),
+                    new[] { "WYDATEK", "DOCHOD", "KATEGORIA", "MIEJSCE", "PORTFEL", "ZRODLO", "_SETTING", "_VIEW", "_USER" }.ToHashSet());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            // Ustawienia okna Wydatki zapisała każda baza dla siebie: poprzednia przed przełączeniem, nowa przy zamknięciu programu
+            // (pamięć ustawień widoków GridColumns pochodzi po przełączeniu z nowej bazy).
+            TestDataBase.Close();
+            DataBase.DataBaseDriver = new DataBaseSQLite();
+            foreach (string name in new[] { "database.db", "Nowa firma.db" })
+            {
+                DataBase.Open(Path.Combine(folder, name));
+                Assert.Equal(1L, DataFunctions.Count("_VIEW", "PATH = 'Galnevex.BudzetDomowy.Data.BrowserWydatki'"));
+                DataBase.Close();
+            }
+        }
+    }
+
+    public static class ProgramProbe
+    {
+        private static bool done;
+
+        public static void Install()
+        {
+            Application.Idle += OnIdle;
+        }
+
+        private static void Set(string name, object value)
+        {
+            AppDomain.CurrentDomain.SetData(name, value);
+        }
+
+        private static string Expenses()
+        {
+            BD.BrowserWydatki browser = new BD.BrowserWydatki();
+            browser.Open();
+            return string.Join(",", browser.DataTable.Rows.Cast<DataRow>().OrderBy(r => Convert.ToInt64(r["ID_WYDATEK"]))
+                .Select(r => r["KATEGORIA_IDENTYFIKATOR"] + " " + Convert.ToDecimal(r["KWOTA"]).ToString(CultureInfo.InvariantCulture)));
+        }
+
+        private static void AddTwoExpenses()
+        {
+            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Żywność', 0), (2, 0, 'Transport', 0);
+                INSERT INTO PORTFEL (ID_PORTFEL, IDENTYFIKATOR) VALUES (1, 'Gotówka');
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, ID_PORTFEL, OPIS, KWOTA) VALUES
+                    (1, '2026-12-01', 1, 1, 'Zakupy', 45.5), (2, '2026-12-05', 2, 1, 'Paliwo', 210)");
+        }
+
+        private static void OnIdle(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (form.Modal)
+                {
+                    form.DialogResult = DialogResult.Cancel;
+                }
+                else if (form is FormMain && form.Visible && !done)
+                {
+                    done = true;
+                    string folder = AppDomain.CurrentDomain.BaseDirectory;
+                    switch ((string)AppDomain.CurrentDomain.GetData("job"))
+                    {
+                        case "ExportImport":
+                            AddTwoExpenses();
+                            string fileName = Path.Combine(folder, "kopie", "kopia.zbd");
+                            Set("export", new Export().ExportToFile(fileName).ToString());
+                            DataBase.Command("DELETE FROM WYDATEK WHERE ID_WYDATEK = 2; UPDATE WYDATEK SET KWOTA = 99 WHERE ID_WYDATEK = 1; INSERT INTO KATEGORIA VALUES (3, 0, 'Rozrywka', 0)");
+                            Set("changed", Expenses());
+                            // Jak Dane > Import danych (FormView.ImportClick): import i ponowne otwarcie bazy.
+                            Set("import", new Import().ImportFromFile(fileName).ToString());
+                            FormController.ChangeDataBase(DataBase.FileName);
+                            Set("restored", Expenses() + "|" + DataFunctions.Count("KATEGORIA"));
+                            break;
+                        case "Refuse":
+                            AddTwoExpenses();
+                            Set("import", string.Join(",", new[] { "inwestor.zbd", "access.zbd", "notatka.db" }.Select(name => new Import().ImportFromFile(Path.Combine(folder, "pliki", name)))));
+                            Set("expenses", Expenses());
+                            break;
+                        case "Close":
+                            Settings.WriteString("Program", "BackupDirectory", Path.Combine(folder, "Kopie danych"));
+                            break;
+                        case "NewDataBase":
+                            // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).
+                            DataBaseManager.CreateDataBase("Nowa firma");
+                            DataBaseManager.CreateDataBasesList();
+                            FormController.ChangeDataBase(DataBaseManager.DataBaseItems.First(i => i.Name == "Nowa firma").FileName);
+                            Set("fileName", DataBase.FileName);
+                            Set("dataBases", string.Join("|", DataBaseManager.DataBaseItems.Select(i => i.Name).OrderBy(n => n)));
+                            Set("version", Settings.ReadString("DataBase", "Version"));
+                            Set("tables", string.Join("|", DataBase.DataSet.Tables.Cast<DataTable>().Select(t => t.TableName)));
+                            break;
+                    }
+                    form.Close();
+                }
+            }
+        }
+    }
+}
