@@ -70,6 +70,7 @@ namespace Galnevex.WinForms
             this.dataGridView.ColumnWidthChanged += new DataGridViewColumnEventHandler(ColumnWidthChanged);
             this.dataGridView.DataError += delegate(object sender, DataGridViewDataErrorEventArgs e) { e.ThrowException = false; };
             this.dataGridView.DoubleClick += new EventHandler(UpdateClick);
+            this.dataGridView.MouseDown += delegate(object sender, MouseEventArgs e) { this.dataGridView.Focus(); }; // Mono nie oddaje fokusu osadzonemu oknu po zamknięciu okna modalnego
             this.dataGridView.Resize += delegate(object sender, EventArgs e) { AutoAdjustIfProportional(); };
             this.dataGridView.Enter += delegate(object sender, EventArgs e) { SetSelectionColors(); };
             this.dataGridView.Leave += delegate(object sender, EventArgs e) { SetSelectionColors(); };

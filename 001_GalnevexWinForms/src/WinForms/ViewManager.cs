@@ -162,6 +162,7 @@ namespace Galnevex.WinForms
 			this.treeView.AfterCollapse += new TreeViewEventHandler(AfterCollapse);
 			this.treeView.DrawNode += new DrawTreeNodeEventHandler(DrawNode);
 			this.treeView.Click += new EventHandler(Click);
+			this.treeView.MouseDown += delegate(object sender, MouseEventArgs e) { this.treeView.Focus(); }; // Mono nie oddaje fokusu osadzonemu oknu po zamknięciu okna modalnego
 			this.treeView.Leave += new EventHandler(Invalidate);
 			this.treeView.Enter += new EventHandler(Invalidate);
 			this.treeView.HideSelection = false;

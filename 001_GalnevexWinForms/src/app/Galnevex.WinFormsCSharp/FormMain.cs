@@ -318,7 +318,8 @@ namespace Galnevex.WinForms
 
             foreach (Editor editor in this.main.StartEditors())
                 using (FormEditor formEditor = new FormEditor() { Editor = editor })
-                    formEditor.Insert();
+                    if (formEditor.Insert() != -1 && this.ActiveHostedWindow is FormBrowser)
+                        (this.ActiveHostedWindow as FormBrowser).Browser.Open();
 
             if (!License.IsUpgraded && Internet.Check)
             {
