@@ -10,7 +10,7 @@ namespace Galnevex.Tests
 {
     /// <summary>
     /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (OK kalkulatora, Kursy walut NBP) i Konfiguracja przez klasy programu.
-    /// Kursy walut pytają zastępczy serwer stubs/services.py na localhost:8765 (uruchamia go test.sh).
+    /// Kursy walut pytają zastępczy serwer stubs/services.py (uruchamia go test.sh na porcie GALNEVEX_HTTP).
     /// </summary>
     [Collection("DataBase")]
     public class BudzetDomowyToolsTests
@@ -163,7 +163,7 @@ namespace Galnevex.Tests
         public void KursyWalutMoveBetweenDaysAndShowNoRatesAtTheWeekend()
         {
             TestDataBase.ConnectBudzetDomowy();
-            Settings.WriteString("WebServices", "Url", "http://localhost:8765/");
+            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
             Settings.WriteDate("Waluty", "Data", new DateTime(2024, 1, 6));
             Browser browser = (Browser)Activator.CreateInstance(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
             browser.Open();

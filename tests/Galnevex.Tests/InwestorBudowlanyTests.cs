@@ -11,7 +11,7 @@ namespace Galnevex.Tests
 {
     /// <summary>
     /// Inwestor budowlany po Main.Connect(): okna paska głównego przez klasy programu, potem reguły: drzewa filtrów z ustawień,
-    /// pytanie o limit etapu, etapy z podetapami. NIP i kody pocztowe z stubs/services.py (8765); kalkulator i kursy NBP: ProgramsTests, ServicesTests.
+    /// pytanie o limit etapu, etapy z podetapami. NIP i kody pocztowe z stubs/services.py (test.sh); kalkulator i kursy NBP: ProgramsTests, ServicesTests.
     /// </summary>
     [Collection("DataBase")]
     public class InwestorBudowlanyTests
@@ -22,7 +22,7 @@ namespace Galnevex.Tests
         {
             Reports.NewReport = () => new Galnevex.WinForms.Report();
             main = TestDataBase.ConnectInwestorBudowlany();
-            Settings.WriteString("WebServices", "Url", "http://localhost:8765/");
+            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
         }
 
         /// <summary>Okno paska głównego (także z grupy "Dodatki") o podanym napisie, utworzone jak przez program</summary>

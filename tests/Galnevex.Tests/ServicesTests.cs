@@ -9,7 +9,7 @@ using Xunit;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Usługi zewnętrzne przez zastępczy serwer stubs/services.py, który test.sh uruchamia (HTTP na 8765, SMTP na 2525,
+    /// Usługi zewnętrzne przez zastępczy serwer stubs/services.py, który test.sh uruchamia (HTTP i SMTP na wolnych portach GALNEVEX_HTTP, GALNEVEX_SMTP,
     /// wiadomości w katalogu ze zmiennej GALNEVEX_MAIL). Dane odpowiedzi: stubs/*.json, stubs/*.csv.
     /// </summary>
     [Collection("DataBase")]
@@ -21,9 +21,9 @@ namespace Galnevex.Tests
         public ServicesTests()
         {
             TestDataBase.Open(TestDataBase.InwestorBudowlany);
-            Settings.WriteString("WebServices", "Url", "http://localhost:8765/");
+            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
             Settings.WriteString("Mail", "Server", "localhost");
-            Settings.WriteInt("Mail", "Port", 2525);
+            Settings.WriteInt("Mail", "Port", Utils.ToInt(Environment.GetEnvironmentVariable("GALNEVEX_SMTP")));
             Settings.WriteString("Main", "Email", "program@galnevex.example");
         }
 

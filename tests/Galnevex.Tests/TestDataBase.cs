@@ -23,6 +23,11 @@ namespace Galnevex.Tests
         public const string InwestorBudowlany = "003_InwestorBudowlanyData/Galnevex.InwestorBudowlany.WinForms/schema.sql";
 
         /// <summary>
+        /// Adres HTTP zastępczego serwera stubs/services.py, który test.sh uruchamia na wolnym porcie (GALNEVEX_HTTP)
+        /// </summary>
+        public static string ServicesUrl => "http://localhost:" + Environment.GetEnvironmentVariable("GALNEVEX_HTTP") + "/";
+
+        /// <summary>
         /// Katalog z Galnevex.slnx
         /// </summary>
         public static string RootFolder
