@@ -232,6 +232,23 @@ namespace Galnevex.Tests
         }
 
         [Fact]
+        public void CancelledCategoryEditsInsideANewExpenseLeaveCategoriesAsTheyWere()
+        {
+            Slowniki();
+            Editor wydatek = new BD.EditorWydatki();
+            wydatek.Insert();
+            Type kategorie = ((View)Activator.CreateInstance(wydatek["ID_KATEGORIA"].Dictionary)).Editor;
+            Editor zmieniana = (Editor)Activator.CreateInstance(kategorie), nowa = (Editor)Activator.CreateInstance(kategorie);
+            zmieniana.Update(1);
+            zmieniana.Rollback();
+            nowa.Insert();
+            nowa.Rollback();
+            wydatek["ID_KATEGORIA"].Value = 1L;
+            wydatek.Commit();
+            Assert.Equal("Jedzenie|Mieszkanie|Pieczywo", string.Join("|", DataBase.Select("IDENTYFIKATOR", "KATEGORIA", "", "IDENTYFIKATOR").Rows.Cast<DataRow>().Select(r => r[0])));
+        }
+
+        [Fact]
         public void WydatkiStaleMoveOnByTheirFrequencyOneExpenseForEachDuePayment()
         {
             Slowniki();

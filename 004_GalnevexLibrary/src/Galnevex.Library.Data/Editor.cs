@@ -815,7 +815,10 @@ namespace Galnevex.Library.Data
             {
                 return;
             }
-            DataBase.Delete(TableName, Id);
+            if (editorMode == EditorMode.Insert || editorMode == EditorMode.InsertLink)
+            {
+                DataBase.Delete(TableName, Id);
+            }
             DataBase.Rollback();
             Cancel();
             editorMode = EditorMode.Rollbacked;
