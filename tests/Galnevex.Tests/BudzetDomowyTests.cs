@@ -221,13 +221,13 @@ namespace Galnevex.Tests
             Slowniki();
             Editor editor = new BD.EditorWydatki();
             editor.Insert();
-            var answers = new[] { (1L, "500"), (1L, "500.01"), (2L, "9999"), (3L, "9999") }.Select(c =>
+            var answers = new[] { (1L, "500"), (1L, "500.01"), (2L, "9999"), (3L, "9999"), (99L, "9999") }.Select(c =>
             {
                 editor["ID_KATEGORIA"].Value = c.Item1;
                 editor["KWOTA"].Value = c.Item2;
                 return editor.ConditionalValidation(out string message) ? "" : message;
             });
-            Assert.Equal(new[] { "", "Ustalony limit wydatków w kategori \"Jedzenie\" to 500 zł. Czy mimo to chcesz zapisać wydatek?", "", "" }, answers);
+            Assert.Equal(new[] { "", "Ustalony limit wydatków w kategori \"Jedzenie\" to 500 zł. Czy mimo to chcesz zapisać wydatek?", "", "", "" }, answers);
             editor.Rollback();
         }
 

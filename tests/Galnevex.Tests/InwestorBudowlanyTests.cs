@@ -230,6 +230,7 @@ namespace Galnevex.Tests
         [InlineData("Fundamenty", "3000.01", false)]
         [InlineData("Zbrojenie", "99999", true)]
         [InlineData("Stan surowy", "99999", true)]
+        [InlineData("Usunięty", "99999", true)]
         public void StageLimitAsksOnlyAboveTheStageOwnLimit(string etap, string kwota, bool saveWithoutQuestion)
         {
             Budowa();

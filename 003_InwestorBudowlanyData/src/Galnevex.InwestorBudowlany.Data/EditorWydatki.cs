@@ -51,7 +51,7 @@ namespace Galnevex.InwestorBudowlany.Data
 
             row = DataBase.TopSelect("*", "ETAP", DataFunctions.WhereIdentity("ETAP", this["ID_ETAP"].AsLong));
 
-            if (Utils.ToDecimal(row["LIMIT_WYDATKOW"]) > 0)
+            if (row != null && Utils.ToDecimal(row["LIMIT_WYDATKOW"]) > 0)
             {
                 if (Utils.ToDecimal(this["KWOTA"].Value) > Utils.ToDecimal(row["LIMIT_WYDATKOW"]))
                 {

@@ -166,7 +166,7 @@ namespace Galnevex.BudzetDomowy.Data
         {
             message = "";
             DataRow row = DataBase.TopSelect("*", "KATEGORIA", DataFunctions.WhereIdentity("KATEGORIA", Convert.ToInt64(this["ID_KATEGORIA"].Value)));
-            if (Utils.ToDecimal(row["LIMIT_WYDATKOW"]) > 0 && Utils.ToDecimal(this["KWOTA"].Value) > Utils.ToDecimal(row["LIMIT_WYDATKOW"]))
+            if (row != null && Utils.ToDecimal(row["LIMIT_WYDATKOW"]) > 0 && Utils.ToDecimal(this["KWOTA"].Value) > Utils.ToDecimal(row["LIMIT_WYDATKOW"]))
             {
                 message = "Ustalony limit wydatków w kategori \"" + row["IDENTYFIKATOR"].ToString() + "\" to " + row["LIMIT_WYDATKOW"].ToString() + " " + Biblioteka.Waluta + ". Czy mimo to chcesz zapisać wydatek?";
                 return false;
