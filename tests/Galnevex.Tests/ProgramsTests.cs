@@ -104,6 +104,17 @@ namespace Galnevex.Tests
             Assert.Equal("Materiały=1250|Robocizna=500", Report(new IB.ReportsInwestorBudowlany(), "Wydatki wg rodzaju opłat"));
         }
 
+        [Fact]
+        public void ReportsFromCategoriesOrStagesOfANewDataBaseAreEmptyTables()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            Assert.Equal("", Report(new BD.ReportsBudzetDomowy(), "Wydatki według kategorii z uwzgl. podkategorii"));
+            TestDataBase.Open(TestDataBase.InwestorBudowlany);
+            IB.ReportsInwestorBudowlany reports = new IB.ReportsInwestorBudowlany();
+            Assert.Equal("", Report(reports, "Procent wydatków wg głównych etapów"));
+            Assert.Equal(2, reports.Report.DataTable.Columns.Count);
+        }
+
         /// <summary>
         /// Otwiera raport o tytule dla marca 2024 i zwraca jego wiersze jako "opis=wartość|..."
         /// </summary>

@@ -70,7 +70,7 @@ namespace Galnevex.InwestorBudowlany.Data
                 }
             }
 
-            return sql;
+            return sql.Length > 0 ? sql : "SELECT '' AS ETAP, TOTAL(KWOTA) FROM WYDATEK WHERE 1 = 0 GROUP BY ID_ETAP";
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Galnevex.BudzetDomowy.Data
                 }
                 sql += "SELECT '" + dr["IDENTYFIKATOR"].ToString().Replace("'", "''") + "' AS KATEGORIA, TOTAL(KWOTA) FROM WYDATEK WHERE DATA >= %BEGIN_DATE% AND DATA <= %END_DATE% AND ID_KATEGORIA IN (" + podkategorie + ")";
             }
-            return sql;
+            return sql.Length > 0 ? sql : "SELECT '' AS KATEGORIA, TOTAL(KWOTA) FROM WYDATEK WHERE 1 = 0 GROUP BY ID_KATEGORIA";
         }
     }
 }
