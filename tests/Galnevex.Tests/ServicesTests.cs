@@ -101,5 +101,39 @@ namespace Galnevex.Tests
             Assert.Contains("Subject: " + printItem.PrintManager.Title, message);
             Assert.Contains(sendMail["FILENAME"].AsString, message);
         }
+
+        [Fact]
+        public void SendingToAWrongServerSetInKonfiguracjaIsReportedAndTheMessageStaysToSend()
+        {
+            ErrorsController errors = new ErrorsController();
+            Controller.IController = errors;
+            Configuration configuration = new Configuration();
+            configuration.Update(0);
+            configuration["Mail.Server"].Value = "serwer.invalid";
+            configuration.Commit();
+            SendMail sendMail = new SendMail();
+            sendMail.Open();
+            sendMail["RECIPIENT"].Value = "inwestor@galnevex.example";
+            sendMail["SUBJECT"].Value = "Wydatki";
+            sendMail.Commit();
+
+            Assert.Contains("Nie udało się wysłać wiadomości", errors.Messages.Single());
+            Assert.NotEqual(EditorMode.STORE, sendMail.EditorMode);
+            configuration["Mail.Server"].Value = "localhost";
+            configuration.Commit();
+            sendMail.Commit();
+            Assert.Equal(EditorMode.STORE, sendMail.EditorMode);
+        }
+
+        private class ErrorsController : IController
+        {
+            public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+            public void Error(string message) { Messages.Add(message); }
+            public void Information(string message) { }
+            public bool QuestionYesNo(string message) { return false; }
+            public void Open(Editor editor) { }
+            public string SaveFileBox(string title, string filter, string defaultExt, string fileName) { return ""; }
+        }
     }
 }

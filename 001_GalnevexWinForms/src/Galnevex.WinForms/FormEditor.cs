@@ -144,6 +144,11 @@ namespace Galnevex.WinForms
             }
 
             this.editor.Commit();
+            if (this.editor.EditorMode != EditorMode.Commited)
+            {
+                return;
+            }
+
             base.ButtonAcceptClick(sender, e);
         }
 

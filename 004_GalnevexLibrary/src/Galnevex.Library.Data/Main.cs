@@ -88,6 +88,7 @@ namespace Galnevex.Library.Data
             GridColumns.RefreshSettings();
 
             Settings.WriteInt("DataBase", "Version", newDataBaseVersion);
+            Settings.SetDefault("Mail", "Port", 25);
             Settings.SetDefault("Printer", "FontFamily", "Arial");
             Settings.SetDefault("Printer", "FontSize", "Średnia");
             Settings.SetDefault("Printer", "FillHeaders", true);

@@ -87,23 +87,31 @@ namespace Galnevex.Library.Data
         /// </summary>
         public override void Commit()
         {
-            using (SmtpClient smtpClient = new SmtpClient(Settings.ReadString("Mail", "Server", ""), Settings.ReadInt("Mail", "Port", 25)))
-            using (MailMessage mailMessage = new MailMessage(Settings.ReadString("Main", "Email", ""), this["RECIPIENT"].AsString, this["SUBJECT"].AsString, this["CONTENT"].AsString))
+            try
             {
-                smtpClient.EnableSsl = Settings.ReadBool("Mail", "SSL", false);
-                if (Settings.ReadString("Mail", "User", "") != "")
+                using (SmtpClient smtpClient = new SmtpClient(Settings.ReadString("Mail", "Server", ""), Settings.ReadInt("Mail", "Port", 25)))
+                using (MailMessage mailMessage = new MailMessage(Settings.ReadString("Main", "Email", ""), this["RECIPIENT"].AsString, this["SUBJECT"].AsString, this["CONTENT"].AsString))
                 {
-                    smtpClient.Credentials = new NetworkCredential(Settings.ReadString("Mail", "User", ""), Settings.ReadString("Mail", "Password", ""));
+                    smtpClient.EnableSsl = Settings.ReadBool("Mail", "SSL", false);
+                    if (Settings.ReadString("Mail", "User", "") != "")
+                    {
+                        smtpClient.Credentials = new NetworkCredential(Settings.ReadString("Mail", "User", ""), Settings.ReadString("Mail", "Password", ""));
+                    }
+                    if (!this["CC"].IsNull)
+                    {
+                        mailMessage.CC.Add(this["CC"].AsString);
+                    }
+                    if (!this["ATTACHMENT"].IsNull)
+                    {
+                        mailMessage.Attachments.Add(Attachment.CreateAttachmentFromString(this["ATTACHMENT"].AsString, this["FILENAME"].AsString, Encoding.UTF8, "text/html"));
+                    }
+                    smtpClient.Send(mailMessage);
                 }
-                if (!this["CC"].IsNull)
-                {
-                    mailMessage.CC.Add(this["CC"].AsString);
-                }
-                if (!this["ATTACHMENT"].IsNull)
-                {
-                    mailMessage.Attachments.Add(Attachment.CreateAttachmentFromString(this["ATTACHMENT"].AsString, this["FILENAME"].AsString, Encoding.UTF8, "text/html"));
-                }
-                smtpClient.Send(mailMessage);
+            }
+            catch (Exception exception)
+            {
+                Controller.Error("Nie udało się wysłać wiadomości (" + exception.GetBaseException().Message + "). Sprawdź ustawienia serwera poczty w Konfiguracji w zakładce Poczta e-mail.");
+                return;
             }
             Settings.WriteString("Mail", "Recipient", this["RECIPIENT"].AsString);
             EditorMode = EditorMode.STORE;

@@ -31,6 +31,14 @@ namespace Galnevex.Library.Data
                 AddDataField("Stosuj wypełnienie nagłówków", "Printer.FillHeaders", EditorFieldType.Boolean);
                 AddDataField("Drukuj stopkę", "Printer.PrintFooter", EditorFieldType.Boolean);
 
+                AddSection("Poczta e-mail");
+
+                AddDataField("Serwer SMTP", "Mail.Server", EditorFieldType.String);
+                AddDataField("Port", "Mail.Port", EditorFieldType.Integer);
+                AddDataField("Połączenie szyfrowane (SSL)", "Mail.SSL", EditorFieldType.Boolean);
+                AddDataField("Użytkownik", "Mail.User", EditorFieldType.String);
+                AddDataField("Hasło", "Mail.Password", EditorFieldType.String);
+
                 AddSection("Użytkownicy", new GridUsers(this));
             }
         }
