@@ -1,10 +1,11 @@
+using System;
 using System.Diagnostics;
 
 namespace Galnevex.Library.Data
 {
     /// <summary>
     /// Strony internetowe producenta otwierane w przeglądarce; adres strony pochodzi z ustawienia Links.Url
-    /// (bez ustawienia strony nie są otwierane)
+    /// (domyślnie strona sklepu programu), poza Windows strona jest przekazywana do xdg-open
     /// </summary>
     public static class Links
     {
@@ -42,10 +43,21 @@ namespace Galnevex.Library.Data
 
         public static void GoTo(string page)
         {
-            string url = Settings.ReadString("Links", "Url", "");
-            if (url != "")
+            string url = Settings.ReadString("Links", "Url", "http://www.sklep-programu.example").TrimEnd('/') + "/" + page;
+            try
             {
-                Process.Start(url.TrimEnd('/') + "/" + page);
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    Process.Start(url);
+                }
+                else
+                {
+                    Process.Start(new ProcessStartInfo("xdg-open", url) { UseShellExecute = false });
+                }
+            }
+            catch (Exception)
+            {
+                Controller.Error("Nie udało się otworzyć przeglądarki internetowej. Otwórz stronę " + url + " samodzielnie.");
             }
         }
     }
