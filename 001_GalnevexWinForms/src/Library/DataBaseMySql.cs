@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Data.Common;
+using System.IO;
 using System.Threading;
 
 using Galnevex.Library.Data;
@@ -69,6 +70,14 @@ namespace Galnevex.WinForms
 			ClearDataSet();
 
 			DataTable t = DataBase.Select("*", "INFORMATION_SCHEMA.TABLES", "TABLE_SCHEMA = DATABASE()", "", "", 0, 0);
+			if (t.Rows.Count == 0)
+			{
+				// Nowa, pusta baza: tabele programu z Library.sql i schema.sql obok programu (jak szablon bazy SQLite);
+				// kroki reorganizacji wykonuje potem Main.Connect
+				string folder = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+				Command(File.ReadAllText(Path.Combine(folder, "Library.sql")) + "\n" + File.ReadAllText(Path.Combine(folder, "schema.sql")));
+				t = DataBase.Select("*", "INFORMATION_SCHEMA.TABLES", "TABLE_SCHEMA = DATABASE()", "", "", 0, 0);
+			}
 			foreach (DataRow r in t.Rows)
 			{
 				if (r["TABLE_TYPE"].ToString() == "BASE TABLE" && r["TABLE_SCHEMA"].ToString() != "performance_schema")
