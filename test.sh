@@ -10,10 +10,11 @@ export GALNEVEX_MAIL=$(mktemp -d) GALNEVEX_HTTP=$(freeport) GALNEVEX_SMTP=$(free
 python3 stubs/services.py "$GALNEVEX_MAIL" --http $GALNEVEX_HTTP --smtp $GALNEVEX_SMTP >/dev/null 2>&1 &
 stubs=$!
 # MariaDB for MySqlTests (mariadb-server): a server of its own in a temporary folder on a free port, with a database and
-# a user with a password made at its start; GALNEVEX_MYSQL is its connection string; stopped on exit
+# a user with a password made at its start; GALNEVEX_MYSQL is its connection string; GALNEVEX_MYSQL_EMPTY names a second
+# database, left empty for StartTests to start a program on; stopped on exit
 mysql=$(mktemp -d)
 port=$(freeport)
-printf "CREATE DATABASE galnevex;\nCREATE USER galnevex IDENTIFIED BY 'galnevex';\nGRANT ALL ON galnevex.* TO galnevex;\n" >"$mysql/init.sql"
+printf "CREATE DATABASE galnevex;\nCREATE DATABASE galnevex_empty;\nCREATE USER galnevex IDENTIFIED BY 'galnevex';\nGRANT ALL ON galnevex.* TO galnevex;\nGRANT ALL ON galnevex_empty.* TO galnevex;\n" >"$mysql/init.sql"
 mariadb-install-db --no-defaults --user=root --datadir="$mysql/data" --skip-test-db >/dev/null 2>&1
 mariadbd --no-defaults --user=root --datadir="$mysql/data" --socket="$mysql/sock" --port=$port --bind-address=127.0.0.1 --character-set-server=utf8mb4 --init-file="$mysql/init.sql" >"$mysql/log" 2>&1 &
 mariadb=$!
@@ -21,6 +22,7 @@ trap 'kill $stubs $mariadb; wait $mariadb; rm -rf "$GALNEVEX_MAIL" "$mysql"' EXI
 until (: </dev/tcp/localhost/$GALNEVEX_HTTP) 2>/dev/null && (: </dev/tcp/localhost/$GALNEVEX_SMTP) 2>/dev/null; do kill -0 $stubs; sleep 0.2; done
 until (: </dev/tcp/127.0.0.1/$port) 2>/dev/null; do kill -0 $mariadb; sleep 0.2; done
 export GALNEVEX_MYSQL="Server=127.0.0.1;Port=$port;Database=galnevex;Uid=galnevex;Pwd=galnevex"
+export GALNEVEX_MYSQL_EMPTY="Server=127.0.0.1;Port=$port;Database=galnevex_empty;Uid=galnevex;Pwd=galnevex"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp)
 set +e

@@ -9,15 +9,18 @@ namespace Galnevex.Tests
 {
     // Each program is started through its own Main (AppDomain.ExecuteAssembly, so that the program is the entry
     // assembly) in a fresh copy of its output folder. The probe answers every dialog with Cancel, records the toolbar
-    // and the window hosted in FormMain's workspace, then closes FormMain as a user would.
+    // and the window hosted in FormMain's workspace, then closes FormMain as a user would. With a connection string
+    // (an empty MariaDB database of test.sh) the program runs on MySQL from connection.xml and makes its tables there.
     public class StartTests
     {
         [Theory]
         [InlineData("002_BudzetDomowy/Galnevex.BudzetDomowy.WinForms", "Galnevex.BudzetDomowy.WinForms",
-            "Wydatki|Dochody|Kategorie|Miejsca|Źródla dochodów|Portfele|Wydatki stałe|Przypomnienia|Zestawienia|Dodatki|Konfiguracja|Przełącz firmę")]
+            "Wydatki|Dochody|Kategorie|Miejsca|Źródla dochodów|Portfele|Wydatki stałe|Przypomnienia|Zestawienia|Dodatki|Konfiguracja|Przełącz firmę", null)]
+        [InlineData("002_BudzetDomowy/Galnevex.BudzetDomowy.WinForms", "Galnevex.BudzetDomowy.WinForms",
+            "Wydatki|Dochody|Kategorie|Miejsca|Źródla dochodów|Portfele|Wydatki stałe|Przypomnienia|Zestawienia|Dodatki|Konfiguracja|Przełącz firmę", "GALNEVEX_MYSQL_EMPTY")]
         [InlineData("003_InwestorBudowlanyData/Galnevex.InwestorBudowlany.WinForms", "Galnevex.InwestorBudowlany.WinForms",
-            "Wydatki|Etapy budowy|Dostawcy i wykonawcy|Przypomnienia|Zestawienia|Dodatki|Konfiguracja|Przełącz firmę")]
-        public void ProgramStartsWithToolbarAndDefaultWindowAndCloses(string project, string assemblyName, string toolbar)
+            "Wydatki|Etapy budowy|Dostawcy i wykonawcy|Przypomnienia|Zestawienia|Dodatki|Konfiguracja|Przełącz firmę", null)]
+        public void ProgramStartsWithToolbarAndDefaultWindowAndCloses(string project, string assemblyName, string toolbar, string mySql)
         {
             string folder = Path.Combine(Path.GetTempPath(), "galnevex-start-" + Guid.NewGuid().ToString("N"));
             string output = Path.Combine(TestDataBase.RootFolder, project, "bin", "Debug", "net48");
@@ -26,6 +29,8 @@ namespace Galnevex.Tests
                 if (!file.EndsWith(".db") || Path.GetFileNameWithoutExtension(file) == assemblyName)
                     File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
             File.Copy(typeof(StartProbe).Assembly.Location, Path.Combine(folder, "Galnevex.Tests.dll"), true);
+            if (mySql != null)
+                File.WriteAllText(Path.Combine(folder, "connection.xml"), "<ConnectionConfig><Method>Remote</Method><Driver>MySQL</Driver><ConnectionString>" + Environment.GetEnvironmentVariable(mySql) + "</ConnectionString></ConnectionConfig>");
 
             AppDomain domain = AppDomain.CreateDomain(assemblyName, null, new AppDomainSetup { ApplicationBase = folder + Path.DirectorySeparatorChar });
             try
