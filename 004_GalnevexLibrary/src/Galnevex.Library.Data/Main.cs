@@ -140,8 +140,7 @@ namespace Galnevex.Library.Data
         }
 
         /// <summary>
-        /// Metoda wykonująca krok reorganizacji bazy danych, jeżeli baza ma starszą wersję niż krok.
-        /// Błąd kroku oznacza, że zmiana jest już w bazie, i nie przerywa reorganizacji.
+        /// Metoda wykonująca krok reorganizacji bazy danych, jeżeli baza ma starszą wersję niż krok
         /// </summary>
         /// <param name="version">Wersja bazy danych, którą tworzy krok</param>
         /// <param name="sql">Polecenie SQL</param>
@@ -152,14 +151,7 @@ namespace Galnevex.Library.Data
                 return;
             }
 
-            try
-            {
-                DataBase.Command(sql);
-            }
-            catch (Exception)
-            {
-            }
-
+            DataBase.Command(sql);
             newDataBaseVersion = Math.Max(newDataBaseVersion, version);
         }
 

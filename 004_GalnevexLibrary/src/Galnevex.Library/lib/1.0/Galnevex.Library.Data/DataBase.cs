@@ -47,9 +47,7 @@ namespace Galnevex.Library.Data
         public static void Commit()
         {
             dataBaseDriver.Commit();
-
-            if (synchronizer != null)
-                synchronizer.Commit();
+            synchronizer.Commit();
         }
 
         public static void Rollback()
@@ -95,9 +93,7 @@ namespace Galnevex.Library.Data
         public static void Delete(string tableName, long id)
         {
             Delete(tableName, DataFunctions.WhereIdentity(tableName, id));
-
-            if (synchronizer != null)
-                synchronizer.Delete(tableName, id);
+            synchronizer.Delete(tableName, id);
         }
 
         public static void DeleteCascade(string tableName, long id)
