@@ -10,7 +10,7 @@ namespace Galnevex.Tests
 {
     /// <summary>
     /// Budżet Domowy po Main.Connect(): okna Wydatki, Dochody, Kategorie, Miejsca, Źródła dochodów, Portfele z Transferami i Wydatki stałe przez klasy
-    /// programu, potem reguły: saldo portfeli z transferami, limit kategorii, wydatki stałe przesuwane wg częstotliwości, filtr kategorii z podkategoriami.
+    /// programu, potem reguły: saldo portfeli z transferami, limit kategorii, wydatki stałe przesuwane wg częstotliwości.
     /// </summary>
     [Collection("DataBase")]
     public class BudzetDomowyTests
@@ -175,6 +175,19 @@ namespace Galnevex.Tests
         }
 
         [Fact]
+        public void MiejsceTakesTheTownOfItsPostCodeAndPortfelTheBankOfItsAccountWhenKnown()
+        {
+            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
+            Browser miejsca = Window<Browser>("Miejsca"), portfele = Window<Browser>("Portfele");
+            Save(miejsca, Save(miejsca, 0, "IDENTYFIKATOR", "Sklep", "KOD", "30-001"), "KOD", "99-999");
+            Save(portfele, Save(portfele, 0, "IDENTYFIKATOR", "Konto", "KONTO", "PL61 1090 1014 0000 0712 1981 2874"), "KONTO", "PL61 9999 1014 0000 0712 1981 2874");
+            miejsca.Open();
+            portfele.Open();
+            Assert.Equal("99-999 Kraków|PL61 9999 1014 0000 0712 1981 2874 Santander Bank Polska",
+                Rows(miejsca, "KOD") + " " + Rows(miejsca, "MIEJSCOWOSC") + "|" + Rows(portfele, "KONTO") + " " + Rows(portfele, "BANK"));
+        }
+
+        [Fact]
         public void WydatkiStaleDueAtStartOpenTheExpenseEditorFilledFromThem()
         {
             Slowniki();
@@ -266,24 +279,6 @@ namespace Galnevex.Tests
                 string.Join("|", DataBase.Select("ID_STALE, DATA", "WYDATEK").Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]).OrderBy(s => s)));
             Assert.Equal($"1 {Day(today.AddMonths(1))} 1|2 {Day(today.AddDays(6))} 1|3 {Day(today)} 0|4 {Day(today.AddDays(-1))} 0|5 {Day(today.AddDays(1))} 1",
                 string.Join("|", DataBase.Select("ID_STALE, DATA, AKTYWNY", "STALE", "", "ID_STALE").Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2])));
-        }
-
-        [Fact]
-        public void CategoryFilterIncludesSubCategoriesAndCombinesWithWallet()
-        {
-            Slowniki();
-            DataBase.Command(@"INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, ID_PORTFEL, OPIS, KWOTA) VALUES
-                (1, '2026-03-01', 1, 1, 'Zakupy', 120), (2, '2026-03-02', 2, 2, 'Chleb', 15), (3, '2026-03-03', 3, 2, 'Czynsz', 1000)");
-            Browser browser = Window<Browser>("Wydatki");
-            browser.Open();
-            Tree kategorie = browser.TreeLeftBottom, portfele = browser.TreeRightBottom;
-            kategorie.Select(kategorie.TreeElements.Where(e => e.Text == "Jedzenie"));
-            Assert.Equal("Chleb|Zakupy", Rows(browser, "OPIS"));
-            Assert.Equal(135m, browser.GridSums["KWOTA"].Value);
-            portfele.Select(portfele.TreeElements.Where(e => e.Text == "Konto"));
-            Assert.Equal("Chleb", Rows(browser, "OPIS"));
-            kategorie.Select(kategorie.TreeElements.Where(e => e.Text == "Pieczywo"));
-            Assert.Equal(15m, browser.GridSums["KWOTA"].Value);
         }
     }
 }

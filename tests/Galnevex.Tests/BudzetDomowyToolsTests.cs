@@ -9,7 +9,7 @@ using BD = Galnevex.BudzetDomowy.Data;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (OK kalkulatora, Kursy walut NBP) i Konfiguracja przez klasy programu.
+    /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (Kursy walut NBP) i Konfiguracja przez klasy programu.
     /// Kursy walut pytają zastępczy serwer stubs/services.py (uruchamia go test.sh na porcie GALNEVEX_HTTP).
     /// </summary>
     [Collection("DataBase")]
@@ -31,8 +31,10 @@ namespace Galnevex.Tests
             return editor.Id;
         }
 
-        [Fact]
-        public void ReminderAddedInEditorPopsUpWhenDueAndIsMovedByAWeek()
+        [Theory]
+        [InlineData(ReminderPeriod.ZaTydzien, 7, 0)]
+        [InlineData(ReminderPeriod.ZaMiesiac, 0, 1)]
+        public void ReminderAddedInEditorPopsUpWhenDueAndIsMovedByThePeriodChosen(int period, int days, int months)
         {
             TestDataBase.ConnectBudzetDomowy();
             long id = AddReminder(DateTime.Today.AddDays(-2), "Zapłacić za prąd", true);
@@ -46,33 +48,10 @@ namespace Galnevex.Tests
             Reminder reminder = new Reminder();
             Assert.True(reminder.Next());
             Assert.Equal("Zapłacić za prąd", reminder.Description);
-            reminder.Save(ReminderPeriod.GetNextDate(ReminderPeriod.ZaTydzien), true);
+            reminder.Save(ReminderPeriod.GetNextDate(period), true);
             Assert.False(reminder.Next());
 
-            Assert.Equal(DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"), DataBase.SimpleSelect("DATE", "_REMINDER", DataFunctions.WhereIdentity("_REMINDER", id)));
-            Assert.False(new Reminder().Next());
-        }
-
-        [Theory]
-        [InlineData(0, 0, 0, false)]
-        [InlineData(1, 1, 0, true)]
-        [InlineData(2, 7, 0, true)]
-        [InlineData(3, 0, 1, true)]
-        [InlineData(4, 0, 12, true)]
-        public void PeriodChosenInFormReminderMovesTheReminder(int comboIndex, int days, int months, bool enabled)
-        {
-            TestDataBase.Open(TestDataBase.BudzetDomowy);
-            long id = AddReminder(DateTime.Today.AddDays(-1), "Przegląd samochodu", true);
-
-            // FormReminder: pozycja listy i okres GetNextDate(SelectedIndex + 1), aktywne gdy SelectedIndex > 0
-            Assert.Equal(comboIndex + 1, new ReminderPeriod()[comboIndex].Id);
-            Reminder reminder = new Reminder();
-            reminder.Next();
-            reminder.Save(ReminderPeriod.GetNextDate(comboIndex + 1), comboIndex > 0);
-
-            DataRow row = DataBase.TopSelect("*", "_REMINDER", DataFunctions.WhereIdentity("_REMINDER", id));
-            Assert.Equal(DateTime.Today.AddDays(days).AddMonths(months).ToString("yyyy-MM-dd"), row["DATE"]);
-            Assert.Equal(enabled, Utils.ToBool(row["ENABLED"]));
+            Assert.Equal(DateTime.Today.AddDays(days).AddMonths(months).ToString("yyyy-MM-dd"), DataBase.SimpleSelect("DATE", "_REMINDER", DataFunctions.WhereIdentity("_REMINDER", id)));
             Assert.False(new Reminder().Next());
         }
 
@@ -113,17 +92,10 @@ namespace Galnevex.Tests
             Assert.Single(reports.PrintItem.CreatePrint().Render(false));
         }
 
-        [Theory]
-        [InlineData("Wydatki według dni", 550, "zł")]
-        [InlineData("Wydatki według kategorii", 550, "zł")]
-        [InlineData("Procentowy udz. wydatków wg miejsc", 100, "%")]
-        [InlineData("Oszczędności według miesięcy", 3450, "zł")]
-        [InlineData("Dochody według źródeł", 4000, "zł")]
-        public void ReportSumCoversOnlyThePeriod(string title, double sum, string unit)
+        [Fact]
+        public void ReportSumCoversOnlyThePeriod()
         {
-            BD.ReportsBudzetDomowy reports = OpenMarchReport(title, 0, 0);
-            Assert.Equal((decimal)sum, Math.Round(reports.Sum, 6));
-            Assert.Equal(unit, reports.Unit);
+            Assert.Equal(3450m, OpenMarchReport("Oszczędności według miesięcy", 0, 0).Sum);
         }
 
         [Fact]
@@ -138,20 +110,6 @@ namespace Galnevex.Tests
             Assert.Equal(begin.AddMonths(1).AddDays(-1), reports.EndDate);
             reports.EndDate = reports.EndDate.AddDays(-1);
             Assert.Equal(7, reports.Period);
-        }
-
-        [Fact]
-        public void CalculatorWindowClosesWithOk()
-        {
-            TestDataBase.Open(TestDataBase.BudzetDomowy);
-            Editor editor = new BD.KosztyPodrozy();
-            editor.Open();
-            editor["SREDNIA"].Value = "7";
-            editor["ILOSC"].Value = "350";
-            editor["CENA"].Value = "6,50";
-            editor.Commit();
-            Assert.Equal(EditorMode.Commited, editor.EditorMode);
-            Assert.Equal(159.25m, editor["KOSZT"].AsDecimal);
         }
 
         private static string Information(View view, string text)

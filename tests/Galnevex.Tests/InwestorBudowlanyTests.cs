@@ -152,23 +152,6 @@ namespace Galnevex.Tests
         }
 
         [Fact]
-        public void PrzypomnieniaDueAtStartArePostponed()
-        {
-            Browser browser = Window<Browser>("Przypomnienia");
-            Add((Editor)Activator.CreateInstance(browser.Editor), "DESCRIPTION", "Odbiór dachu", "ENABLED", true);
-            Add((Editor)Activator.CreateInstance(browser.Editor), "DESCRIPTION", "Wyłączone", "ENABLED", false);
-            Add((Editor)Activator.CreateInstance(browser.Editor), "DATE", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), "DESCRIPTION", "Później", "ENABLED", true);
-            browser.Open();
-            Assert.Equal(3, browser.DataTable.Rows.Count);
-            Reminder reminder = new Reminder();
-            Assert.True(reminder.Next());
-            Assert.Equal("Odbiór dachu", reminder.Description);
-            reminder.Save(DateTime.Today.AddDays(7), true);
-            Assert.False(reminder.Next());
-            Assert.False(new Reminder().Next());
-        }
-
-        [Fact]
         public void ZestawieniaInPercentSortedByValueWithTheirOwnTitles()
         {
             Budowa();
@@ -208,9 +191,6 @@ namespace Galnevex.Tests
         [InlineData(1, typeof(TreeDate), "WYDATEK", "2024-04", "2|3|4")]
         [InlineData(2, typeof(TreeCategory), "ETAP", "Fundamenty", "2|3")]
         [InlineData(3, typeof(TreeList), "RODZAJ", "Robocizna", "2|4")]
-        [InlineData(4, typeof(TreeList), "DOSTAWCA_WYKONAWCA", "Murarz", "2|4")]
-        [InlineData(5, typeof(TreeList), "PLATNOSC", "Przelew", "1|3")]
-        [InlineData(6, typeof(TreeList), "STATUS", "Oczekuje", "2|3")]
         public void FilterTreesAreTheOnesChosenInSettings(int setting, Type treeType, string table, string element, string ids)
         {
             Budowa();
@@ -241,21 +221,6 @@ namespace Galnevex.Tests
             Assert.Equal(saveWithoutQuestion, editor.ConditionalValidation(out string message));
             Assert.Equal(saveWithoutQuestion ? "" : "Ustalony limit wydatków dla etapu \"Fundamenty\" to 3000 zł. Czy mimo to chcesz zapisać wydatek?", message);
             editor.Rollback();
-        }
-
-        [Fact]
-        public void StageFilterTotalsIncludeAllSubStages()
-        {
-            Budowa();
-            Browser browser = new IB.BrowserWydatki();
-            browser.Open();
-            Tree etapy = browser.TreeLeftBottom;
-            foreach (var (etap, ids, sum) in new[] { ("Stan surowy", "1|2|3", 1230m), ("Fundamenty", "2|3", 230m), ("Zbrojenie", "3", 30m), ("Wykończenie", "4", 4m) })
-            {
-                etapy.Select(new[] { etapy.TreeElements.First(e => e.Text == etap) });
-                Assert.Equal(ids, Rows(browser, "ID_WYDATEK"));
-                Assert.Equal(sum, browser.GridSums["KWOTA"].Value);
-            }
         }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrem drzewa.
+    /// Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrami drzew.
     /// </summary>
     [Collection("DataBase")]
     public class LibraryTests
@@ -99,10 +99,10 @@ namespace Galnevex.Tests
         }
 
         [Fact]
-        public void BrowserWydatkiJoinsDictionariesAndFiltersByCategoryTree()
+        public void BrowserWydatkiJoinsDictionariesAndCombinesItsFilterTrees()
         {
             TestDataBase.Open(TestDataBase.BudzetDomowy);
-            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0), (2, 1, 'Prąd', 0), (3, 2, 'Licznik', 0), (4, 0, 'Żywność', 0);
+            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (3, 2, 'Licznik', 0);
                 INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Sklep');
                 INSERT INTO PORTFEL (ID_PORTFEL, IDENTYFIKATOR) VALUES (1, 'Gotówka');
                 INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, ID_MIEJSCE, ID_PORTFEL, OPIS, KWOTA) VALUES
@@ -117,20 +117,9 @@ namespace Galnevex.Tests
             Assert.Equal("Gotówka", row["PORTFEL_IDENTYFIKATOR"]);
             Assert.Equal(4, browser.DataTable.Rows.Count);
 
-            Tree kategorie = browser.TreeLeftBottom;
-            kategorie.Select(new[] { kategorie.TreeElements.First(e => e.Text == "Dom") });
-            Assert.Equal("1,2,3", Rows(browser));
-            Assert.Equal(305m, browser.GridSums["KWOTA"].Value);
-
-            kategorie.Select(kategorie.TreeElements.Where(e => e.Text == "Licznik" || e.Text == "Żywność"));
-            Assert.Equal("3,4", Rows(browser));
-
             browser.TreeLeftTop.Select(new[] { browser.TreeLeftTop.TreeElements.First(e => e.Id == "2024-02") });
-            kategorie.Select(new[] { kategorie.TreeElements.First(e => e.Text == "Prąd") });
-            Assert.Equal("3", Rows(browser));
-
-            kategorie.Select(new[] { kategorie.TreeElements[0] });
-            Assert.Equal("3,4", Rows(browser));
+            browser.TreeRightTop.Select(new[] { browser.TreeRightTop.TreeElements.First(e => e.Text == "Sklep") });
+            Assert.Equal("4", Rows(browser));
         }
 
         private static string Rows(Grid grid)

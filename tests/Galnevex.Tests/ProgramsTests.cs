@@ -38,6 +38,8 @@ namespace Galnevex.Tests
             Editor podroz = Fill(new BD.KosztyPodrozy(), "SREDNIA", "6,5", "ILOSC", "1200", "CENA", "6.80");
             Assert.Equal(78m, podroz["ZAPOTRZEBOWANIE"].AsDecimal);
             Assert.Equal(530.4m, podroz["KOSZT"].AsDecimal);
+            podroz.Commit();
+            Assert.Equal(EditorMode.Commited, podroz.EditorMode);
         }
 
         [Theory]

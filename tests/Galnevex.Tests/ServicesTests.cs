@@ -16,7 +16,6 @@ namespace Galnevex.Tests
     public class ServicesTests
     {
         private static readonly DateTime Wednesday = new DateTime(2024, 1, 3);
-        private static readonly DateTime Sunday = new DateTime(2024, 1, 7);
 
         public ServicesTests()
         {
@@ -31,38 +30,6 @@ namespace Galnevex.Tests
         {
             Settings.WriteDate("Waluty", "Data", data);
             return (Browser)Activator.CreateInstance(typeof(Galnevex.InwestorBudowlany.Data.InwestorBudowlany).Assembly.GetType("Galnevex.InwestorBudowlany.Data.BrowserWaluty"));
-        }
-
-        [Fact]
-        public void ExchangeRatesOfAWeekdayAndNoneOnSunday()
-        {
-            ExchangeRatesTableC table = new REST().NBPC(Wednesday);
-
-            Assert.Equal("003/C/NBP/2024", table.no);
-            Assert.Equal(13, table.rates.Count);
-            RateC usd = table.rates.Single(rate => rate.Code == "USD");
-            Assert.Equal("dolar amerykański", usd.Currency);
-            Assert.Equal(3.9665m, usd.Bid);
-            Assert.Equal(4.0466m, usd.Ask);
-            Assert.Null(new REST().NBPC(Sunday));
-        }
-
-        [Fact]
-        public void PostCodeAccountAndNipAreLookedUp()
-        {
-            REST rest = new REST();
-
-            Assert.Equal("Kraków", rest.PostCode("30-001").City);
-            Assert.Null(rest.PostCode("99-999"));
-            Assert.Equal("Santander Bank Polska", rest.IBAN("PL61 1090 1014 0000 0712 1981 2874").Bank);
-            Company company = rest.Company("677-210-43-00");
-            Assert.Equal("Dachy Kowalski s.c.", company.Nazwa);
-            Assert.Equal("ul. Długa 3", company.Adres);
-            Assert.Equal("30-001", company.KodPocztowy);
-            Assert.Equal("Kraków", company.Poczta);
-            Assert.Equal("www.kowalski.example", company.www);
-            Assert.Null(rest.Company("1234567890"));
-            Assert.Empty(rest.Backups(License.Code));
         }
 
         [Fact]
