@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Galnevex.Library.Data;
 using Xunit;
 
 namespace Galnevex.Tests
@@ -46,6 +47,37 @@ namespace Galnevex.Tests
             finally
             {
                 AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void TrialCountedFromTheFirstStartInLicenseDatLocksTheProgramAtItsEnd()
+        {
+            new Galnevex.BudzetDomowy.Data.BudzetDomowy();
+            string fileName = Path.Combine(Utils.CurrentPath, "License.dat"), shown = "";
+            Func<int, bool> lockedAfter = days =>
+            {
+                File.WriteAllLines(fileName, Enumerable.Repeat(DateTime.Today.AddDays(-days).ToString("yyyy-MM-dd"), 2));
+                License.Initialize();
+                return Main.CheckLocked();
+            };
+            EventHandler answer = (sender, e) => Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList().ForEach(form => { shown += form.Text; form.DialogResult = DialogResult.OK; });
+            Controller.IController = new Galnevex.WinForms.WinFormsController();
+            Application.Idle += answer;
+            try
+            {
+                Assert.Equal(new[] { false, true }, new[] { License.TrialDays - 1, License.TrialDays }.Select(lockedAfter));
+                Assert.Equal(Main.Subtitle, shown);
+                File.Delete(fileName);
+                License.Initialize();
+                Assert.False(Main.CheckLocked());
+                Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), File.ReadAllLines(fileName)[0]);
+            }
+            finally
+            {
+                Application.Idle -= answer;
+                Controller.IController = null;
+                File.Delete(fileName);
             }
         }
     }
