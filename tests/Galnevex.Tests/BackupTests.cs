@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -25,7 +26,7 @@ namespace Galnevex.Tests
             string output = Path.Combine(TestDataBase.RootFolder, "002_BudzetDomowy", "Galnevex.BudzetDomowy.WinForms", "bin", "Debug", "net48");
             foreach (string file in Directory.GetFiles(output))
                 if (!file.EndsWith(".db") || Path.GetFileName(file) == "Galnevex.BudzetDomowy.WinForms.db")
-                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
             File.Copy(typeof(ProgramProbe).Assembly.Location, Path.Combine(folder, "Galnevex.Tests.dll"), true);
 
             AppDomain domain = AppDomain.CreateDomain("BudzetDomowy", null, new AppDomainSetup { ApplicationBase = folder + Path.DirectorySeparatorChar });
@@ -138,6 +139,29 @@ namespace Galnevex.Tests
         }
 
         [Fact]
+        public void ArchiwizacjaInConfigurationSetsTheBackupOnCloseAndItsListRestoresTheBackup()
+        {
+            string folder = NewFolder();
+            AppDomain domain = Run("Archiwizacja", folder);
+            Assert.Equal(folder + Path.DirectorySeparatorChar, domain.GetData("default"));
+            AppDomain.Unload(domain);
+            string[] backups = Directory.GetFiles(Path.Combine(folder, "Archiwum"));
+            Assert.Single(backups);
+
+            // Przy następnym uruchomieniu kopia z listy w zakładce Archiwizacja wraca; kopia co 2 dni, a ostatnia była wczoraj.
+            domain = Run("Przywroc", folder);
+            try
+            {
+                Assert.Equal(Path.GetFileName(backups[0]) + "|Żywność 45.5,Transport 210", domain.GetData("restored"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            Assert.Equal(backups, Directory.GetFiles(Path.Combine(folder, "Archiwum")));
+        }
+
+        [Fact]
         public void NewDataBaseMadeFromTheTemplateOpensWithTheProgramsTables()
         {
             string folder = NewFolder();
@@ -203,7 +227,7 @@ namespace Galnevex.Tests
             {
                 if (form.Modal)
                 {
-                    form.DialogResult = DialogResult.Cancel;
+                    form.DialogResult = (string)AppDomain.CurrentDomain.GetData("job") == "Przywroc" ? DialogResult.Yes : DialogResult.Cancel;
                 }
                 else if (form is FormMain && form.Visible && !done)
                 {
@@ -229,6 +253,28 @@ namespace Galnevex.Tests
                             break;
                         case "Close":
                             Settings.WriteString("Program", "BackupDirectory", Path.Combine(folder, "Kopie danych"));
+                            break;
+                        case "Archiwizacja":
+                            AddTwoExpenses();
+                            // Jak Konfiguracja > Archiwizacja > Zapisz
+                            Configuration configuration = new BD.ConfigurationBudzetDomowy();
+                            configuration.Update(0);
+                            Set("default", configuration["Program.BackupDirectory"].AsString);
+                            configuration["Program.BackupDirectory"].Value = Path.Combine(folder, "Archiwum");
+                            configuration["BackupFrequency.BackupOnClose"].Value = 2;
+                            configuration.Commit();
+                            break;
+                        case "Przywroc":
+                            DataBase.Command("DELETE FROM WYDATEK");
+                            configuration = new BD.ConfigurationBudzetDomowy();
+                            configuration.Update(0);
+                            Grid backups = configuration.Sections.Single(section => section.Caption == "Archiwizacja").Grid;
+                            configuration.Rollback();
+                            backups.Open();
+                            backups.SelectedRows = new Collection<DataRow> { backups.DataTable.Rows[0] };
+                            backups.Options.Single(option => option.Caption == "Przywróć").OnClick(null, EventArgs.Empty);
+                            Set("restored", backups.DataTable.Rows[0]["PLIK"] + "|" + Expenses());
+                            Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
                             break;
                         case "NewDataBase":
                             // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).

@@ -172,7 +172,7 @@ namespace Galnevex.Tests
         {
             Editor configuration = (Editor)Activator.CreateInstance(main.Configuration);
             configuration.Update(0);
-            Assert.Equal(new[] { "Dane inwestora", "Preferencje użytkownika", "Styl wydruków", "Poczta e-mail", "Użytkownicy" }, configuration.Sections.Select(s => s.Caption));
+            Assert.Equal(new[] { "Dane inwestora", "Preferencje użytkownika", "Styl wydruków", "Poczta e-mail", "Archiwizacja", "Użytkownicy" }, configuration.Sections.Select(s => s.Caption));
             configuration["DaneFirmy.NIP"].Value = "8961500073";
             configuration["DaneFirmy.KodPocztowy"].Value = "30-001";
             configuration["Aplikacja.Waluta"].Value = "EUR";

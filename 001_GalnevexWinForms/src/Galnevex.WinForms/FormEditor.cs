@@ -227,10 +227,14 @@ namespace Galnevex.WinForms
                 {
                     this.CreateGrid(tabPage, editorSection.Grid);
                     isGrid = true;
-                    continue;
+                    if (!this.HasVisibleFields(editorSection))
+                    {
+                        continue;
+                    }
                 }
 
-                Panel panel = new Panel() { Dock = DockStyle.Fill, AutoScroll = true };
+                // Pola podsekcji z tabelą stoją nad tabelą
+                Panel panel = new Panel() { Dock = editorSection.IsGrid ? DockStyle.Top : DockStyle.Fill, AutoScroll = true };
                 tabPage.Controls.Add(panel);
 
                 int top = margin;
@@ -238,6 +242,7 @@ namespace Galnevex.WinForms
                 {
                     top = this.CreateField(panel, editorField, margin, labelWidth, top);
                 }
+                panel.Height = top;
                 height = Math.Max(height, top);
             }
 

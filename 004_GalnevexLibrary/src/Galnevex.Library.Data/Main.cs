@@ -93,6 +93,9 @@ namespace Galnevex.Library.Data
             Settings.SetDefault("Printer", "FontSize", "Średnia");
             Settings.SetDefault("Printer", "FillHeaders", true);
             Settings.SetDefault("Printer", "PrintFooter", true);
+            Settings.SetDefault("Program", "BackupDirectory", Utils.CurrentPath);
+            Settings.SetDefault("BackupFrequency", "BackupOnClose", 1);
+            Settings.SetDefault("BackupFrequency", "Copy", 30);
             SetDefaultSettings();
             Settings.Post();
 

@@ -39,6 +39,12 @@ namespace Galnevex.Library.Data
                 AddDataField("Użytkownik", "Mail.User", EditorFieldType.String);
                 AddDataField("Hasło", "Mail.Password", EditorFieldType.String);
 
+                AddSection("Archiwizacja", new BrowserLocalBackups());
+
+                AddDataField("Folder kopii danych", "Program.BackupDirectory", EditorFieldType.String);
+                AddDataField("Kopia danych przy zamykaniu programu co ile dni (0 - nigdy)", "BackupFrequency.BackupOnClose", EditorFieldType.Integer);
+                AddDataField("Eksport danych na zewnętrzny nośnik co ile dni (0 - nigdy)", "BackupFrequency.Copy", EditorFieldType.Integer);
+
                 AddSection("Użytkownicy", new GridUsers(this));
             }
         }
