@@ -52,6 +52,7 @@ namespace Galnevex.Tests
                 AddDataField("REGON", "REGON", EditorFieldType.REGON);
                 AddDataField("Konto", "KONTO", EditorFieldType.IBAN);
                 AddDataField("E-mail", "EMAIL", EditorFieldType.EMail);
+                AddDataField("Kwota", "KWOTA", EditorFieldType.Currency);
             }
         }
 
@@ -70,6 +71,7 @@ namespace Galnevex.Tests
         [InlineData("KONTO", "61109010140000071219812875", "KONTO")]
         [InlineData("EMAIL", "jan.kowalski@example.pl", "")]
         [InlineData("EMAIL", "jan.kowalski@example", "EMAIL")]
+        [InlineData("KWOTA", "12x0", "KWOTA")]
         public void ValidateReportsTheWrongField(string columnName, string value, string wrongColumnName)
         {
             var editor = new EditorKontrahent();
