@@ -118,6 +118,13 @@ namespace Galnevex.Tests
         }
 
         [Fact]
+        public void LimitWydatkowEtapuTakesFractions()
+        {
+            Add(new IB.EditorEtapy(), "NAZWA", "Stan surowy", "LIMIT_WYDATKOW", "12,5");
+            Assert.Equal(12.5m, Utils.ToDecimal(DataBase.SimpleSelect("LIMIT_WYDATKOW", "ETAP")));
+        }
+
+        [Fact]
         public void DostawcaIsFilledFromNipAndPostCode()
         {
             Browser browser = Window<Browser>("Dostawcy i wykonawcy");

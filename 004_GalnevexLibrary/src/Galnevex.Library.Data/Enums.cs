@@ -15,8 +15,8 @@ namespace Galnevex.Library.Data
     public enum EditorFieldType
     {
         String, Text = String, LongText, Memo = LongText, Comment = LongText,
-        Integer, TextBoxIntegerPositive = Integer, Float, Numeric, TextBoxNumeric = Numeric,
-        Currency, Money = Currency, CurrencyReadOnly, Label,
+        Integer, TextBoxIntegerPositive = Integer, Float, Numeric,
+        Currency, Money = Currency, TextBoxNumeric = Currency, CurrencyReadOnly, Label,
         Date, Time, DateTime, Boolean, Check = Boolean, CheckBox = Boolean, Logical = Boolean, BooleanLongText,
         List, Button, Search, Hidden, Internal, File,
         NIP, CompanyNIP, NIPUE, PrefixUE, REGON, PESEL, IBAN, BankAccount = IBAN, EMail,
