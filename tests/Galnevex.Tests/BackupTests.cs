@@ -80,15 +80,20 @@ namespace Galnevex.Tests
             string files = Directory.CreateDirectory(Path.Combine(folder, "pliki")).FullName;
             string template = Path.Combine(TestDataBase.RootFolder, "003_InwestorBudowlanyData", "Galnevex.InwestorBudowlany.WinForms", "bin", "Debug", "net48", "Galnevex.InwestorBudowlany.WinForms.db");
             // Kopia Inwestora Budowlanego ("In" w nagłówku), stara kopia z bazą Microsoft Access (przenosi ją tylko ImportZBD
-            // przez sterownik ODBC Accessa) i plik .db, który nie jest bazą SQLite.
+            // przez sterownik ODBC Accessa), plik .db, który nie jest bazą SQLite, i baza SQLite innego programu (bez _SETTING).
             File.WriteAllBytes(Path.Combine(files, "inwestor.zbd"), Header("In").Concat(File.ReadAllBytes(template)).ToArray());
             File.WriteAllBytes(Path.Combine(files, "access.zbd"), Header("Bu").Concat(Encoding.ASCII.GetBytes("\0\u0001\0\0Standard Jet DB\0")).Concat(new byte[2048]).ToArray());
             File.WriteAllText(Path.Combine(files, "notatka.db"), "to nie jest baza danych");
+            File.WriteAllBytes(Path.Combine(files, "obca.db"), new byte[0]);
+            DataBaseSQLite obca = new DataBaseSQLite();
+            obca.Open(Path.Combine(files, "obca.db"));
+            obca.Command("CREATE TABLE OSOBA (ID INTEGER, NAZWISKO TEXT)");
+            obca.Close();
 
             AppDomain domain = Run("Refuse", folder);
             try
             {
-                Assert.Equal("Error,Error,Error", domain.GetData("import"));
+                Assert.Equal("Error,Error,Error,Error", domain.GetData("import"));
                 Assert.Equal("Żywność 45.5,Transport 210", domain.GetData("expenses"));
             }
             finally
@@ -248,7 +253,7 @@ namespace Galnevex.Tests
                             break;
                         case "Refuse":
                             AddTwoExpenses();
-                            Set("import", string.Join(",", new[] { "inwestor.zbd", "access.zbd", "notatka.db" }.Select(name => new Import().ImportFromFile(Path.Combine(folder, "pliki", name)))));
+                            Set("import", string.Join(",", new[] { "inwestor.zbd", "access.zbd", "notatka.db", "obca.db" }.Select(name => new Import().ImportFromFile(Path.Combine(folder, "pliki", name)))));
                             Set("expenses", Expenses());
                             break;
                         case "Close":

@@ -46,12 +46,25 @@ namespace Galnevex.WinForms
                 }
 
                 // Zamykamy bazę danych, zastępujemy jej plik i otwieramy ją ponownie.
+                byte[] previous = File.ReadAllBytes(DataBase.FileName);
                 DataBase.Close();
                 using (FileStream fs = new FileStream(DataBase.FileName, FileMode.Create))
                 {
                     fs.Write(database, header, database.Length - header);
                 }
                 DataBase.Open(DataBase.FileName);
+
+                // Plik SQLite, który nie jest bazą programu (bez tabeli _SETTING): przywracamy poprzednią bazę.
+                try
+                {
+                    DataBase.SimpleSelect("COUNT(*)", "_SETTING");
+                }
+                catch (Exception)
+                {
+                    DataBase.Close();
+                    File.WriteAllBytes(DataBase.FileName, previous);
+                    throw;
+                }
             }
             catch (Exception)
             {
