@@ -21,7 +21,7 @@ namespace Galnevex.Tests
     [Collection("DataBase")]
     public class BackupTests
     {
-        private static AppDomain Run(string job, string folder)
+        internal static AppDomain Run(string job, string folder)
         {
             string output = Path.Combine(TestDataBase.RootFolder, "002_BudzetDomowy", "Galnevex.BudzetDomowy.WinForms", "bin", "Debug", "net48");
             foreach (string file in Directory.GetFiles(output))
@@ -36,7 +36,7 @@ namespace Galnevex.Tests
             return domain;
         }
 
-        private static string NewFolder()
+        internal static string NewFolder()
         {
             string folder = Path.Combine(Path.GetTempPath(), "galnevex-backup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -280,6 +280,14 @@ namespace Galnevex.Tests
                             backups.Options.Single(option => option.Caption == "Przywróć").OnClick(null, EventArgs.Empty);
                             Set("restored", backups.DataTable.Rows[0]["PLIK"] + "|" + Expenses());
                             Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
+                            break;
+                        case "Waluty":
+                            // Okno Dodatki > Kursy walut NBP z notowaniami z 2024-01-05: kurs zakupu forinta
+                            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
+                            Settings.WriteDate("Waluty", "Data", new DateTime(2024, 1, 5));
+                            FormBrowser window = (FormBrowser)FormController.CreateWindow(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
+                            window.Show();
+                            Set("huf", window.DataGridViewManager.DataGridView.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["KOD"].Value == "HUF").Cells["KUPNO"].FormattedValue);
                             break;
                         case "NewDataBase":
                             // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).

@@ -139,6 +139,20 @@ namespace Galnevex.Tests
         }
 
         [Fact]
+        public void KursyWalutWindowShowsTheRatesWithTheirFourDecimals()
+        {
+            AppDomain domain = BackupTests.Run("Waluty", BackupTests.NewFolder());
+            try
+            {
+                Assert.Equal("0.0118", domain.GetData("huf"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
         public void ConfigurationSettingsTakeEffectInNewWindowsReportsAndPrints()
         {
             TestDataBase.ConnectBudzetDomowy();

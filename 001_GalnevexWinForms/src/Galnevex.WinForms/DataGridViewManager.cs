@@ -108,7 +108,6 @@ namespace Galnevex.WinForms
             switch (gridColumnType)
             {
                 case GridColumnType.Decimal:
-                    return "N2";
                 case GridColumnType.Rate:
                     return "N4";
                 default:
