@@ -288,6 +288,7 @@ namespace Galnevex.Tests
                             FormBrowser window = (FormBrowser)FormController.CreateWindow(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
                             window.Show();
                             Set("huf", window.DataGridViewManager.DataGridView.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["KOD"].Value == "HUF").Cells["KUPNO"].FormattedValue);
+                            window.Close();
                             break;
                         case "NewDataBase":
                             // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).
