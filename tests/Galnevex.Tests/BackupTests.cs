@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Globalization;
@@ -21,18 +22,18 @@ namespace Galnevex.Tests
     [Collection("DataBase")]
     public class BackupTests
     {
-        internal static AppDomain Run(string job, string folder)
+        internal static AppDomain Run(string job, string folder, string project = "002_BudzetDomowy/Galnevex.BudzetDomowy.WinForms")
         {
-            string output = Path.Combine(TestDataBase.RootFolder, "002_BudzetDomowy", "Galnevex.BudzetDomowy.WinForms", "bin", "Debug", "net48");
-            foreach (string file in Directory.GetFiles(output))
-                if (!file.EndsWith(".db") || Path.GetFileName(file) == "Galnevex.BudzetDomowy.WinForms.db")
+            string program = Path.GetFileName(project);
+            foreach (string file in Directory.GetFiles(Path.Combine(TestDataBase.RootFolder, project, "bin", "Debug", "net48")))
+                if (!file.EndsWith(".db") || Path.GetFileNameWithoutExtension(file) == program)
                     File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
             File.Copy(typeof(ProgramProbe).Assembly.Location, Path.Combine(folder, "Galnevex.Tests.dll"), true);
 
-            AppDomain domain = AppDomain.CreateDomain("BudzetDomowy", null, new AppDomainSetup { ApplicationBase = folder + Path.DirectorySeparatorChar });
+            AppDomain domain = AppDomain.CreateDomain(program, null, new AppDomainSetup { ApplicationBase = folder + Path.DirectorySeparatorChar });
             domain.SetData("job", job);
             domain.DoCallBack(ProgramProbe.Install);
-            domain.ExecuteAssembly(Path.Combine(folder, "Galnevex.BudzetDomowy.WinForms.exe"));
+            domain.ExecuteAssembly(Path.Combine(folder, program + ".exe"));
             return domain;
         }
 
@@ -126,24 +127,6 @@ namespace Galnevex.Tests
         }
 
         [Fact]
-        public void ClosingTheProgramWritesTheDueBackupIntoTheBackupDirectory()
-        {
-            string folder = NewFolder();
-            AppDomain.Unload(Run("Close", folder));
-
-            string[] backups = Directory.GetFiles(Path.Combine(folder, "Kopie danych"));
-            Assert.Single(backups);
-            Assert.StartsWith("Budżet Domowy kopia danych dla ", Path.GetFileName(backups[0]));
-            Assert.EndsWith(".zbd", backups[0]);
-            TestDataBase.Close();
-            DataBase.DataBaseDriver = new DataBaseSQLite();
-            DataBase.Open(Path.Combine(folder, "database.db"));
-            Assert.Equal(DateTime.Today, Settings.ReadDate("BackupFrequency", "BackupOnCloseDate", DateTime.MinValue));
-            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
-            DataBase.Close();
-        }
-
-        [Fact]
         public void ArchiwizacjaInConfigurationSetsTheBackupOnCloseAndItsListRestoresTheBackup()
         {
             string folder = NewFolder();
@@ -151,13 +134,14 @@ namespace Galnevex.Tests
             Assert.Equal(folder + Path.DirectorySeparatorChar, domain.GetData("default"));
             AppDomain.Unload(domain);
             string[] backups = Directory.GetFiles(Path.Combine(folder, "Archiwum"));
-            Assert.Single(backups);
+            Assert.Matches("^Budżet Domowy kopia danych dla .*\\.zbd$", Path.GetFileName(Assert.Single(backups)));
 
             // Przy następnym uruchomieniu kopia z listy w zakładce Archiwizacja wraca; kopia co 2 dni, a ostatnia była wczoraj.
             domain = Run("Przywroc", folder);
             try
             {
                 Assert.Equal(Path.GetFileName(backups[0]) + "|Żywność 45.5,Transport 210", domain.GetData("restored"));
+                Assert.Equal(DateTime.Today, domain.GetData("date"));
             }
             finally
             {
@@ -236,73 +220,96 @@ namespace Galnevex.Tests
                 }
                 else if (form is FormMain && form.Visible && !done)
                 {
+                    // Czynność, gdy pokażą się pasek narzędzi FormMain i okno w jego obszarze roboczym; "Start" tylko je zapisuje
+                    // (Job odwołuje się do Budżetu Domowego, więc w Inwestorze Budowlanym nie jest wołane).
+                    Control[] controls = Descendants(form).ToArray();
+                    Form hosted = controls.OfType<Form>().FirstOrDefault();
+                    ToolStrip toolStrip = controls.OfType<ToolStrip>().FirstOrDefault(t => !(t is MenuStrip) && t.FindForm() == form && t.Items.Count > 0);
+                    if (hosted == null || toolStrip == null)
+                        continue;
                     done = true;
-                    string folder = AppDomain.CurrentDomain.BaseDirectory;
-                    switch ((string)AppDomain.CurrentDomain.GetData("job"))
-                    {
-                        case "ExportImport":
-                            AddTwoExpenses();
-                            string fileName = Path.Combine(folder, "kopie", "kopia.zbd");
-                            Set("export", new Export().ExportToFile(fileName).ToString());
-                            DataBase.Command("DELETE FROM WYDATEK WHERE ID_WYDATEK = 2; UPDATE WYDATEK SET KWOTA = 99 WHERE ID_WYDATEK = 1; INSERT INTO KATEGORIA VALUES (3, 0, 'Rozrywka', 0)");
-                            Set("changed", Expenses());
-                            // Jak Dane > Import danych (FormView.ImportClick): import i ponowne otwarcie bazy.
-                            Set("import", new Import().ImportFromFile(fileName).ToString());
-                            FormController.ChangeDataBase(DataBase.FileName);
-                            Set("restored", Expenses() + "|" + DataFunctions.Count("KATEGORIA"));
-                            break;
-                        case "Refuse":
-                            AddTwoExpenses();
-                            Set("import", string.Join(",", new[] { "inwestor.zbd", "access.zbd", "notatka.db", "obca.db" }.Select(name => new Import().ImportFromFile(Path.Combine(folder, "pliki", name)))));
-                            Set("expenses", Expenses());
-                            break;
-                        case "Close":
-                            Settings.WriteString("Program", "BackupDirectory", Path.Combine(folder, "Kopie danych"));
-                            break;
-                        case "Archiwizacja":
-                            AddTwoExpenses();
-                            // Jak Konfiguracja > Archiwizacja > Zapisz
-                            Configuration configuration = new BD.ConfigurationBudzetDomowy();
-                            configuration.Update(0);
-                            Set("default", configuration["Program.BackupDirectory"].AsString);
-                            configuration["Program.BackupDirectory"].Value = Path.Combine(folder, "Archiwum");
-                            configuration["BackupFrequency.BackupOnClose"].Value = 2;
-                            configuration.Commit();
-                            break;
-                        case "Przywroc":
-                            DataBase.Command("DELETE FROM WYDATEK");
-                            configuration = new BD.ConfigurationBudzetDomowy();
-                            configuration.Update(0);
-                            Grid backups = configuration.Sections.Single(section => section.Caption == "Archiwizacja").Grid;
-                            configuration.Rollback();
-                            backups.Open();
-                            backups.SelectedRows = new Collection<DataRow> { backups.DataTable.Rows[0] };
-                            backups.Options.Single(option => option.Caption == "Przywróć").OnClick(null, EventArgs.Empty);
-                            Set("restored", backups.DataTable.Rows[0]["PLIK"] + "|" + Expenses());
-                            Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
-                            break;
-                        case "Waluty":
-                            // Okno Dodatki > Kursy walut NBP z notowaniami z 2024-01-05: kurs zakupu forinta
-                            Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
-                            Settings.WriteDate("Waluty", "Data", new DateTime(2024, 1, 5));
-                            FormBrowser window = (FormBrowser)FormController.CreateWindow(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
-                            window.Show();
-                            Set("huf", window.DataGridViewManager.DataGridView.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["KOD"].Value == "HUF").Cells["KUPNO"].FormattedValue);
-                            window.Close();
-                            break;
-                        case "NewDataBase":
-                            // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).
-                            DataBaseManager.CreateDataBase("Nowa firma");
-                            DataBaseManager.CreateDataBasesList();
-                            FormController.ChangeDataBase(DataBaseManager.DataBaseItems.First(i => i.Name == "Nowa firma").FileName);
-                            Set("fileName", DataBase.FileName);
-                            Set("dataBases", string.Join("|", DataBaseManager.DataBaseItems.Select(i => i.Name).OrderBy(n => n)));
-                            Set("version", Settings.ReadString("DataBase", "Version"));
-                            Set("tables", string.Join("|", DataBase.DataSet.Tables.Cast<DataTable>().Select(t => t.TableName)));
-                            break;
-                    }
+                    Set("toolbar", string.Join("|", toolStrip.Items.Cast<ToolStripItem>().Select(i => i.Text)));
+                    Set("hosted", hosted.Text);
+                    if ((string)AppDomain.CurrentDomain.GetData("job") != "Start")
+                        Job((string)AppDomain.CurrentDomain.GetData("job"));
                     form.Close();
                 }
+            }
+        }
+
+        private static void Job(string job)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            switch (job)
+            {
+                case "ExportImport":
+                    AddTwoExpenses();
+                    string fileName = Path.Combine(folder, "kopie", "kopia.zbd");
+                    Set("export", new Export().ExportToFile(fileName).ToString());
+                    DataBase.Command("DELETE FROM WYDATEK WHERE ID_WYDATEK = 2; UPDATE WYDATEK SET KWOTA = 99 WHERE ID_WYDATEK = 1; INSERT INTO KATEGORIA VALUES (3, 0, 'Rozrywka', 0)");
+                    Set("changed", Expenses());
+                    // Jak Dane > Import danych (FormView.ImportClick): import i ponowne otwarcie bazy.
+                    Set("import", new Import().ImportFromFile(fileName).ToString());
+                    FormController.ChangeDataBase(DataBase.FileName);
+                    Set("restored", Expenses() + "|" + DataFunctions.Count("KATEGORIA"));
+                    break;
+                case "Refuse":
+                    AddTwoExpenses();
+                    Set("import", string.Join(",", new[] { "inwestor.zbd", "access.zbd", "notatka.db", "obca.db" }.Select(name => new Import().ImportFromFile(Path.Combine(folder, "pliki", name)))));
+                    Set("expenses", Expenses());
+                    break;
+                case "Archiwizacja":
+                    AddTwoExpenses();
+                    // Jak Konfiguracja > Archiwizacja > Zapisz
+                    Configuration configuration = new BD.ConfigurationBudzetDomowy();
+                    configuration.Update(0);
+                    Set("default", configuration["Program.BackupDirectory"].AsString);
+                    configuration["Program.BackupDirectory"].Value = Path.Combine(folder, "Archiwum");
+                    configuration["BackupFrequency.BackupOnClose"].Value = 2;
+                    configuration.Commit();
+                    break;
+                case "Przywroc":
+                    Set("date", Settings.ReadDate("BackupFrequency", "BackupOnCloseDate", DateTime.MinValue));
+                    DataBase.Command("DELETE FROM WYDATEK");
+                    configuration = new BD.ConfigurationBudzetDomowy();
+                    configuration.Update(0);
+                    Grid backups = configuration.Sections.Single(section => section.Caption == "Archiwizacja").Grid;
+                    configuration.Rollback();
+                    backups.Open();
+                    backups.SelectedRows = new Collection<DataRow> { backups.DataTable.Rows[0] };
+                    backups.Options.Single(option => option.Caption == "Przywróć").OnClick(null, EventArgs.Empty);
+                    Set("restored", backups.DataTable.Rows[0]["PLIK"] + "|" + Expenses());
+                    Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
+                    break;
+                case "Waluty":
+                    // Okno Dodatki > Kursy walut NBP z notowaniami z 2024-01-05: kurs zakupu forinta
+                    Settings.WriteString("WebServices", "Url", TestDataBase.ServicesUrl);
+                    Settings.WriteDate("Waluty", "Data", new DateTime(2024, 1, 5));
+                    FormBrowser window = (FormBrowser)FormController.CreateWindow(typeof(BD.BudzetDomowy).Assembly.GetType("Galnevex.BudzetDomowy.Data.BrowserWaluty"));
+                    window.Show();
+                    Set("huf", window.DataGridViewManager.DataGridView.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["KOD"].Value == "HUF").Cells["KUPNO"].FormattedValue);
+                    window.Close();
+                    break;
+                case "NewDataBase":
+                    // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).
+                    DataBaseManager.CreateDataBase("Nowa firma");
+                    DataBaseManager.CreateDataBasesList();
+                    FormController.ChangeDataBase(DataBaseManager.DataBaseItems.First(i => i.Name == "Nowa firma").FileName);
+                    Set("fileName", DataBase.FileName);
+                    Set("dataBases", string.Join("|", DataBaseManager.DataBaseItems.Select(i => i.Name).OrderBy(n => n)));
+                    Set("version", Settings.ReadString("DataBase", "Version"));
+                    Set("tables", string.Join("|", DataBase.DataSet.Tables.Cast<DataTable>().Select(t => t.TableName)));
+                    break;
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control descendant in Descendants(child))
+                    yield return descendant;
             }
         }
     }
