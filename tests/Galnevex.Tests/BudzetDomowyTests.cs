@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Galnevex.Library.Data;
 using Xunit;
+using static Galnevex.Tests.TestDataBase;
 using BD = Galnevex.BudzetDomowy.Data;
 
 namespace Galnevex.Tests
@@ -25,30 +26,9 @@ namespace Galnevex.Tests
         /// <summary>Okno paska głównego o podanym napisie, utworzone jak przez program</summary>
         private T Window<T>(string caption) => (T)Activator.CreateInstance(main.Options.First(o => o.Caption == caption).Type);
 
-        /// <summary>Nowy (id 0) albo zmieniony wpis w edytorze okna jak w programie: wartości pól, sprawdzenie pól wymaganych, zapis</summary>
-        private static long Save(View view, long id, params object[] columnValues)
-        {
-            Editor editor = (Editor)Activator.CreateInstance(view.Editor);
-            if (id == 0)
-                editor.Insert();
-            else
-                editor.Update(id);
-            for (int i = 0; i < columnValues.Length; i += 2)
-                editor[(string)columnValues[i]].Value = columnValues[i + 1];
-            Assert.True(editor.Validate(out string message, out _), message);
-            editor.Commit();
-            return editor.Id;
-        }
+        private static long Save(View view, long id, params object[] columnValues) => TestDataBase.Save((Editor)Activator.CreateInstance(view.Editor), id, columnValues);
 
-        /// <summary>Pole wymagane, które zgłasza zapis pustego nowego wpisu</summary>
-        private static string Required(View view)
-        {
-            Editor editor = (Editor)Activator.CreateInstance(view.Editor);
-            editor.Insert();
-            Assert.False(editor.Validate(out _, out string column));
-            editor.Rollback();
-            return column;
-        }
+        private static string Required(View view) => TestDataBase.Required((Editor)Activator.CreateInstance(view.Editor));
 
         /// <summary>Usunięcie wierszy zaznaczonych jak w oknie</summary>
         private static void Delete(Browser browser, string where)
@@ -56,9 +36,6 @@ namespace Galnevex.Tests
             browser.SelectedRows = new Collection<DataRow>(browser.DataTable.Select(where));
             browser.Delete();
         }
-
-        private static string Rows(Grid grid, string column) =>
-            string.Join("|", grid.DataTable.Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s));
 
         /// <summary>Kategorie Jedzenie (limit 500) > Pieczywo i Mieszkanie, miejsce Sklep, portfele Gotówka i Konto, źródło Praca</summary>
         private static void Slowniki()

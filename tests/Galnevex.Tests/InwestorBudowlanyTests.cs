@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Galnevex.Library.Data;
 using Xunit;
+using static Galnevex.Tests.TestDataBase;
 using IB = Galnevex.InwestorBudowlany.Data;
 
 namespace Galnevex.Tests
@@ -29,28 +30,7 @@ namespace Galnevex.Tests
         private T Window<T>(string caption) =>
             (T)Activator.CreateInstance(main.Options.Concat(main.Options.Where(o => o.IsOptions).SelectMany(o => o.Options)).First(o => o.Caption == caption).Type);
 
-        /// <summary>Nowy wpis w edytorze jak w oknie: wartości pól, sprawdzenie pól wymaganych, zapis; zwraca identyfikator</summary>
-        private static long Add(Editor editor, params object[] columnValues)
-        {
-            editor.Insert();
-            for (int i = 0; i < columnValues.Length; i += 2)
-                editor[(string)columnValues[i]].Value = columnValues[i + 1];
-            Assert.True(editor.Validate(out string message, out _), message);
-            editor.Commit();
-            return editor.Id;
-        }
-
-        /// <summary>Pole wymagane, które zgłasza zapis pustego nowego wpisu</summary>
-        private static string Required(Editor editor)
-        {
-            editor.Insert();
-            Assert.False(editor.Validate(out _, out string column));
-            editor.Rollback();
-            return column;
-        }
-
-        private static string Rows(Grid grid, string column) =>
-            string.Join("|", grid.DataTable.Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s));
+        private static long Add(Editor editor, params object[] columnValues) => Save(editor, 0, columnValues);
 
         /// <summary>Etapy "Stan surowy" > "Fundamenty" > "Zbrojenie" i "Wykończenie", po dwa wpisy słowników, cztery wydatki</summary>
         private static void Budowa()

@@ -121,12 +121,7 @@ namespace Galnevex.Tests
 
             browser.TreeLeftTop.Select(new[] { browser.TreeLeftTop.TreeElements.First(e => e.Id == "2024-02") });
             browser.TreeRightTop.Select(new[] { browser.TreeRightTop.TreeElements.First(e => e.Text == "Sklep") });
-            Assert.Equal("4", Rows(browser));
-        }
-
-        private static string Rows(Grid grid)
-        {
-            return string.Join(",", grid.DataTable.Rows.Cast<DataRow>().Select(r => r["ID_WYDATEK"].ToString()).OrderBy(s => s));
+            Assert.Equal("4", TestDataBase.Rows(browser, "ID_WYDATEK"));
         }
     }
 }

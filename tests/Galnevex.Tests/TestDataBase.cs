@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
 using Galnevex.Library.Data;
 using Xunit;
 
@@ -81,6 +83,32 @@ namespace Galnevex.Tests
             main.Connect();
             return main;
         }
+
+        /// <summary>Nowy (id 0) albo zmieniony wpis w edytorze jak w oknie: wartości pól, sprawdzenie pól wymaganych, zapis; zwraca identyfikator</summary>
+        public static long Save(Editor editor, long id, params object[] columnValues)
+        {
+            if (id == 0)
+                editor.Insert();
+            else
+                editor.Update(id);
+            for (int i = 0; i < columnValues.Length; i += 2)
+                editor[(string)columnValues[i]].Value = columnValues[i + 1];
+            Assert.True(editor.Validate(out string message, out _), message);
+            editor.Commit();
+            return editor.Id;
+        }
+
+        /// <summary>Pole wymagane, które zgłasza zapis pustego nowego wpisu</summary>
+        public static string Required(Editor editor)
+        {
+            editor.Insert();
+            Assert.False(editor.Validate(out _, out string column));
+            editor.Rollback();
+            return column;
+        }
+
+        public static string Rows(Grid grid, string column) =>
+            string.Join("|", grid.DataTable.Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s));
 
         /// <summary>
         /// Zamyka poprzednio otwartą bazę (zapisuje i zwalnia ustawienia)
