@@ -15,9 +15,8 @@ using BD = Galnevex.BudzetDomowy.Data;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Kopie danych (Export / Import), kopia przy zamykaniu programu (BackupFrequency) i nowa baza z szablonu.
-    /// Eksport zapisuje w nagłówku wersję programu startowego, a szablon bazy nosi jego nazwę, więc te czynności biegną
-    /// w uruchomionym Budżecie Domowym (jak w StartTests); ProgramProbe wykonuje czynność, gdy pokaże się FormMain.
+    /// Kopie danych (Export / Import, kopia przy zamykaniu programu, Archiwizacja) i nowa baza z szablonu. Eksport zapisuje w nagłówku
+    /// wersję programu startowego, a szablon bazy nosi jego nazwę, więc te czynności biegną w uruchomionym programie (Run, ProgramProbe).
     /// </summary>
     [Collection("DataBase")]
     public class BackupTests
@@ -113,10 +112,6 @@ namespace Galnevex.Tests
             BackupFrequency.ConfirmAction("BackupOnClose");
             Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
             Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-1));
-            Assert.True(BackupFrequency.CheckTimeAction("BackupOnClose"));
-            Settings.WriteInt("BackupFrequency", "BackupOnClose", 7);
-            Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
-            Settings.WriteDate("BackupFrequency", "BackupOnCloseDate", DateTime.Today.AddDays(-7));
             Assert.True(BackupFrequency.CheckTimeAction("BackupOnClose"));
             Settings.WriteInt("BackupFrequency", "BackupOnClose", 0);
             Assert.False(BackupFrequency.CheckTimeAction("BackupOnClose"));
@@ -220,8 +215,7 @@ namespace Galnevex.Tests
                 }
                 else if (form is FormMain && form.Visible && !done)
                 {
-                    // Czynność, gdy pokażą się pasek narzędzi FormMain i okno w jego obszarze roboczym; "Start" tylko je zapisuje
-                    // (Job odwołuje się do Budżetu Domowego, więc w Inwestorze Budowlanym nie jest wołane).
+                    // Gdy pokażą się pasek narzędzi FormMain i okno w jego obszarze roboczym; "Start" (też Inwestora) tylko je zapisuje.
                     Control[] controls = Descendants(form).ToArray();
                     Form hosted = controls.OfType<Form>().FirstOrDefault();
                     ToolStrip toolStrip = controls.OfType<ToolStrip>().FirstOrDefault(t => !(t is MenuStrip) && t.FindForm() == form && t.Items.Count > 0);

@@ -55,9 +55,7 @@ namespace Galnevex.Tests
             Assert.False(new Reminder().Next());
         }
 
-        /// <summary>
-        /// Nowa baza z wydatkami i dochodami około marca 2024 i raport o tytule otwarty dla marca 2024
-        /// </summary>
+        /// <summary>Nowa baza z wydatkami i dochodami około marca 2024 i raport o tytule otwarty dla marca 2024</summary>
         private static BD.ReportsBudzetDomowy OpenMarchReport(string title, int sort, int direction)
         {
             TestDataBase.Open(TestDataBase.BudzetDomowy);

@@ -4,9 +4,7 @@ using Xunit;
 
 namespace Galnevex.Tests
 {
-    /// <summary>
-    /// Sterownik SQLite na prawdziwym pliku przez DataBase, tak jak używa go program (Editor: Insert, pola, Post, Commit).
-    /// </summary>
+    /// <summary>Sterownik SQLite na prawdziwym pliku przez DataBase, tak jak używa go program (Editor: Insert, pola, Post, Commit).</summary>
     [Collection("DataBase")]
     public class DataBaseSQLiteTests
     {

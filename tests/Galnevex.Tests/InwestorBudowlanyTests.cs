@@ -12,7 +12,7 @@ namespace Galnevex.Tests
 {
     /// <summary>
     /// Inwestor budowlany po Main.Connect(): okna paska głównego przez klasy programu, potem reguły: drzewa filtrów z ustawień,
-    /// pytanie o limit etapu, etapy z podetapami. NIP i kody pocztowe z stubs/services.py (test.sh); kalkulator i kursy NBP: ProgramsTests, ServicesTests.
+    /// pytanie o limit etapu. NIP i kody pocztowe z stubs/services.py.
     /// </summary>
     [Collection("DataBase")]
     public class InwestorBudowlanyTests

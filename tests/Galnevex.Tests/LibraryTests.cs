@@ -7,9 +7,7 @@ using Xunit;
 
 namespace Galnevex.Tests
 {
-    /// <summary>
-    /// Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrami drzew.
-    /// </summary>
+    /// <summary>Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrami drzew.</summary>
     [Collection("DataBase")]
     public class LibraryTests
     {

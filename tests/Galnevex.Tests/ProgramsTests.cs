@@ -8,15 +8,11 @@ using IB = Galnevex.InwestorBudowlany.Data;
 
 namespace Galnevex.Tests
 {
-    /// <summary>
-    /// Programy bez okien: kalkulatory przez ValueChanged edytora, reorganizacja bazy, SQL zestawień.
-    /// </summary>
+    /// <summary>Programy bez okien: kalkulatory przez ValueChanged edytora, reorganizacja bazy, SQL zestawień.</summary>
     [Collection("DataBase")]
     public class ProgramsTests
     {
-        /// <summary>
-        /// Wpisuje wartości pól jak okno edytora (każde przypisanie wywołuje ValueChanged)
-        /// </summary>
+        /// <summary>Wpisuje wartości pól jak okno edytora (każde przypisanie wywołuje ValueChanged)</summary>
         private static Editor Fill(Editor editor, params object[] columnValues)
         {
             editor.Open();
@@ -117,9 +113,7 @@ namespace Galnevex.Tests
             Assert.Equal(2, reports.Report.DataTable.Columns.Count);
         }
 
-        /// <summary>
-        /// Otwiera raport o tytule dla marca 2024 i zwraca jego wiersze jako "opis=wartość|..."
-        /// </summary>
+        /// <summary>Otwiera raport o tytule dla marca 2024 i zwraca jego wiersze jako "opis=wartość|..."</summary>
         private static string Report(Reports reports, string title)
         {
             reports.CurrentReportIndex = Array.IndexOf(Reports.ReportsList, title);

@@ -9,8 +9,7 @@ using Xunit;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Usługi zewnętrzne przez zastępczy serwer stubs/services.py, który test.sh uruchamia (HTTP i SMTP na wolnych portach GALNEVEX_HTTP, GALNEVEX_SMTP,
-    /// wiadomości w katalogu ze zmiennej GALNEVEX_MAIL). Dane odpowiedzi: stubs/*.json, stubs/*.csv.
+    /// Usługi zewnętrzne przez zastępczy serwer stubs/services.py z test.sh (porty GALNEVEX_HTTP, GALNEVEX_SMTP, wiadomości w GALNEVEX_MAIL).
     /// </summary>
     [Collection("DataBase")]
     public class ServicesTests

@@ -7,10 +7,8 @@ using Xunit;
 
 namespace Galnevex.Tests
 {
-    // Each program is started through its own Main in a fresh copy of its output folder (BackupTests.Run, job "Start"):
-    // ProgramProbe answers every dialog with Cancel, records the toolbar and the window hosted in FormMain's workspace, then
-    // closes FormMain as a user would. With a connection string (an empty MariaDB database of test.sh) the program runs on
-    // MySQL from connection.xml and makes its tables there.
+    // Each program is started through its own Main (BackupTests.Run, job "Start"); with a connection string (an empty MariaDB
+    // database of test.sh) it runs on MySQL from connection.xml and makes its tables there.
     public class StartTests
     {
         [Theory]

@@ -7,9 +7,7 @@ using Xunit;
 
 namespace Galnevex.Tests
 {
-    /// <summary>
-    /// DataBase jest statyczna: wszystkie klasy testów, które jej używają, należą do tej kolekcji i nie biegną naraz.
-    /// </summary>
+    /// <summary>DataBase jest statyczna: wszystkie klasy testów, które jej używają, należą do tej kolekcji i nie biegną naraz.</summary>
     [CollectionDefinition("DataBase", DisableParallelization = true)]
     public class DataBaseCollection
     {
@@ -24,14 +22,10 @@ namespace Galnevex.Tests
         public const string BudzetDomowy = "002_BudzetDomowy/Galnevex.BudzetDomowy.WinForms/schema.sql";
         public const string InwestorBudowlany = "003_InwestorBudowlanyData/Galnevex.InwestorBudowlany.WinForms/schema.sql";
 
-        /// <summary>
-        /// Adres HTTP zastępczego serwera stubs/services.py, który test.sh uruchamia na wolnym porcie (GALNEVEX_HTTP)
-        /// </summary>
+        /// <summary>Adres HTTP zastępczego serwera stubs/services.py, który test.sh uruchamia na wolnym porcie (GALNEVEX_HTTP)</summary>
         public static string ServicesUrl => "http://localhost:" + Environment.GetEnvironmentVariable("GALNEVEX_HTTP") + "/";
 
-        /// <summary>
-        /// Katalog z Galnevex.slnx
-        /// </summary>
+        /// <summary>Katalog z Galnevex.slnx</summary>
         public static string RootFolder
         {
             get
@@ -43,9 +37,7 @@ namespace Galnevex.Tests
             }
         }
 
-        /// <summary>
-        /// Otwiera nową bazę z Library.sql i schematu programu (BudzetDomowy / InwestorBudowlany); zwraca ścieżkę pliku.
-        /// </summary>
+        /// <summary>Otwiera nową bazę z Library.sql i schematu programu (BudzetDomowy / InwestorBudowlany); zwraca ścieżkę pliku.</summary>
         public static string Open(string schema)
         {
             Close();
@@ -62,9 +54,7 @@ namespace Galnevex.Tests
             return fileName;
         }
 
-        /// <summary>
-        /// Nowa baza Budżetu Domowego po Main.Connect() (reorganizacja, ustawienia, logowanie)
-        /// </summary>
+        /// <summary>Nowa baza Budżetu Domowego po Main.Connect() (reorganizacja, ustawienia, logowanie)</summary>
         public static Galnevex.BudzetDomowy.Data.BudzetDomowy ConnectBudzetDomowy()
         {
             Open(BudzetDomowy);
@@ -73,9 +63,7 @@ namespace Galnevex.Tests
             return main;
         }
 
-        /// <summary>
-        /// Nowa baza Inwestora Budowlanego po Main.Connect()
-        /// </summary>
+        /// <summary>Nowa baza Inwestora Budowlanego po Main.Connect()</summary>
         public static Galnevex.InwestorBudowlany.Data.InwestorBudowlany ConnectInwestorBudowlany()
         {
             Open(InwestorBudowlany);
@@ -110,9 +98,7 @@ namespace Galnevex.Tests
         public static string Rows(Grid grid, string column) =>
             string.Join("|", grid.DataTable.Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s));
 
-        /// <summary>
-        /// Zamyka poprzednio otwartą bazę (zapisuje i zwalnia ustawienia)
-        /// </summary>
+        /// <summary>Zamyka poprzednio otwartą bazę (zapisuje i zwalnia ustawienia)</summary>
         public static void Close()
         {
             if (DataBase.DataBaseDriver != null && DataBase.Active)
