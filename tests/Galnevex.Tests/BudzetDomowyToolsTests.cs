@@ -3,6 +3,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using Galnevex.Library.Data;
+using Galnevex.Library.WebServices;
 using Xunit;
 using BD = Galnevex.BudzetDomowy.Data;
 
@@ -131,6 +132,9 @@ namespace Galnevex.Tests
             Assert.Equal("2024-01-05", Information(browser, "Data"));
             Assert.Equal("005/C/NBP/2024", Information(browser, "Numer tabeli kursowej"));
             Assert.Equal(13, browser.DataTable.Rows.Count);
+            RateC usd = new REST().NBPC(new DateTime(2024, 1, 5)).rates.Single(rate => rate.Code == "USD");
+            DataRow row = browser.DataTable.Select("KOD = 'USD'").Single();
+            Assert.Equal((usd.Bid, usd.Ask), (Utils.ToDecimal(row["KUPNO"]), Utils.ToDecimal(row["SPRZEDAZ"])));
             browser.Options.Single(option => option.Caption == "Nastepny").OnClick(null, EventArgs.Empty);
             Assert.Equal("2024-01-06", Settings.ReadString("Waluty", "Data"));
             Assert.Empty(browser.DataTable.Rows.Cast<DataRow>());
@@ -142,7 +146,7 @@ namespace Galnevex.Tests
             AppDomain domain = BackupTests.Run("Waluty", BackupTests.NewFolder());
             try
             {
-                Assert.Equal("0.0118", domain.GetData("huf"));
+                Assert.Equal("0.0116", domain.GetData("huf"));
             }
             finally
             {

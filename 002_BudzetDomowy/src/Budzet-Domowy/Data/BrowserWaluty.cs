@@ -97,8 +97,8 @@ namespace Galnevex.BudzetDomowy.Data
                     }
                     else
                         row = DataBase.Update("WALUTA", Utils.ToLong(row["ID_WALUTA"]));
-                    row["KUPNO"] = Utils.ToDecimal(waluta.Ask);
-                    row["SPRZEDAZ"] = Utils.ToDecimal(waluta.Bid);
+                    row["KUPNO"] = Utils.ToDecimal(waluta.Bid);
+                    row["SPRZEDAZ"] = Utils.ToDecimal(waluta.Ask);
                     DataBase.Post(row);
                 }
                 SetWhere(10, "");
