@@ -10,7 +10,7 @@ using BD = Galnevex.BudzetDomowy.Data;
 namespace Galnevex.Tests
 {
     /// <summary>
-    /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (Kursy walut NBP) i Konfiguracja przez klasy programu.
+    /// Budżet Domowy: Przypomnienia, Zestawienia, Dodatki (Kursy walut NBP, Kalkulator kredytowy) i Konfiguracja przez klasy programu.
     /// Kursy walut pytają zastępczy serwer stubs/services.py (uruchamia go test.sh na porcie GALNEVEX_HTTP).
     /// </summary>
     [Collection("DataBase")]
@@ -152,6 +152,17 @@ namespace Galnevex.Tests
             {
                 AppDomain.Unload(domain);
             }
+        }
+
+        [Fact]
+        public void KalkulatorKredytowyWithoutInterestSplitsTheLoanIntoEqualInstalments()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            Editor editor = new BD.KalkulatorKredytowy();
+            editor.Open();
+            foreach (var (column, value) in new (string, object)[] { ("KAPITAL", "12000"), ("OPROCENTOWANIE", "0"), ("RODZAJ_RAT", BD.KalkulatorKredytowyRodzajRat.Rowne), ("OKRES", "1") })
+                editor[column].Value = value;
+            Assert.Equal(new[] { 1000m, 1000m, 12000m }, new[] { "RATA_POCZATKOWA", "RATA_KONCOWA", "SUMA_RAT" }.Select(column => Math.Round(editor[column].AsDecimal, 2)));
         }
 
         [Fact]

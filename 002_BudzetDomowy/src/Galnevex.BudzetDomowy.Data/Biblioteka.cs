@@ -318,7 +318,7 @@ namespace Galnevex.BudzetDomowy.Data
                         this["RATA_POCZATKOWA_ODSETKI"].Value = RataOdsetkowa;
                         this["RATA_POCZATKOWA"].Value = Rata;
                     }
-                    else if (i == Miesiace)
+                    if (i == Miesiace)
                     {
                         this["RATA_KONCOWA_KAPITAL"].Value = RataKapitalowa;
                         this["RATA_KONCOWA_ODSETKI"].Value = RataOdsetkowa;
@@ -332,7 +332,7 @@ namespace Galnevex.BudzetDomowy.Data
 
                 try
                 {
-                    Rata = (decimal)((double)Kapital * (((double)MiesieczneOprocentowanie * Math.Pow(1 + (double)MiesieczneOprocentowanie, Miesiace)) / (Math.Pow(1 + (double)MiesieczneOprocentowanie, Miesiace) - 1)));
+                    Rata = MiesieczneOprocentowanie == 0 ? Kapital / Miesiace : (decimal)((double)Kapital * (((double)MiesieczneOprocentowanie * Math.Pow(1 + (double)MiesieczneOprocentowanie, Miesiace)) / (Math.Pow(1 + (double)MiesieczneOprocentowanie, Miesiace) - 1)));
                 }
                 catch (Exception)
                 {
@@ -354,7 +354,7 @@ namespace Galnevex.BudzetDomowy.Data
                         this["RATA_POCZATKOWA_ODSETKI"].Value = RataOdsetkowa;
                         this["RATA_POCZATKOWA"].Value = Rata;
                     }
-                    else if (i == Miesiace)
+                    if (i == Miesiace)
                     {
                         this["RATA_KONCOWA_KAPITAL"].Value = RataKapitalowa;
                         this["RATA_KONCOWA_ODSETKI"].Value = RataOdsetkowa;

@@ -63,7 +63,7 @@ namespace Galnevex.InwestorBudowlany.Data
             this["RATA_POCZATKOWA_ODSETKI"].Value = odsmies;
             this["RATA_POCZATKOWA"].Value = rata;
           }
-          else if (i == iloscrat)
+          if (i == iloscrat)
           {
             this["RATA_KONCOWA_KAPITAL"].Value = kapmies;
             this["RATA_KONCOWA_ODSETKI"].Value = odsmies;
@@ -77,7 +77,7 @@ namespace Galnevex.InwestorBudowlany.Data
 
         try
         {
-          rata = (decimal)((double)kapital * ((double)miesprocent * Math.Pow(1d + (double)miesprocent, (double)iloscrat) / (Math.Pow(1d + (double)miesprocent, (double)iloscrat) - 1)));
+          rata = miesprocent == 0 ? kapital / (decimal)iloscrat : (decimal)((double)kapital * ((double)miesprocent * Math.Pow(1d + (double)miesprocent, (double)iloscrat) / (Math.Pow(1d + (double)miesprocent, (double)iloscrat) - 1)));
         }
         catch (Exception)
         {
@@ -100,7 +100,7 @@ namespace Galnevex.InwestorBudowlany.Data
             this["RATA_POCZATKOWA_ODSETKI"].Value = odsmies;
             this["RATA_POCZATKOWA"].Value = rata;
           }
-          else if (i == iloscrat)
+          if (i == iloscrat)
           {
             this["RATA_KONCOWA_KAPITAL"].Value = kapmies;
             this["RATA_KONCOWA_ODSETKI"].Value = odsmies;
