@@ -419,10 +419,14 @@ namespace Galnevex.BudzetDomowy.Data
                     return false;
                 }
 
-                if (this["ID_KATEGORIA"].AsLong == Utils.ToLong(DataBase.SimpleSelect("ID_KATEGORIA_ID", "KATEGORIA", DataFunctions.WhereEquals("ID_KATEGORIA", this["ID_KATEGORIA_ID"].AsLong), "")))
+                for (long nadrzedna = this["ID_KATEGORIA_ID"].AsLong; nadrzedna != 0; )
                 {
-                    message = "Kategoria nie może wskazywać kategorii podrzędnej względem siebie jako nadrzędnej.";
-                    return false;
+                    nadrzedna = Utils.ToLong(DataBase.SimpleSelect("ID_KATEGORIA_ID", "KATEGORIA", DataFunctions.WhereEquals("ID_KATEGORIA", nadrzedna), ""));
+                    if (this["ID_KATEGORIA"].AsLong == nadrzedna)
+                    {
+                        message = "Kategoria nie może wskazywać kategorii podrzędnej względem siebie jako nadrzędnej.";
+                        return false;
+                    }
                 }
             }
 
