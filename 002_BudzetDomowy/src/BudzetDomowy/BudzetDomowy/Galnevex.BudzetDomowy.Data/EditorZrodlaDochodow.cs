@@ -14,7 +14,7 @@ namespace Galnevex.BudzetDomowy.Data
         {
             this.TableName = "ZRODLO";
             this.DescriptionColumnName = "IDENTYFIKATOR";
-            this.ImageFileName = "wydatkistale.png";
+            this.ImageFileName = "zrodladochodow.png";
             this.AddSection("Dane podstawowe");
             this.AddDataField("Nazwa źródła dochodów", "IDENTYFIKATOR", EditorFieldType.Text, true, 0, "", null);
             this.AddDataField("Opis", "OPIS", EditorFieldType.Memo, true, 0, "", null);
