@@ -84,6 +84,7 @@ namespace Galnevex.WinForms
         private EventDelegate afterOpen;
         private bool settingsSaved;
         private int panelBottomVisibleHeight;
+        private Font fontBold;
 
         public FormBrowser()
         {            
@@ -503,8 +504,7 @@ namespace Galnevex.WinForms
             Settings.WriteUserInt(Name, "TabControl.SelectedIndex", tabControl.SelectedIndex);
 
             if (Browser.IsTreeLeftTop)
-                Settings.WriteUserInt(Name, "SplitterBottom", GetPanelBottomHeightToSave());
-            Settings.WriteUserBool(Name, "IsTreeViewLeftTop", toolStripMenuItemViewShowLeftTop.Checked);
+                Settings.WriteUserBool(Name, "IsTreeViewLeftTop", toolStripMenuItemViewShowLeftTop.Checked);
             if (Browser.IsTreeLeftBottom)
                 Settings.WriteUserBool(Name, "IsTreeViewLeftBottom", toolStripMenuItemViewShowLeftBottom.Checked);
             if (Browser.IsTreeRightTop)
@@ -1174,7 +1174,9 @@ namespace Galnevex.WinForms
                     p = statusStrip.Items.Add(gridInformation.Value, null, DataBaseRenameClick);
                 else
                     p = statusStrip.Items.Add(gridInformation.Value);
-                p.Font = new Font(p.Font.FontFamily, p.Font.Size, FontStyle.Bold);
+                if (fontBold == null)
+                    fontBold = new Font(p.Font.FontFamily, p.Font.Size, FontStyle.Bold);
+                p.Font = fontBold;
                 first = false;
             }
             statusStrip.Visible = !Browser.Informations.IsEmpty;
@@ -1356,6 +1358,7 @@ namespace Galnevex.WinForms
                 Browser.SetInformation();
                 RefreshInformations();
             }
+            form.Dispose();
         }
 
         private void DataBaseAddClick(object sender, EventArgs e)
@@ -1367,6 +1370,7 @@ namespace Galnevex.WinForms
                 FormMessageBox.Information("Firma została utworzona.");
                 AddDataBaseList();
             }
+            form.Dispose();
         }
 
         private void ResizeLabelFilter(object sender, EventArgs e)
@@ -1403,6 +1407,8 @@ namespace Galnevex.WinForms
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing && fontBold != null)
+                fontBold.Dispose();
         }
 
         protected void InitializeComponent()

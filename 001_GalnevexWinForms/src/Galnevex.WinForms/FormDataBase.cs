@@ -82,6 +82,7 @@ namespace Galnevex.WinForms
                 DataBaseManager.CreateDataBasesList();
                 this.FillList(this.listBox.SelectedItem as DataBaseItem);
             }
+            formDataBaseAdd.Dispose();
         }
 
         private void FormDataBaseFormClosed(object sender, FormClosedEventArgs e)

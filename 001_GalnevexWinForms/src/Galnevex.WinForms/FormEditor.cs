@@ -290,6 +290,7 @@ namespace Galnevex.WinForms
                     labelWidth = Math.Max(labelWidth, TextRenderer.MeasureText(editorField.Caption, font).Width + Schemas.Scale(8));
                 }
             }
+            font.Dispose();
 
             return Math.Min(labelWidth, Schemas.Scale(360));
         }

@@ -20,6 +20,7 @@ namespace Galnevex.WinForms {
         private ToolStripMenuItem toolStripMenuItemCopy;
         private ToolStripMenuItem toolStripMenuItemPaste;
         private ToolStripMenuItem toolStripMenuItemViewShowDetails;
+        private Font fontBold;
 
         private System.ComponentModel.IContainer components = null;
 		public ToolStrip toolStrip;
@@ -171,7 +172,8 @@ namespace Galnevex.WinForms {
 				if(informations.ImageFileName!="") statusStrip.Items.Add(informations.Text+":", Schemas.Image(informations.ImageFileName, 16, 16, true));
 				else statusStrip.Items.Add(informations.Text + ":");
 				ToolStripItem item = statusStrip.Items.Add(informations.Value);
-				item.Font = new Font(item.Font.FontFamily, item.Font.Size, FontStyle.Bold);
+				if(fontBold==null) fontBold = new Font(item.Font.FontFamily, item.Font.Size, FontStyle.Bold);
+				item.Font = fontBold;
 				isFirst = false;
 			}
 			statusStrip.Visible = !tree.Informations.IsEmpty;
@@ -282,6 +284,7 @@ namespace Galnevex.WinForms {
 				FormMessageBox.Information("Firma została utworzona.");
 				AddDataBaseList();
 			}
+			formDataBaseAdd.Dispose();
 		}
 
 		private void DataBaseRenameClick(object sender, EventArgs e) {
@@ -292,6 +295,7 @@ namespace Galnevex.WinForms {
 				tree.SetInformation();
 				RefreshInformations();
 			}
+			formDataBaseRename.Dispose();
 		}
 
 		protected override void Dispose(bool disposing) {
@@ -299,6 +303,7 @@ namespace Galnevex.WinForms {
 				components.Dispose();
 			}
 			base.Dispose(disposing);
+			if(disposing && fontBold!=null) fontBold.Dispose();
 		}
 
 		private void InitializeComponent() {
