@@ -144,7 +144,7 @@ namespace Galnevex.WinForms
             AddToolStripMenuSeparator(toolStripMenuItemEdit);
             AddToolStripMenuItem(toolStripMenuItemEdit, "Z&aznacz wszystko", "selectall.png", SelectAllClick, "A, Control");
 
-            toolStripMenuItemType = AddToolStripMenuItem(toolStripMenuItemView, "Rodzaj zestawienia", null, TabPageChange, "");
+            toolStripMenuItemType = AddToolStripMenuItem(toolStripMenuItemView, "Rodzaj zestawienia", null, null, "");
             foreach (var s in (Array)Galnevex.Library.Data.Reports.ReportsList)
             {
                 ToolStripMenuItem i = toolStripMenuItemType.DropDownItems.Add(s.ToString()) as ToolStripMenuItem;
@@ -349,9 +349,12 @@ namespace Galnevex.WinForms
             if (e.RowIndex == -1)
             {
                 Rectangle rectangle = new Rectangle(e.CellBounds.X, e.CellBounds.Y, 1, e.CellBounds.Height);
-                LinearGradientBrush lgb = new LinearGradientBrush(rectangle, Color.White, Color.LightGray, 90);
-                e.Graphics.FillRectangle(lgb, e.CellBounds);
-                e.Graphics.DrawLine(new Pen(Color.FromArgb(190, 190, 190)), rectangle.X - 1, rectangle.Y, rectangle.X - 1, rectangle.Y + rectangle.Height);
+                using (LinearGradientBrush lgb = new LinearGradientBrush(rectangle, Color.White, Color.LightGray, 90))
+                using (Pen pen = new Pen(Color.FromArgb(190, 190, 190)))
+                {
+                    e.Graphics.FillRectangle(lgb, e.CellBounds);
+                    e.Graphics.DrawLine(pen, rectangle.X - 1, rectangle.Y, rectangle.X - 1, rectangle.Y + rectangle.Height);
+                }
                 e.Paint(e.ClipBounds, DataGridViewPaintParts.ContentForeground);
                 e.Handled = true;
             }
@@ -359,8 +362,10 @@ namespace Galnevex.WinForms
             if (e.RowIndex >= 0 && dataGridView.SelectedRows.Count > 0 && e.RowIndex == dataGridView.SelectedRows[0].Index)
             {
                 Rectangle rectangle = new Rectangle(e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width, e.CellBounds.Height);
-                LinearGradientBrush lgb = new LinearGradientBrush(rectangle, Color.FromArgb(55, 165, 255), Color.FromArgb(0, 120, 215), 90);
-                e.Graphics.FillRectangle(lgb, rectangle);
+                using (LinearGradientBrush lgb = new LinearGradientBrush(rectangle, Color.FromArgb(55, 165, 255), Color.FromArgb(0, 120, 215), 90))
+                {
+                    e.Graphics.FillRectangle(lgb, rectangle);
+                }
                 e.Paint(e.ClipBounds, DataGridViewPaintParts.Border | DataGridViewPaintParts.ContentBackground | DataGridViewPaintParts.ContentForeground | DataGridViewPaintParts.ErrorIcon | DataGridViewPaintParts.Focus | DataGridViewPaintParts.SelectionBackground);
                 e.Handled = true;
             }
