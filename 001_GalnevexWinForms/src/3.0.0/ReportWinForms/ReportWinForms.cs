@@ -91,14 +91,20 @@ namespace Galnevex.WinForms
             {
                 if (sign < 0)
                 {
-                    graphics.FillRectangle(new SolidBrush(Color.FromArgb((int)r, (int)g, (int)b)), (int)(left + i + marginLeft), (int)(this.height - marginBottom - zero), 1, (int)(height + 1));
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb((int)r, (int)g, (int)b)))
+                    {
+                        graphics.FillRectangle(brush, (int)(left + i + marginLeft), (int)(this.height - marginBottom - zero), 1, (int)(height + 1));
+                    }
                     r += (rm2 - rm1) / barWidth;
                     g += (gm2 - gm1) / barWidth;
                     b += (bm2 - bm1) / barWidth;
                 }
                 else
                 {
-                    graphics.FillRectangle(new SolidBrush(Color.FromArgb((int)r, (int)g, (int)b)), (int)(left + i + marginLeft), (int)(this.height - height - marginBottom - zero), 1, (int)(height + 1));
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb((int)r, (int)g, (int)b)))
+                    {
+                        graphics.FillRectangle(brush, (int)(left + i + marginLeft), (int)(this.height - height - marginBottom - zero), 1, (int)(height + 1));
+                    }
                     r += (rp2 - rp1) / barWidth;
                     g += (gp2 - gp1) / barWidth;
                     b += (bp2 - bp1) / barWidth;
@@ -116,6 +122,7 @@ namespace Galnevex.WinForms
                 graphics.DrawLine(pen, (int)(left + marginLeft), (int)(this.height - marginBottom - zero - height), (int)(left + marginLeft), (int)(this.height - marginBottom - zero));
                 graphics.DrawLine(pen, (int)(left + marginLeft + barWidth), (int)(this.height - marginBottom - zero - height), (int)(left + marginLeft + barWidth), (int)(this.height - marginBottom - zero));
             }
+            pen.Dispose();
         }
         protected override void DrawHorizontalLabel(double left, double height, string argument, double value)
         {
@@ -172,25 +179,33 @@ namespace Galnevex.WinForms
             double step = (height - marginBottom - marginTop) / 10;
             double n = minValue;
             double m = range / 10;
+            Pen pen = new Pen(Color.FromArgb(138, 138, 138));
+            SolidBrush brush = new SolidBrush(Color.FromArgb(138, 138, 138));
             for (int i = 0; i < 11; i += 2)
             {
                 double y = height - marginBottom - i * step;
                 if (i < 10)
                 {
-                    graphics.DrawLine(new Pen(Color.FromArgb(138, 138, 138)), (int)(marginLeft - 5), (int)(y - step), (int)marginLeft, (int)(y - step));
+                    graphics.DrawLine(pen, (int)(marginLeft - 5), (int)(y - step), (int)marginLeft, (int)(y - step));
                 }
-                graphics.DrawString(n.ToString(), font, new SolidBrush(Color.FromArgb(138, 138, 138)), (int)(marginLeft - graphics.MeasureString(n.ToString(), font).Width - 5), (int)(y - Schemas.TextScale(6)));
+                graphics.DrawString(n.ToString(), font, brush, (int)(marginLeft - graphics.MeasureString(n.ToString(), font).Width - 5), (int)(y - Schemas.TextScale(6)));
                 n += m;
-                graphics.DrawLine(new Pen(Color.FromArgb(138, 138, 138)), (int)(marginLeft - 5), (int)y, (int)marginLeft, (int)y);
+                graphics.DrawLine(pen, (int)(marginLeft - 5), (int)y, (int)marginLeft, (int)y);
                 if (i < 10)
                 {
-                    graphics.DrawString(n.ToString(), font, new SolidBrush(Color.FromArgb(138, 138, 138)), (int)(marginLeft - graphics.MeasureString(n.ToString(), font).Width - 5), (int)(y - step - Schemas.TextScale(6)));
+                    graphics.DrawString(n.ToString(), font, brush, (int)(marginLeft - graphics.MeasureString(n.ToString(), font).Width - 5), (int)(y - step - Schemas.TextScale(6)));
                     n += m;
                 }
             }
             string dateRange = DateBegin.ToString("yyyy-MM-dd") + " - " + DateEnd.ToString("yyyy-MM-dd");
-            graphics.DrawString(Title, new Font("Arial", Schemas.TextScale(12), FontStyle.Bold), new SolidBrush(Color.Black), (int)(width / 2 - graphics.MeasureString(Title, new Font("Arial", Schemas.TextScale(12), FontStyle.Bold)).Width / 2), 20);
-            graphics.DrawString(dateRange, new Font("Arial", Schemas.TextScale(8), FontStyle.Bold), new SolidBrush(Color.Black), (int)(width / 2 - graphics.MeasureString(dateRange, new Font("Arial", Schemas.TextScale(8), FontStyle.Bold)).Width / 2), 20 + (int)graphics.MeasureString(Title, new Font("Arial", Schemas.TextScale(12), FontStyle.Bold)).Height);
+            Font fontTitle = new Font("Arial", Schemas.TextScale(12), FontStyle.Bold);
+            Font fontDate = new Font("Arial", Schemas.TextScale(8), FontStyle.Bold);
+            graphics.DrawString(Title, fontTitle, Brushes.Black, (int)(width / 2 - graphics.MeasureString(Title, fontTitle).Width / 2), 20);
+            graphics.DrawString(dateRange, fontDate, Brushes.Black, (int)(width / 2 - graphics.MeasureString(dateRange, fontDate).Width / 2), 20 + (int)graphics.MeasureString(Title, fontTitle).Height);
+            fontTitle.Dispose();
+            fontDate.Dispose();
+            pen.Dispose();
+            brush.Dispose();
         }
         protected override void DrawGrid()
         {
@@ -218,6 +233,10 @@ namespace Galnevex.WinForms
             this.image = image as Image;
             if (FirstDraw)
             {
+                if (graphics != null)
+                {
+                    graphics.Dispose();
+                }
                 graphics = Graphics.FromImage(this.image);
                 minValue = double.MaxValue;
                 maxValue = double.MinValue;
