@@ -211,6 +211,8 @@ namespace Galnevex.Tests
             {
                 if (form.Modal)
                 {
+                    if (form.DialogResult == DialogResult.None)
+                        Set("modals", AppDomain.CurrentDomain.GetData("modals") + form.Text + "|");
                     form.DialogResult = (string)AppDomain.CurrentDomain.GetData("job") == "Przywroc" ? DialogResult.Yes : DialogResult.Cancel;
                 }
                 else if (form is FormMain && form.Visible && !done)
@@ -283,6 +285,25 @@ namespace Galnevex.Tests
                     window.Show();
                     Set("huf", window.DataGridViewManager.DataGridView.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells["KOD"].Value == "HUF").Cells["KUPNO"].FormattedValue);
                     window.Close();
+                    break;
+                case "Kategorie":
+                    // Okno Kategorie: Dom z podkategorią Prąd (zwiniętą) i tyle kategorii, że drzewo się przewija.
+                    DataBase.Command("INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0), (2, 1, 'Prąd', 0)");
+                    for (int i = 3; i <= 40; i++)
+                        DataBase.Command("INSERT INTO KATEGORIA VALUES (" + i + ", 0, 'Kategoria " + i.ToString("00") + "', 0)");
+                    FormController.ShowInternal(typeof(BD.TreeKategorie), FormController.FormMain);
+                    TreeView treeView = Descendants(FormController.FormMain).OfType<TreeView>().Single(t => t.FindForm() is FormTree);
+                    TreeViewManager manager = (TreeViewManager)treeView.Tag;
+                    manager.Id = 2;
+                    Set("collapsed", manager.Id);
+                    // Kategoria 05, strzałka w dół (jak ją dostaje drzewo: bez menedżera okien SendKeys nie ma dokąd pisać) i Zmień;
+                    // potem Kategoria 10 przewinięta na górę drzewa i Zmień
+                    manager.Id = 5;
+                    typeof(TreeView).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(treeView, new object[] { new KeyEventArgs(Keys.Down) });
+                    manager.UpdateClick(null, EventArgs.Empty);
+                    manager.Id = 10;
+                    treeView.TopNode = treeView.SelectedNode;
+                    manager.UpdateClick(null, EventArgs.Empty);
                     break;
                 case "NewDataBase":
                     // Jak Inne firmy > Dodaj (FormDataBaseAdd.Save), potem wybór firmy z listy (FormView.DataBaseClick).

@@ -8,7 +8,7 @@ using IB = Galnevex.InwestorBudowlany.Data;
 
 namespace Galnevex.Tests
 {
-    /// <summary>Programy bez okien: kalkulatory przez ValueChanged edytora, reorganizacja bazy, SQL zestawień.</summary>
+    /// <summary>Programy bez okien: kalkulatory przez ValueChanged edytora, reorganizacja bazy, SQL zestawień; drzewo okna Kategorie w uruchomionym programie.</summary>
     [Collection("DataBase")]
     public class ProgramsTests
     {
@@ -111,6 +111,21 @@ namespace Galnevex.Tests
             IB.ReportsInwestorBudowlany reports = new IB.ReportsInwestorBudowlany();
             Assert.Equal("", Report(reports, "Procent wydatków wg głównych etapów"));
             Assert.Equal(2, reports.Report.DataTable.Columns.Count);
+        }
+
+        [Fact]
+        public void KategorieTreeSelectsCollapsedNodeAndUpdatesNodeChosenByKeyboardOrScrolledToTop()
+        {
+            AppDomain domain = BackupTests.Run("Kategorie", BackupTests.NewFolder());
+            try
+            {
+                Assert.Equal(2L, domain.GetData("collapsed"));
+                Assert.Contains("|Edycja : \"Kategoria 06\"|Edycja : \"Kategoria 10\"|", (string)domain.GetData("modals"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         /// <summary>Otwiera raport o tytule dla marca 2024 i zwraca jego wiersze jako "opis=wartość|..."</summary>

@@ -158,6 +158,7 @@ namespace Galnevex.WinForms
 			}
 
 			this.treeView.AfterSelect += new TreeViewEventHandler(AfterSelect);
+			this.treeView.BeforeSelect += delegate(object sender, TreeViewCancelEventArgs e) { if (e.Action == TreeViewAction.ByKeyboard) this.clicked = true; }; // wybór strzałkami jak kliknięcie (Mono podaje ByKeyboard tylko w BeforeSelect)
 			this.treeView.AfterExpand += new TreeViewEventHandler(AfterExpand);
 			this.treeView.AfterCollapse += new TreeViewEventHandler(AfterCollapse);
 			this.treeView.DrawNode += new DrawTreeNodeEventHandler(DrawNode);
@@ -204,6 +205,7 @@ namespace Galnevex.WinForms
 			}
 
 			e.Graphics.FillRectangle(brushColor, e.Bounds);
+			brushColor.Dispose();
 
 			Font treeFont = (e.Node.NodeFont ?? treeView.Font);
 
@@ -461,14 +463,11 @@ namespace Galnevex.WinForms
 
 			set
 			{
-				for (TreeNode t = this.treeView.TopNode; t != null; t = t.NextVisibleNode)
+				TreeNode t = FindNodeByTag(this.treeView.Nodes, value.ToString());
+				if (t != null)
 				{
-					if (t.Tag is TreeElement && long.TryParse((t.Tag as TreeElement).Id, out long k) && k == value)
-					{
-						this.tree.Id = value;
-						this.treeView.SelectedNode = t;
-						break;
-					}
+					this.tree.Id = value;
+					this.treeView.SelectedNode = t;
 				}
 
 				if (this.treeView.SelectedNode == null)
@@ -506,7 +505,7 @@ namespace Galnevex.WinForms
 
 		public override void UpdateClick(object sender, EventArgs e)
 		{
-			if (this.treeView.Nodes.Count == 0 || this.treeView.SelectedNode == this.treeView.TopNode || this.tree.IsUpdate == false) return;
+			if (this.treeView.Nodes.Count == 0 || this.treeView.SelectedNode == this.treeView.Nodes[0] || this.tree.IsUpdate == false) return;
 
 			if (UserContext.IsUpdatePermission == false)
 			{
@@ -529,7 +528,7 @@ namespace Galnevex.WinForms
 
 		public override void DeleteClick(object sender, EventArgs e)
 		{
-			if (this.treeView.Nodes.Count == 0 || this.treeView.SelectedNode == this.treeView.TopNode || this.tree.IsDelete == false) return;
+			if (this.treeView.Nodes.Count == 0 || this.treeView.SelectedNode == this.treeView.Nodes[0] || this.tree.IsDelete == false) return;
 
 			if (treeView.Focused == false) return;
 
