@@ -59,6 +59,7 @@ namespace Galnevex.Tests
             try
             {
                 Assert.Equal("Exported", domain.GetData("export"));
+                Assert.Equal("Error", domain.GetData("other"));
                 Assert.Equal("Żywność 99", domain.GetData("changed"));
                 Assert.Equal("Imported", domain.GetData("import"));
                 Assert.Equal("Żywność 45.5,Transport 210|2", domain.GetData("restored"));
@@ -242,6 +243,7 @@ namespace Galnevex.Tests
                     AddTwoExpenses();
                     string fileName = Path.Combine(folder, "kopie", "kopia.zbd");
                     Set("export", new Export().ExportToFile(fileName).ToString());
+                    Set("other", new Export().ExportToFile(Path.Combine(folder, "kopie", "kopia.txt")).ToString());
                     DataBase.Command("DELETE FROM WYDATEK WHERE ID_WYDATEK = 2; UPDATE WYDATEK SET KWOTA = 99 WHERE ID_WYDATEK = 1; INSERT INTO KATEGORIA VALUES (3, 0, 'Rozrywka', 0)");
                     Set("changed", Expenses());
                     // Jak Dane > Import danych (FormView.ImportClick): import i ponowne otwarcie bazy.

@@ -46,10 +46,11 @@ namespace Galnevex.WinForms
                         fs.CopyTo(outputStream);
                     }
                 }
+                fs.Close();
 
                 ms.Seek(0, SeekOrigin.Begin);
 
-                JSONParser jp = new JSONParser(Utils.StreamToString(Internet.Put(Internet.Address + "earchive?action=upload&key=" + License.Code + "&filename=" + Path.GetFileName(fileName) + ".zip&hash=" + hash, ms)));
+                JSONParser jp = new JSONParser(Utils.StreamToString(Internet.Put(Internet.Address + "earchive?action=upload&key=" + License.Code + "&filename=" + Uri.EscapeDataString(Path.GetFileName(fileName) + ".zip") + "&hash=" + hash, ms)));
                 if (Utils.ToInt(jp["Status"]) != 1)
                 {
                     return ExportStatus.Error;
@@ -107,8 +108,8 @@ namespace Galnevex.WinForms
                             File.Delete(tempFile);
                         }
 
-                        System.Diagnostics.Process process = System.Diagnostics.Process.Start("ConnectionConfig.exe", tempFile);
-                        process.WaitForExit();
+                        using (System.Diagnostics.Process process = System.Diagnostics.Process.Start("ConnectionConfig.exe", tempFile))
+                            process.WaitForExit();
 
                         database = File.ReadAllBytes(tempFile);
 
@@ -156,17 +157,23 @@ namespace Galnevex.WinForms
                     // Zamykamy bazę danych.
                     DataBase.Close();
 
-                    System.Diagnostics.Process process = System.Diagnostics.Process.Start("ImportExport.exe", "\"" + DataBase.FileName + "\" \"" + fileName + "\" \"" + Main.Subtitle + "\"");
-                    process.WaitForExit();
-
-                    // Otwieramy bazę danych.
-                    DataBase.Open(DataBase.FileName);
-
-                    if (process.ExitCode != 0)
+                    using (System.Diagnostics.Process process = System.Diagnostics.Process.Start("ImportExport.exe", "\"" + DataBase.FileName + "\" \"" + fileName + "\" \"" + Main.Subtitle + "\""))
                     {
-                        return ExportStatus.Error;
+                        process.WaitForExit();
+
+                        // Otwieramy bazę danych.
+                        DataBase.Open(DataBase.FileName);
+
+                        if (process.ExitCode != 0)
+                        {
+                            return ExportStatus.Error;
+                        }
                     }
                 } 
+                else
+                {
+                    return ExportStatus.Error;
+                }
             }
             catch (Exception)
             {
