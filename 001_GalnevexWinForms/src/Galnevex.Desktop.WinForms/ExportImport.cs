@@ -29,7 +29,7 @@ namespace Galnevex.WinForms
                                 return ExportStatus.DiskFull;
                             }
                         }
-                        File.Copy(dataBaseSQLite.FileName, saveFileDialog.FileName);
+                        File.Copy(dataBaseSQLite.FileName, saveFileDialog.FileName, true);
 
                         return ExportStatus.Exported;
                     }
