@@ -275,7 +275,7 @@ namespace Galnevex.WinForms
                              Parametr("na", Konwersja(nazwa, 80)) +
                              Parametr("vt", ((byte)(PTU[0] - 65)).ToString()) +
                              Parametr("pr", Kwota(cena)) +
-                             Parametr("il", ilosc.ToString("F" + precyzja.ToString())) +
+                             Parametr("il", ilosc.ToString("F" + precyzja.ToString(), System.Globalization.CultureInfo.InvariantCulture)) +
                              Parametr("jm", Konwersja(jm, 4)));
             }
             else
@@ -285,7 +285,7 @@ namespace Galnevex.WinForms
                              Parametr("vt", ((byte)(PTU[0] - 65)).ToString()) +
                              Parametr("pr", Kwota(cena)) +
                              Parametr("rp", Kwota(rabat)) +
-                             Parametr("il", ilosc.ToString("F" + precyzja.ToString())) +
+                             Parametr("il", ilosc.ToString("F" + precyzja.ToString(), System.Globalization.CultureInfo.InvariantCulture)) +
                              Parametr("jm", Konwersja(jm, 4)));
             }
         }
@@ -360,7 +360,7 @@ namespace Galnevex.WinForms
 
         public override bool Stop(decimal wplata, decimal total)
         {
-            var result = Rozkaz("trend", Parametr("to", Kwota(wplata)) + Parametr("fp", Kwota(wplata)) + Parametr("fe", "0"));
+            var result = Rozkaz("trend", Parametr("to", Kwota(total)) + Parametr("fp", Kwota(wplata)) + Parametr("fe", "0"));
             if (result)
             {
                 result = Rozkaz("trftrln", Parametr("id", "30") + Parametr("na", numer));
