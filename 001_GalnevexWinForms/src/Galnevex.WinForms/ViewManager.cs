@@ -312,7 +312,7 @@ namespace Galnevex.WinForms
                     if (view.IsPaste)
                         toolStripMenuItemPaste.Enabled = !Clipboard.IsEmpty;
 
-                    if (view.IsViewSummary && view.DataTable is not null)
+                    if (view is Grid && view.IsViewSummary && view.DataTable is not null)
                         toolStripMenuItemViewSummary.Enabled = buttonsEnabled && view.DataTable.Rows.Count > 0;
 
                     foreach (ToolStripItem toolStripItem in contextMenuStrip.Items)
