@@ -220,8 +220,8 @@ namespace Galnevex.WinForms
         {
             if (!Library.Data.Main.CheckLocked())
             {
-                FormDataBase formDataBase = new FormDataBase(false);
-                formDataBase.ShowDialog();
+                using (FormDataBase formDataBase = new FormDataBase(false))
+                    formDataBase.ShowDialog();
             }
         }
 
@@ -648,7 +648,7 @@ namespace Galnevex.WinForms
             get
             {
                 if (this.panelWorkspace.Controls.Count == 0) return null;
-                return this.panelWorkspace.Controls[this.panelWorkspace.Controls.Count - 1] as FormWindow;
+                return this.panelWorkspace.Controls[0] as FormWindow;
             }
         }
 
