@@ -26,14 +26,17 @@ namespace Galnevex.WinForms
 
         private void ConvertZBD2MDB(String fileName)
         {
-            FileStream fileStreamDest = new FileStream(this.MDBFileName, FileMode.Create);
+            using (FileStream fileStreamDest = new FileStream(this.MDBFileName, FileMode.Create))
+            {
+                using (FileStream fileStreamSource = new FileStream(fileName, FileMode.Open))
+                {
+                    fileStreamSource.Position = 258;
+                    fileStreamSource.CopyTo(fileStreamDest);
+                    fileStreamSource.Close();
+                }
 
-            FileStream fileStreamSource = new FileStream(fileName, FileMode.Open);
-            fileStreamSource.Position = 258;
-            fileStreamSource.CopyTo(fileStreamDest);
-            fileStreamSource.Close();
-
-            fileStreamDest.Close();
+                fileStreamDest.Close();
+            }
         }
 
         private String MDBFileName
@@ -208,6 +211,8 @@ namespace Galnevex.WinForms
                 }
                 catch (Exception)
                 {
+                    if (this.odbc != null)
+                        Close();
                     DataBase.Rollback();
                     result = ImportStatus.Error;
                 }
