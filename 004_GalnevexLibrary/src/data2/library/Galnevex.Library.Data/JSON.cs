@@ -9,12 +9,14 @@ namespace Galnevex.Library.Data {
     private StringBuilder json;
     private bool first;
     private string space;
+    private string end; // Zamknięcie obiektu budowanego przez Add; treść podana lub wczytana jest już pełna
 
     public JSON() {
       json = new StringBuilder();
       json.AppendLine("{");
       space = "\t";
       first = true;
+      end = "}";
     }
 
     public JSON(string content) {
@@ -31,7 +33,7 @@ namespace Galnevex.Library.Data {
 
     public void Open(string name = "") {
       if (!first) {
-        json.Remove(json.Length - 2, 2);
+        json.Remove(json.Length - Environment.NewLine.Length, Environment.NewLine.Length);
         json.AppendLine(",");
       }
       if (name != "")
@@ -44,7 +46,7 @@ namespace Galnevex.Library.Data {
 
     public void OpenTable(string name = "") {
       if (!first) {
-        json.Remove(json.Length - 2, 2);
+        json.Remove(json.Length - Environment.NewLine.Length, Environment.NewLine.Length);
         json.AppendLine(",");
       }
       if (name != "")
@@ -88,17 +90,15 @@ namespace Galnevex.Library.Data {
       if (!required && v == "")
         return;
 
-      if (v == null) {
-        json.AppendLine(space + "\"" + name + "\": null");
-        return;
-      }
-
       if (!first) {
-        json.Remove(json.Length - 2, 2);
+        json.Remove(json.Length - Environment.NewLine.Length, Environment.NewLine.Length);
         json.AppendLine(",");
       }
 
-      json.AppendLine(space + "\"" + name + "\": \"" + v + "\"");
+      if (v == null)
+        json.AppendLine(space + "\"" + name + "\": null");
+      else
+        json.AppendLine(space + "\"" + name + "\": \"" + v.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t") + "\"");
       first = false;
 
     }
@@ -110,6 +110,7 @@ namespace Galnevex.Library.Data {
     public void Load(string fileName) {
       json.Clear();
       json.Append(File.ReadAllText(fileName));
+      end = "";
     }
 
     public Stream ToStream() {
@@ -117,7 +118,7 @@ namespace Galnevex.Library.Data {
     }
 
     public override string ToString() {
-      return json.ToString() + "}";
+      return json.ToString() + end;
     }
 
     public string this[string name] {
@@ -133,8 +134,15 @@ namespace Galnevex.Library.Data {
         if (p < 0)
           return null;
         p++;
-        int e = j.IndexOf("\"", p);
-        return j.Substring(p, e - p);
+        StringBuilder value = new StringBuilder();
+        for (; j[p] != '"'; p++) {
+          if (j[p] == '\\') {
+            p++;
+            value.Append(j[p] == 'n' ? '\n' : j[p] == 'r' ? '\r' : j[p] == 't' ? '\t' : j[p]);
+          } else
+            value.Append(j[p]);
+        }
+        return value.ToString();
       }
     }
 
