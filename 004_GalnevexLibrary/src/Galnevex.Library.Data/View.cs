@@ -97,9 +97,17 @@ namespace Galnevex.Library.Data
         public virtual void Delete()
         {
             DataBase.BeginTransaction();
-            foreach (DataRow dataRow in SelectedRows)
+            try
             {
-                DataBase.DeleteCascade(TableName, Utils.ToLong(dataRow[DataFunctions.Identity(TableName)]));
+                foreach (DataRow dataRow in SelectedRows)
+                {
+                    DataBase.DeleteCascade(TableName, Utils.ToLong(dataRow[DataFunctions.Identity(TableName)]));
+                }
+            }
+            catch
+            {
+                DataBase.Rollback();
+                throw;
             }
             DataBase.Commit();
             AfterDelete();
