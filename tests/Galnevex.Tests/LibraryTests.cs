@@ -1,16 +1,64 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Galnevex.BudzetDomowy.Data;
 using Galnevex.Library.Data;
+using Mono.Data.Sqlite;
 using Xunit;
 
 namespace Galnevex.Tests
 {
-    /// <summary>Biblioteka: warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrami drzew.</summary>
+    /// <summary>Biblioteka: JSON, usuwanie zaznaczonych wpisów, warunki WHERE, walidacja edytora, JSONParser, SQL przeglądarki ze złączeniami i filtrami drzew.</summary>
     [Collection("DataBase")]
     public class LibraryTests
     {
+        [Fact]
+        public void JSONWritesEntriesWithCommasAndQuotesAndReadsThemBackAfterSaveAndLoad()
+        {
+            var json = new JSON();
+            json.Add("nazwa", "Dom \"Pod Lipami\"");
+            json.Add("opis", null);
+            json.Add("adres", "ul. Polna 1\nC:\\Budowa");
+            string text = json.ToString();
+            Assert.Equal("{\"nazwa\": \"Dom \\\"Pod Lipami\\\"\",\"opis\": null,\"adres\": \"ul. Polna 1\\nC:\\\\Budowa\"}", string.Concat(text.Split('\r', '\n', '\t')));
+            Assert.Equal(text, new JSON(text).ToString().TrimEnd());
+
+            string fileName = Path.GetTempFileName();
+            json.Save(fileName);
+            var loaded = new JSON();
+            loaded.Load(fileName);
+            loaded.Save(fileName);
+            Assert.Equal(text, File.ReadAllText(fileName));
+            Assert.Equal("Dom \"Pod Lipami\"", loaded["nazwa"]);
+            Assert.Equal("ul. Polna 1\nC:\\Budowa", loaded["adres"]);
+            File.Delete(fileName);
+        }
+
+        [Fact]
+        public void DeleteRefusedByTheDataBaseLeavesNoTransactionOpenForTheNextDelete()
+        {
+            string fileName = TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command(@"INSERT INTO MIEJSCE (ID_MIEJSCE, IDENTYFIKATOR) VALUES (1, 'Sklep'), (2, 'Apteka');
+                CREATE TRIGGER MIEJSCE_W_UZYCIU BEFORE DELETE ON MIEJSCE WHEN OLD.ID_MIEJSCE = 1 BEGIN SELECT RAISE(ABORT, 'Miejsce w użyciu'); END");
+            var browser = new BrowserMiejscaWydatkow();
+            browser.Open();
+
+            browser.SelectedRows = new Collection<DataRow>(browser.DataTable.Select("ID_MIEJSCE = 1"));
+            Assert.ThrowsAny<Exception>(() => browser.Delete());
+            browser.SelectedRows = new Collection<DataRow>(browser.DataTable.Select("ID_MIEJSCE = 2"));
+            browser.Delete();
+
+            using (var connection = new SqliteConnection("Data Source=" + fileName))
+            using (var command = new SqliteCommand("SELECT group_concat(IDENTYFIKATOR) FROM MIEJSCE", connection))
+            {
+                connection.Open();
+                Assert.Equal("Sklep", command.ExecuteScalar());
+            }
+        }
+
         private static string Ids(string where)
         {
             return string.Join(",", DataFunctions.StringList("ID_KATEGORIA", "KATEGORIA", where, "ID_KATEGORIA"));
