@@ -12,6 +12,8 @@ namespace Galnevex.Library.Printer
         private const float Padding = 0.6f; // Odstęp tekstu od krawędzi komórki [mm]
 
         private Graphics graphics;
+        private Image image;
+        private bool isOwnImage; // Obraz utworzył konstruktor Printer(width, height), więc zwalnia go Dispose
         private float scale; // Liczba pikseli obrazu na milimetr
         private float fontSize;
 
@@ -23,6 +25,7 @@ namespace Galnevex.Library.Printer
         public Printer(int width, int height)
             : this(new Bitmap(width, height), width * 25.4f / 96)
         {
+            isOwnImage = true;
         }
 
         /// <summary>
@@ -32,6 +35,7 @@ namespace Galnevex.Library.Printer
         /// <param name="width">Szerokość strony [mm]</param>
         internal Printer(Image image, float width)
         {
+            this.image = image;
             graphics = Graphics.FromImage(image);
             graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
             graphics.Clear(Color.White);
@@ -111,11 +115,15 @@ namespace Galnevex.Library.Printer
         }
 
         /// <summary>
-        /// Metoda zwalniająca powierzchnię rysowania
+        /// Metoda zwalniająca powierzchnię rysowania (i obraz pomocniczy)
         /// </summary>
         public void Dispose()
         {
             graphics.Dispose();
+            if (isOwnImage)
+            {
+                image.Dispose();
+            }
         }
 
         private Font CreateFont(string fontFamily, float size, TextStyle textStyle)
