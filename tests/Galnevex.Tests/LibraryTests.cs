@@ -169,5 +169,34 @@ namespace Galnevex.Tests
             browser.TreeRightTop.Select(new[] { browser.TreeRightTop.TreeElements.First(e => e.Text == "Sklep") });
             Assert.Equal("4", TestDataBase.Rows(browser, "ID_WYDATEK"));
         }
+
+        private class EditorKontrahentUE : Editor
+        {
+            public EditorKontrahentUE()
+            {
+                AddSection("Dane");
+                AddDataField("Prefiks kraju", "PREFIKS", EditorFieldType.PrefixUE);
+            }
+        }
+
+        [Fact]
+        public void EditorClearsPrefixAndAttachesFileWithoutExtension()
+        {
+            var editor = new EditorKontrahentUE();
+            editor.Open();
+            editor["PREFIKS"].Value = "de";
+            editor["PREFIKS"].Value = null;
+            Assert.True(editor["PREFIKS"].IsNull);
+
+            string fileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(TestDataBase.Open(TestDataBase.BudzetDomowy)), "README");
+            System.IO.File.WriteAllText(fileName, "tekst");
+            var attachment = new EditorAttachment();
+            attachment.Insert();
+            attachment.LoadFromFile("DATA", fileName);
+            attachment.Commit();
+            DataRow row = DataBase.TopSelect("FILENAME, TYPE", "_ATTACHMENT");
+            Assert.Equal("README", row["FILENAME"]);
+            Assert.Equal("", row["TYPE"].ToString());
+        }
     }
 }

@@ -425,7 +425,7 @@ namespace Galnevex.Library.Data
                     }
                     else if (editorFieldType == EditorFieldType.PrefixUE)
                     {
-                        this.value = value.ToString().ToUpper();
+                        this.value = Convert.ToString(value).ToUpper();
                     }
                     else
                     {

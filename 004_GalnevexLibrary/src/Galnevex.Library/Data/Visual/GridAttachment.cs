@@ -33,9 +33,9 @@ namespace Galnevex.Library.Data
                     Process.Start(fileName);
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-
+                Controller.Error("Nie udało się otworzyć załącznika (" + exception.GetBaseException().Message + ").");
             }
         }
     }
@@ -59,7 +59,7 @@ namespace Galnevex.Library.Data
         public override void LoadFromFile(string columnName, string fileName)
         {
             this["FILENAME"].Value = Path.GetFileName(fileName);
-            this["TYPE"].Value = Path.GetExtension(fileName).Substring(1).ToUpper();
+            this["TYPE"].Value = Path.GetExtension(fileName).TrimStart('.').ToUpper();
             this["DATETIME"].Value = File.GetLastWriteTime(fileName).ToString("yyyy-MM-dd");
             this["DATA"].Value = System.IO.File.ReadAllBytes(fileName);
         }
