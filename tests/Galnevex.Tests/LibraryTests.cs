@@ -198,5 +198,32 @@ namespace Galnevex.Tests
             Assert.Equal("README", row["FILENAME"]);
             Assert.Equal("", row["TYPE"].ToString());
         }
+
+        [Fact]
+        public void DataFunctionsWriteNumbersAndDatesAlikeUnderPolishCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
+            try
+            {
+                TestDataBase.Open(TestDataBase.BudzetDomowy);
+                DataBase.Command("INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 100.5), (2, 0, 'Auto', 100)");
+                Assert.Equal("1", Ids(DataFunctions.WhereEquals("LIMIT_WYDATKOW", 100.5f)));
+
+                var table = new DataTable();
+                table.Columns.Add("KWOTA", typeof(decimal));
+                table.Columns.Add("KURS", typeof(double));
+                table.Columns.Add("DATA", typeof(System.DateTime));
+                table.Rows.Add(12m, 4.0, new System.DateTime(2024, 3, 1));
+                table.Rows.Add(12.5m, 4.25, new System.DateTime(2024, 3, 2));
+                Assert.Same(table.Rows[1], DataFunctions.Search(table, "KWOTA", 12.5m));
+                Assert.Same(table.Rows[1], DataFunctions.Search(table, "KURS", 4.25));
+                Assert.Same(table.Rows[1], DataFunctions.Search(table, "DATA", new System.DateTime(2024, 3, 2)));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }

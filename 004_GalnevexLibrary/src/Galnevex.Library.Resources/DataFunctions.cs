@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Galnevex.Library.Data
@@ -141,7 +142,7 @@ namespace Galnevex.Library.Data
 
         public static string WhereEquals(string field, float value)
         {
-            return field + " = " + value.ToString();
+            return field + " = " + value.ToString(CultureInfo.InvariantCulture);
         }
 
         public static string WhereEquals(string field, long value)
@@ -216,8 +217,10 @@ namespace Galnevex.Library.Data
                 else
                     dataRows = dataTable.Select(fieldName + " = " + DataFunctions.Apostrophes(value.ToString().Replace("'", "''")));
             }
+            else if (value is DateTime)
+                dataRows = dataTable.Select(fieldName + " = #" + ((DateTime)value).ToString(CultureInfo.InvariantCulture) + "#");
             else
-                dataRows = dataTable.Select(fieldName + " = " + value.ToString());
+                dataRows = dataTable.Select(fieldName + " = " + Convert.ToString(value, CultureInfo.InvariantCulture));
 
             if (dataRows.Length == 0)
                 return null;
