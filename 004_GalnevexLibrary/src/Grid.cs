@@ -332,11 +332,11 @@ namespace Galnevex.Library.Data
 						if
 						(
 							!gridColumn.Visible &&
-							dataRow[gridColumn.ColumnName] != null &&
-							dataRow[gridColumn.ColumnName].ToString() != "" &&
+							dataRow[gridColumn.AliasName] != null &&
+							dataRow[gridColumn.AliasName].ToString() != "" &&
 							(
 								gridColumn.GridColumnType != GridColumnType.Boolean ||
-								gridColumn.GridColumnType == GridColumnType.Boolean && Utils.ToBool(dataRow[gridColumn.ColumnName])
+								gridColumn.GridColumnType == GridColumnType.Boolean && Utils.ToBool(dataRow[gridColumn.AliasName])
 							)
 						)
 						{

@@ -225,5 +225,44 @@ namespace Galnevex.Tests
                 System.Globalization.CultureInfo.CurrentCulture = culture;
             }
         }
+
+        private class GridWydatkiEtapow : Grid
+        {
+            protected override void Create()
+            {
+                TableName = "WYDATEK";
+                AddColumn("Etap", "NAZWA", "ETAP");
+                AddColumn("Rodzaj", "NAZWA", "RODZAJ");
+                AddColumn("Kwota", "KWOTA", GridColumnType.Currency);
+                AddSum("Suma", "KWOTA");
+                AddSum("Powyżej 100", "KWOTA", "", "KWOTA > 100");
+            }
+        }
+
+        [Fact]
+        public void GridHidesEmptyJoinedColumnsSumsOnTheirConditionAndSavesColumnVisibility()
+        {
+            TestDataBase.Open(TestDataBase.InwestorBudowlany);
+            DataBase.Command(@"INSERT INTO ETAP VALUES (1, 0, 'Fundamenty', 0);
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_ETAP, KWOTA) VALUES (1, '2024-03-01', 1, 1000), (2, '2024-03-02', 1, 50)");
+
+            var grid = new GridWydatkiEtapow { HideUnusedColumns = true };
+            grid.Open();
+            Assert.True(grid["ETAP_NAZWA"].Visible);
+            Assert.False(grid["RODZAJ_NAZWA"].Visible);
+            Assert.Equal(1050m, grid.GridSums[0].Value);
+            Assert.Equal(1000m, grid.GridSums[1].Value);
+
+            GridColumns.RefreshSettings();
+            grid = new GridWydatkiEtapow();
+            grid.LoadSettings();
+            grid.SaveSettings();
+            grid["KWOTA"].Visible = false;
+            grid.SaveSettings();
+            GridColumns.RefreshSettings();
+            grid = new GridWydatkiEtapow();
+            grid.LoadSettings();
+            Assert.False(grid["KWOTA"].Visible);
+        }
     }
 }

@@ -142,7 +142,7 @@ namespace Galnevex.Library.Data {
         
         if (rowsColumn.Length > 0) {
           dataRowColumn = rowsColumn[0];
-          if (Utils.ToDouble(dataRowColumn["WIDTH"]) != gridColumn.Width || Utils.ToInt(dataRowColumn["DISPLAY_INDEX"]) != gridColumn.DisplayIndex) {
+          if (Utils.ToDouble(dataRowColumn["WIDTH"]) != gridColumn.Width || Utils.ToInt(dataRowColumn["DISPLAY_INDEX"]) != gridColumn.DisplayIndex || Utils.ToBool(dataRowColumn["VISIBLE"]) != gridColumn.Visible) {
             if (!transaction) {
               DataBase.BeginTransaction();
               transaction = true;

@@ -41,8 +41,8 @@ namespace Galnevex.Library.Data {
     public void Calculate() {
       foreach (GridSum gridSum in gridSums) {
         string w = DataFunctions.Bracket(where);
-        if (w.Length > 0 && gridSum.Where.Length > 0)
-          w += " AND " + DataFunctions.Bracket(gridSum.Where);
+        if (gridSum.Where.Length > 0)
+          w = DataFunctions.And(w, DataFunctions.Bracket(gridSum.Where));
         gridSum.Value = Utils.ToDecimal(DataFunctions.Function("TOTAL", gridSum.ColumnName, tableName, w));
       }
     }
