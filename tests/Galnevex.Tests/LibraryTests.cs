@@ -264,5 +264,21 @@ namespace Galnevex.Tests
             grid.LoadSettings();
             Assert.False(grid["KWOTA"].Visible);
         }
+
+        [Fact]
+        public void PasteOfACategoryCopiesItsExpensesWithTheirItems()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command(@"INSERT INTO KATEGORIA VALUES (1, 0, 'Dom', 0);
+                INSERT INTO WYDATEK (ID_WYDATEK, DATA, ID_KATEGORIA, OPIS, KWOTA) VALUES (10, '2024-01-05', 1, 'Farba', 100), (11, '2024-01-06', 1, 'Pędzel', 20);
+                INSERT INTO POZYCJA VALUES (20, 10, 'Biała', 60), (21, 10, 'Szara', 40), (22, 11, 'Pędzel', 20)");
+            DataSet dataSet = DataBase.DataSet;
+            dataSet.Relations.Add("KATEGORIA_WYDATEK", dataSet.Tables["KATEGORIA"].Columns["ID_KATEGORIA"], dataSet.Tables["WYDATEK"].Columns["ID_KATEGORIA"], false);
+            dataSet.Relations.Add("WYDATEK_POZYCJA", dataSet.Tables["WYDATEK"].Columns["ID_WYDATEK"], dataSet.Tables["POZYCJA"].Columns["ID_WYDATEK"], false);
+
+            Clipboard.Copy("KATEGORIA", 1);
+            long id = Clipboard.Paste("KATEGORIA", "", 0);
+            Assert.Equal("Biała|Pędzel|Szara", string.Join("|", DataFunctions.StringList("POZYCJA.NAZWA", "POZYCJA JOIN WYDATEK ON WYDATEK.ID_WYDATEK = POZYCJA.ID_WYDATEK", "ID_KATEGORIA = " + id, "POZYCJA.NAZWA")));
+        }
     }
 }

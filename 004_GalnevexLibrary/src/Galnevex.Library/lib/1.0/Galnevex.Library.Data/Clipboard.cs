@@ -55,7 +55,7 @@ namespace Galnevex.Library.Data
                     {
                         foreach (DataRelation dataRelation in dataTableRelation.ChildRelations)
                         {
-                            Clone(dataRelation.ChildTable.TableName, id, true, true, tableName, Utils.ToLong(dataRow2[0]));
+                            Clone(dataRelation.ChildTable.TableName, Utils.ToLong(dataRow1[DataFunctions.Identity(tableName)]), true, true, tableName, Utils.ToLong(dataRow2[0]));
                         }
                     }
                 }

@@ -104,7 +104,8 @@ namespace Galnevex.Library.Data
                 {
                     foreach (DataRelation dataRelation in dataTableRelation.ChildRelations)
                     {
-                        Delete(dataRelation.ChildTable.TableName, DataFunctions.WhereIdentity(tableName, id));
+                        foreach (DataRow dataRow in Select(DataFunctions.Identity(dataRelation.ChildTable.TableName), dataRelation.ChildTable.TableName, DataFunctions.WhereIdentity(tableName, id)).Rows)
+                            DeleteCascade(dataRelation.ChildTable.TableName, Utils.ToLong(dataRow[0]));
                     }
 
                     break;
