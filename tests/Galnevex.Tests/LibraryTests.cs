@@ -280,5 +280,67 @@ namespace Galnevex.Tests
             long id = Clipboard.Paste("KATEGORIA", "", 0);
             Assert.Equal("Biała|Pędzel|Szara", string.Join("|", DataFunctions.StringList("POZYCJA.NAZWA", "POZYCJA JOIN WYDATEK ON WYDATEK.ID_WYDATEK = POZYCJA.ID_WYDATEK", "ID_KATEGORIA = " + id, "POZYCJA.NAZWA")));
         }
+
+        private class KsiegaKwartalna : AccountingView
+        {
+            protected override void Create()
+            {
+                AccountingViewPeriod = AccountingViewPeriod.Quarterly;
+                TableName = "KSIEGA";
+                FilterColumnName = "DATA";
+                AddColumn("Data", "DATA", GridColumnType.Date);
+                base.Create();
+            }
+        }
+
+        private class EditorKsiegiKwartalnej : AccountingEditor
+        {
+            public EditorKsiegiKwartalnej()
+            {
+                TableName = "KSIEGA";
+                AccountingViewPeriod = AccountingViewPeriod.Quarterly;
+                FilterColumnName = "DATA";
+                SortColumnName = "DATA";
+            }
+
+            protected override void Create()
+            {
+                AddSection("Dane");
+                AddDataField("Data", "DATA", EditorFieldType.Date, true);
+                base.Create();
+            }
+        }
+
+        [Fact]
+        public void QuarterlyAccountingShowsTheStoredQuarterAndNumbersItsEntries()
+        {
+            TestDataBase.Open(TestDataBase.BudzetDomowy);
+            DataBase.Command(@"CREATE TABLE _PERIOD (ID__PERIOD INTEGER NOT NULL UNIQUE, TYPE INTEGER, YEAR INTEGER, PERIOD INTEGER, IS_CLOSE INTEGER, PRIMARY KEY(ID__PERIOD));
+                CREATE TABLE KSIEGA (ID_KSIEGA INTEGER NOT NULL UNIQUE, DATA TEXT, LP INTEGER, PRIMARY KEY(ID_KSIEGA));
+                INSERT INTO KSIEGA (ID_KSIEGA, DATA) VALUES (1, '2024-08-01'), (2, '2024-07-05'), (3, '2024-05-01')");
+            DataBase.CreateDataSet();
+            Settings.WriteInt("KSIEGA", "Year", 2024);
+            Settings.WriteInt("KSIEGA", "Month", 7);
+            Settings.WriteInt("KSIEGA", "Quarter", 3);
+
+            var view = new KsiegaKwartalna();
+            view.Open();
+            Assert.Equal("2024-07-05|2024-08-01", TestDataBase.Rows(view, "DATA"));
+
+            TestDataBase.Save(new EditorKsiegiKwartalnej(), 0, "DATA", "2024-09-10");
+            Assert.Equal("2024-05-01=|2024-07-05=1|2024-08-01=2|2024-09-10=3", Numbers());
+
+            view.SortColumn = "DATA";
+            view.SortLocked = true;
+            view.Open();
+            view.SelectedRows = new System.Collections.ObjectModel.Collection<DataRow>(view.DataTable.Select("DATA = '2024-07-05'"));
+            view.Delete();
+            Assert.Equal("2024-05-01=|2024-08-01=1|2024-09-10=2", Numbers());
+        }
+
+        private static string Numbers()
+        {
+            return string.Join("|", DataBase.Select("DATA || '=' || IFNULL(LP, '')", "KSIEGA", "", "DATA").Rows.Cast<DataRow>().Select(r => r[0]));
+        }
     }
 }

@@ -106,12 +106,16 @@ namespace Galnevex.Library.Data
             {
                 renumber.Month(this[filterColumnName].AsDateTime.Year, this[filterColumnName].AsDateTime.Month, "LP", TableName, filterColumnName, SortColumnName, AdditionalCondition);
             }
+            else if (accountingViewPeriod == AccountingViewPeriod.Quarterly)
+            {
+                renumber.Year(this[filterColumnName].AsDateTime.Year, "LP", TableName, filterColumnName, SortColumnName, DataFunctions.And(DataFunctions.WhereIn("CAST(strftime('%m', " + filterColumnName + ") as Integer)", Utils.QuarterToMonths(Utils.MonthToQuarter(this[filterColumnName].AsDateTime.Month))), AdditionalCondition));
+            }
             else if (accountingViewPeriod == AccountingViewPeriod.Yearly)
             {
                 renumber.Year(this[filterColumnName].AsDateTime.Year, "LP", TableName, filterColumnName, SortColumnName, AdditionalCondition);
             }
 
-            Settings.WriteDate(TableName, "Last", DateTime.Now);
+            Settings.WriteDate(TableName, "Last", this[filterColumnName].AsDateTime);
         }
 
         public string SortColumnName

@@ -202,7 +202,14 @@ namespace Galnevex.Library.Data
             if (SortColumn.Length > 0 && SortLocked)
             {
                 Renumber renumber = new Renumber();
-                renumber.Month(Year, month, "LP", TableName, FilterColumnName, SortColumn, Where);
+                if (accountingViewPeriod == AccountingViewPeriod.Quarterly)
+                {
+                    renumber.Year(Year, "LP", TableName, FilterColumnName, SortColumn, Where);
+                }
+                else
+                {
+                    renumber.Month(Year, month, "LP", TableName, FilterColumnName, SortColumn, Where);
+                }
             }
         }
         public override void AfterPaste(long id)
@@ -294,7 +301,7 @@ namespace Galnevex.Library.Data
             {
                 base.TableName = value;
 
-                if (accountingViewPeriod == AccountingViewPeriod.Monthly)
+                if (accountingViewPeriod != AccountingViewPeriod.Yearly)
                 {
                     month = Settings.ReadInt(TableName, "Month", DateTime.Now.Month);
                     quarter = Settings.ReadInt(TableName, "Quarter", Utils.MonthToQuarter(DateTime.Now.Month));
