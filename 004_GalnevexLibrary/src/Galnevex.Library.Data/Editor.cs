@@ -840,7 +840,7 @@ namespace Galnevex.Library.Data
                 switch (editorMode)
                 {
                     case EditorMode.Insert:
-                        if (title != null)
+                        if (title != null && title.Length > 0)
                         {
                             return "Dodawanie " + title;
                         }
@@ -849,7 +849,7 @@ namespace Galnevex.Library.Data
                             return "Dodawanie nowego wpisu";
                         }
                     case EditorMode.InsertLink:
-                        if (title != null)
+                        if (title != null && title.Length > 0)
                         {
                             return "Dodawanie " + title;
                         }
@@ -858,7 +858,7 @@ namespace Galnevex.Library.Data
                             return "Dodawanie nowego wpisu";
                         }
                     case EditorMode.Update:
-                        if (title != null)
+                        if (title != null && title.Length > 0)
                         {
                             if (descriptionColumnName != null && descriptionColumnName.Length > 0)
                             {
@@ -881,7 +881,7 @@ namespace Galnevex.Library.Data
                             }
                         }
                     case EditorMode.View:
-                        if (title != null)
+                        if (title != null && title.Length > 0)
                         {
                             if (descriptionColumnName != null && descriptionColumnName.Length > 0)
                             {
