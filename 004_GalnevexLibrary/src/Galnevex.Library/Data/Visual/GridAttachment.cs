@@ -70,9 +70,16 @@ namespace Galnevex.Library.Data
             {
                 return;
             }
-            string fileName = "temp_" + this["FILENAME"].AsString;
-            System.IO.File.WriteAllBytes(fileName, (byte[])this["DATA"].Value);
-            System.Diagnostics.Process.Start(fileName);
+            try
+            {
+                string fileName = "temp_" + this["FILENAME"].AsString;
+                System.IO.File.WriteAllBytes(fileName, (byte[])this["DATA"].Value);
+                System.Diagnostics.Process.Start(fileName);
+            }
+            catch (Exception exception)
+            {
+                Controller.Error("Nie udało się otworzyć załącznika (" + exception.GetBaseException().Message + ").");
+            }
         }
     }
 }
