@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Threading;
 using Galnevex.Library.Data;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Galnevex.Tests
@@ -13,14 +15,21 @@ namespace Galnevex.Tests
     [Collection("DataBase")]
     public class MySqlTests
     {
-        [Fact]
-        public void InsertPostUpdateSelectDeleteOnMariaDB()
+        /// <summary>Otwiera bazę na MariaDB; tabele ze schematu tworzy tylko w pustej bazie</summary>
+        private static void Open()
         {
             TestDataBase.Close();
             DataBase.DataBaseDriver = new Galnevex.WinForms.DataBaseMySQL();
             DataBase.Open(Environment.GetEnvironmentVariable("GALNEVEX_MYSQL"));
-            DataBase.Command(File.ReadAllText(Path.Combine(TestDataBase.RootFolder, "004_GalnevexLibrary", "Library.sql")) + "\n" + File.ReadAllText(Path.Combine(TestDataBase.RootFolder, TestDataBase.BudzetDomowy)));
+            if (Utils.ToLong(DataBase.DataBaseDriver.SimpleSelect("COUNT(*)", "INFORMATION_SCHEMA.TABLES", "TABLE_SCHEMA = DATABASE()")) == 0)
+                DataBase.Command(File.ReadAllText(Path.Combine(TestDataBase.RootFolder, "004_GalnevexLibrary", "Library.sql")) + "\n" + File.ReadAllText(Path.Combine(TestDataBase.RootFolder, TestDataBase.BudzetDomowy)));
             DataBase.CreateDataSet();
+        }
+
+        [Fact]
+        public void InsertPostUpdateSelectDeleteOnMariaDB()
+        {
+            Open();
             long count = DataFunctions.Count("WYDATEK", "");
 
             DataBase.BeginTransaction();
@@ -56,6 +65,43 @@ namespace Galnevex.Tests
             DataBase.Rollback();
             Assert.Equal(count, DataFunctions.Count("WYDATEK", ""));
 
+            TestDataBase.Close();
+        }
+
+        [Fact]
+        public void FailuresReportedAndConnectionRestoredOnMariaDB()
+        {
+            Open();
+            DataRow dom = DataBase.Insert("KATEGORIA");
+            dom["IDENTYFIKATOR"] = "Dom";
+            DataBase.Post(dom);
+            long id = Utils.ToLong(dom[0]);
+            Assert.ThrowsAny<MySqlException>(() => DataBase.Command("INSERT INTO KATEGORIA (ID_KATEGORIA, IDENTYFIKATOR) VALUES (" + id + ", 'Dom')"));
+
+            // Nowy wiersz spoza tabeli, która ma już wiersze
+            DataRow ogrod = DataBase.Select("*", "KATEGORIA").NewRow();
+            ogrod["IDENTYFIKATOR"] = "Ogród";
+            DataBase.Post(ogrod);
+            Assert.Equal(1L, DataFunctions.Count("KATEGORIA", "IDENTYFIKATOR = 'Ogród'"));
+
+            // Wpis zmieniany w tej chwili przez drugiego użytkownika: zmiana nie jest zapisana (po 3 s czekania na blokadę)
+            using (MySqlConnection other = new MySqlConnection(Environment.GetEnvironmentVariable("GALNEVEX_MYSQL")))
+            {
+                other.Open();
+                MySqlTransaction transaction = other.BeginTransaction();
+                new MySqlCommand("UPDATE KATEGORIA SET LIMIT_WYDATKOW = 1 WHERE ID_KATEGORIA = " + id, other, transaction).ExecuteNonQuery();
+                DataRow update = DataBase.Update("KATEGORIA", id);
+                update["IDENTYFIKATOR"] = "Dom i ogród";
+                Assert.ThrowsAny<MySqlException>(() => DataBase.Post(update));
+                Assert.Equal(DataRowState.Modified, update.RowState);
+                transaction.Rollback();
+            }
+
+            // Serwer zamyka bezczynne połączenie; następne dostaje te same ustawienia
+            DataBase.Command("SET SESSION wait_timeout = 1");
+            Thread.Sleep(2500);
+            Assert.ThrowsAny<Exception>(() => DataBase.Select("SELECT 1"));
+            Assert.Equal(3L, Utils.ToLong(DataBase.DataBaseDriver.SimpleSelect("@@innodb_lock_wait_timeout", "DUAL")));
             TestDataBase.Close();
         }
     }

@@ -55,8 +55,10 @@ namespace Galnevex.WinForms
 		{
 			if (connection == null || connection.State != ConnectionState.Open)
 			{
-				connection = new MySqlConnection(connectionString);
+				if (connection != null) connection.Dispose();
+				connection = new MySqlConnection(connectionString + ";Connection Timeout=30; DefaultCommandTimeout=60; Allow User Variables=True;");
 				connection.Open();
+				Command("SET innodb_lock_wait_timeout = 3");
 			}
 		}
 
@@ -217,6 +219,7 @@ namespace Galnevex.WinForms
 				catch (Exception)
 				{
 					Report(start, "**** LOCKED EXCEPTION ****");
+					throw;
 				}
 			}
 		}
@@ -506,7 +509,7 @@ namespace Galnevex.WinForms
 				update.Connection = connection;
 				update.Transaction = transaction;
 
-				if (dataRow.RowState == DataRowState.Added || dataTable.Rows.Count == 0)
+				if (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || dataTable.Rows.Count == 0)
 				{
 					if (!dataRow.Table.Columns[0].AutoIncrement)
 					{
@@ -544,7 +547,7 @@ namespace Galnevex.WinForms
 							parameters += ", ";
 							valuesCommand += ", ";
 						}
-						if (dataRow.RowState == DataRowState.Added || dataTable.Rows.Count == 0)
+						if (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || dataTable.Rows.Count == 0)
 						{
 							columnNames += dataColumns[i].ColumnName;
 							parameters += "?";
@@ -611,10 +614,6 @@ namespace Galnevex.WinForms
 				{
 					Report(start, command);
 
-					// Errore se non viene fatto aggiornato dataRow, dicendo che risulta aggiornato, ma non nel dataRow.
-					if (!settingTable && dataRow.RowState != DataRowState.Added && dataRow.RowState != DataRowState.Detached)
-						dataRow.AcceptChanges();
-
 					// Verifica che il dato non sia stato modificato
 					if (update.CommandText.IndexOf("UPDATE ") == 0)
 					{
@@ -655,10 +654,14 @@ namespace Galnevex.WinForms
 							}
 						}
 						if (settingTable && !IsTransaction()) dataRow.AcceptChanges();
+
+						// Errore se non viene fatto aggiornato dataRow, dicendo che risulta aggiornato, ma non nel dataRow.
+						if (!settingTable && dataRow.RowState != DataRowState.Added && dataRow.RowState != DataRowState.Detached)
+							dataRow.AcceptChanges();
 					}
 					catch (Exception ex)
 					{
-						if (settingTable) throw;
+						throw;
 					}
 				}
 			}
