@@ -25,7 +25,7 @@ namespace Galnevex.WinForms
 		private MySqlConnection connection;
 		private MySqlTransaction transaction;
 		private int transactionCount;
-		private System.Timers.Timer pinger;
+		private System.Windows.Forms.Timer pinger;
 
 		private bool locked = false;
 		private DateTime timeException;
@@ -43,9 +43,10 @@ namespace Galnevex.WinForms
 			transaction = null;
 			transactionCount = 0;
 
-			pinger = new System.Timers.Timer();
+			// Ping w wątku okna, jak pozostałe polecenia, a nie równocześnie z nimi na tym samym połączeniu
+			pinger = new System.Windows.Forms.Timer();
 			pinger.Interval = 60000;
-			pinger.Elapsed += new System.Timers.ElapsedEventHandler(PingerElapsed);
+			pinger.Tick += new EventHandler(PingerElapsed);
 			pinger.Start();
 
 			this.timeException = DateTime.Now;
@@ -62,7 +63,7 @@ namespace Galnevex.WinForms
 			}
 		}
 
-		private void PingerElapsed(object sender, System.Timers.ElapsedEventArgs e)
+		private void PingerElapsed(object sender, EventArgs e)
 		{
 			Select("SELECT 1");
 		}
@@ -228,7 +229,7 @@ namespace Galnevex.WinForms
 		{
 			query = query.Replace("DATEDIFF('d', ", "DATEDIFF(");
 			query = query.Replace("IIF(", "IF(");
-			query = query.Replace("NOW", "NOW()");
+			query = Regex.Replace(query, @"\bNOW\b(?!\()", "NOW()");
 
 			query = query.Replace("CBOOL(", "(");
 			query = query.Replace("DATEVALUE(", "DATE(");
@@ -263,23 +264,30 @@ namespace Galnevex.WinForms
 			CheckConnection();
 			Wait();
 			query = Translate(query);
-			using (MySqlCommand command = new MySqlCommand(query, connection, transaction))
-			{ 
-			Report(DateTime.Now, command.CommandText);
-			DataTable dataTable = new DataTable();
-				using (MySqlDataReader dataReader = command.ExecuteReader())
-				{
-					dataTable.Load(dataReader);
-					dataTable.TableName = DataFunctions.TableName(query);
-					dataReader.Close();
+			try
+			{
+				using (MySqlCommand command = new MySqlCommand(query, connection, transaction))
+				{ 
+				Report(DateTime.Now, command.CommandText);
+				DataTable dataTable = new DataTable();
+					using (MySqlDataReader dataReader = command.ExecuteReader())
+					{
+						dataTable.Load(dataReader);
+						dataTable.TableName = DataFunctions.TableName(query);
+						dataReader.Close();
 
-					Finish();
+						Finish();
 
-					if (string.Equals(dataTable.TableName, "_SETTING", StringComparison.OrdinalIgnoreCase))
-						SetAutoIncrement(dataTable);
+						if (string.Equals(dataTable.TableName, "_SETTING", StringComparison.OrdinalIgnoreCase))
+							SetAutoIncrement(dataTable);
 
-					return dataTable;
+						return dataTable;
+					}
 				}
+			}
+			finally
+			{
+				Finish();
 			}
 		}
 
@@ -325,13 +333,19 @@ namespace Galnevex.WinForms
 			sql += " LIMIT 1";
 
 			sql = Translate(sql);
-			using (MySqlCommand command = new MySqlCommand(sql, connection, transaction))
+			try
 			{
-				Report(DateTime.Now, command.CommandText);
-				object result = command.ExecuteScalar();
-				Finish();
+				using (MySqlCommand command = new MySqlCommand(sql, connection, transaction))
+				{
+					Report(DateTime.Now, command.CommandText);
+					object result = command.ExecuteScalar();
 
-				return result;
+					return result;
+				}
+			}
+			finally
+			{
+				Finish();
 			}
 		}
 
@@ -436,9 +450,9 @@ namespace Galnevex.WinForms
 				insert.CommandText = "INSERT INTO " + dataTable.TableName + " (" + columnNames + ") VALUES (" + values + ")";
 				command = "INSERT INTO " + dataTable.TableName + " (" + columnNames + ") VALUES (" + command + ")";
 
+				insert.ExecuteNonQuery();
 				dataTable.Rows.Add(dataRow);
 				dataRow.AcceptChanges();
-				insert.ExecuteNonQuery();
 
 				if (dataRow.Table.Columns[0].AutoIncrement)
 				{
