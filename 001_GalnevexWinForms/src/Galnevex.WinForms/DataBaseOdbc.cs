@@ -92,7 +92,11 @@ namespace Galnevex.WinForms
 
 					Report(start, "**** BEGIN TRANSACTION ****");
 				}
-				catch (Exception) { }
+				catch (Exception)
+				{
+					transactionCount--;
+					throw;
+				}
 			}
 		}
 
@@ -279,8 +283,8 @@ namespace Galnevex.WinForms
 
 				simpleLogSql = "INSERT INTO " + dataTable.TableName + " (" + sqlFields + ") VALUES (" + simpleLogSql + ")";
 
-				dataTable.Rows.Add(dataRow);
 				command.ExecuteNonQuery();
+				dataTable.Rows.Add(dataRow);
 
 				command.Parameters.Clear();
 			}
@@ -344,7 +348,7 @@ namespace Galnevex.WinForms
 				command.Connection = this.connection;
 				command.Transaction = this.transaction;
 
-				int start_index = (dataRow.RowState == DataRowState.Added || table.Rows.Count == 0) ? (dataRow.Table.Columns[0].AutoIncrement ? 1 : 0) : 1;
+				int start_index = (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || table.Rows.Count == 0) ? (dataRow.Table.Columns[0].AutoIncrement ? 1 : 0) : 1;
 
 
 				bool modified = false;
@@ -374,7 +378,7 @@ namespace Galnevex.WinForms
 						simpleLogSql += ", ";
 					}
 
-					if (dataRow.RowState == DataRowState.Added || table.Rows.Count == 0)
+					if (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || table.Rows.Count == 0)
 					{
 						sqlFields += collection[index].ColumnName;
 						sqlValues += "?";
