@@ -216,6 +216,7 @@ namespace Galnevex.WinForms
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 			}
 			transactionCount++;
@@ -372,12 +373,19 @@ namespace Galnevex.WinForms
 			}
 
 			OleDbCommand command = new OleDbCommand(query, connection, transaction);
-			object result = command.ExecuteScalar();
-			Report(start, command.CommandText);
-			command.Dispose();
-			command = null;
+			object result;
+			try
+			{
+				result = command.ExecuteScalar();
+				Report(start, command.CommandText);
+			}
+			finally
+			{
+				command.Dispose();
+				command = null;
 
-			Finish();
+				Finish();
+			}
 
 			return result;
 		}
@@ -490,9 +498,9 @@ namespace Galnevex.WinForms
 
 				values_report = "INSERT INTO " + dataTable.TableName + " (" + fields + ") VALUES (" + values_report + ")";
 
+				command.ExecuteNonQuery();
 				dataTable.Rows.Add(dataRow);
 				dataRow.AcceptChanges();
-				command.ExecuteNonQuery();
 				command.Parameters.Clear();
 			}
 
@@ -557,7 +565,7 @@ namespace Galnevex.WinForms
 				string debug = "";
 
 				int column = 1;
-				if (dataRow.RowState == DataRowState.Added || (dataTable.Rows.Count == 0))
+				if (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || (dataTable.Rows.Count == 0))
 				{
 					if (dataRow.Table.TableName == "_ATTACHMENT")
 					{
@@ -591,7 +599,7 @@ namespace Galnevex.WinForms
 							report += ", ";
 						}
 
-						if (dataRow.RowState == DataRowState.Added || dataTable.Rows.Count == 0)
+						if (dataRow.RowState == DataRowState.Added || dataRow.RowState == DataRowState.Detached || dataTable.Rows.Count == 0)
 						{
 							fields += "`" + dataColumns[index].ColumnName + "`";
 							values += "?";
@@ -679,13 +687,13 @@ namespace Galnevex.WinForms
 
 				if (happen_changed)
 				{
+					command.ExecuteNonQuery();
+					command.Parameters.Clear();
+
 					if (dataRow.RowState != DataRowState.Added && dataRow.RowState != DataRowState.Detached)
 					{
 						dataRow.AcceptChanges();
 					}
-
-					command.ExecuteNonQuery();
-					command.Parameters.Clear();
 
 					Report(start, debug);
 				}
