@@ -89,9 +89,9 @@ namespace Galnevex.WinForms
 
 		public override void BeginTransaction()
 		{
-			transactionCount++;
-			if (transactionCount == 1)
+			if (transactionCount == 0)
 				this.transaction = this.connection.BeginTransaction();
+			transactionCount++;
 		}
 
 		public override void Commit()
@@ -246,8 +246,8 @@ namespace Galnevex.WinForms
 
 				command.CommandText = "INSERT INTO " + dataTable.TableName + " (" + sqlFields + ") VALUES (" + sqlParameters + ")";
 
-				dataTable.Rows.Add(dataRow);
 				command.ExecuteNonQuery();
+				dataTable.Rows.Add(dataRow);
 			}
 
 			if (collection[0].AutoIncrement)
