@@ -120,7 +120,7 @@ namespace Galnevex.Tests
             try
             {
                 Assert.Equal(2L, domain.GetData("collapsed"));
-                Assert.Contains("|Edycja : \"Kategoria 06\"|Edycja : \"Kategoria 10\"|", (string)domain.GetData("modals"));
+                Assert.Contains("|Edycja: \"Kategoria 06\"|Edycja: \"Kategoria 10\"|", (string)domain.GetData("modals"));
             }
             finally
             {
