@@ -41,8 +41,8 @@ namespace Galnevex.Tests
             DataRow usd = DataBase.TopSelect("*", "WALUTA", DataFunctions.WhereEquals("KOD", "USD"));
             RateC rate = new REST().NBPC(Wednesday.AddDays(1)).rates.Single(r => r.Code == "USD");
             Assert.Equal("dolar amerykański", usd["NAZWA"]);
-            Assert.Equal(rate.Ask, Utils.ToDecimal(usd["KUPNO"]));
-            Assert.Equal(rate.Bid, Utils.ToDecimal(usd["SPRZEDAZ"]));
+            Assert.Equal(rate.Bid, Utils.ToDecimal(usd["KUPNO"]));
+            Assert.Equal(rate.Ask, Utils.ToDecimal(usd["SPRZEDAZ"]));
         }
 
         [Fact]

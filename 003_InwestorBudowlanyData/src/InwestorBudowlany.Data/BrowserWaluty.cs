@@ -72,8 +72,8 @@ namespace Galnevex.InwestorBudowlany.Data
             ROW = DataBase.Update("WALUTA", Utils.ToLong(ROW["ID_WALUTA"]));
           }
 
-          ROW["KUPNO"] = Utils.ToDecimal(POZYCJA.Ask);
-          ROW["SPRZEDAZ"] = Utils.ToDecimal(POZYCJA.Bid);
+          ROW["KUPNO"] = Utils.ToDecimal(POZYCJA.Bid);
+          ROW["SPRZEDAZ"] = Utils.ToDecimal(POZYCJA.Ask);
           DataBase.Post(ROW);
         }
 
