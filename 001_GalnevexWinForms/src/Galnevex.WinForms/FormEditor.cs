@@ -143,7 +143,16 @@ namespace Galnevex.WinForms
                 return;
             }
 
-            this.editor.Commit();
+            try
+            {
+                this.editor.Commit();
+            }
+            catch (Exception exception)
+            {
+                // Zapis odrzucony przez bazę (np. blokada wiersza): komunikat, okno zostaje otwarte ze zmianami
+                FormMessageBox.Error("Nie udało się zapisać wpisu (" + exception.GetBaseException().Message + ").");
+                return;
+            }
             if (this.editor.EditorMode != EditorMode.Commited)
             {
                 return;
