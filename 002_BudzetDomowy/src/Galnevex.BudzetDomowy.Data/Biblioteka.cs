@@ -89,8 +89,8 @@ namespace Galnevex.BudzetDomowy.Data
         protected override void SetDefaultSettings()
         {
             Settings.SetDefault("Aplikacja", "Waluta", "zł");
-            Settings.SetDefault("Wydatki", "PodpowiadanieDat", 2);
-            Settings.SetDefault("Dochody", "PodpowiadanieDat", 1);
+            Settings.SetDefault("Wydatki", "PodpowiadanieDat", PodpowiadanieDat.Ostatnia);
+            Settings.SetDefault("Dochody", "PodpowiadanieDat", PodpowiadanieDat.Aktualna);
         }
 
         public override IEnumerable<Editor> StartEditors()
@@ -157,7 +157,7 @@ namespace Galnevex.BudzetDomowy.Data
 
         protected override void SetDefault()
         {
-            if (Settings.ReadInt("Dochody", "PodpowiadanieDat", 0) == 1)
+            if (Settings.ReadInt("Dochody", "PodpowiadanieDat", 0) == PodpowiadanieDat.Aktualna)
             {
                 this["DATA"].Value = Now;
             }

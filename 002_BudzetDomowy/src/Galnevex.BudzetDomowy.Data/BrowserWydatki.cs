@@ -120,7 +120,7 @@ namespace Galnevex.BudzetDomowy.Data
                     this["KWOTA"].Value = row["KWOTA"];
                 }
             }
-            else if (Settings.ReadInt("Wydatki", "PodpowiadanieDat") == 1)
+            else if (Settings.ReadInt("Wydatki", "PodpowiadanieDat") == PodpowiadanieDat.Aktualna)
                 this["DATA"].Value = Now;
         }
 

@@ -33,16 +33,16 @@ namespace Galnevex.BudzetDomowy.Data
         /// </summary>
         public DataListWydatkiStaleCzestotliwosc()
         {
-            this.Add(new DataFieldListItem(1, "Jednorazowo"));
-            this.Add(new DataFieldListItem(2, "Codziennie"));
-            this.Add(new DataFieldListItem(3, "Co tydzień"));
-            this.Add(new DataFieldListItem(4, "Co dwa tygodnie"));
-            this.Add(new DataFieldListItem(5, "Co miesiąc"));
-            this.Add(new DataFieldListItem(6, "Co dwa miesiące"));
-            this.Add(new DataFieldListItem(7, "Co kwartał"));
-            this.Add(new DataFieldListItem(8, "Co pół roku"));
-            this.Add(new DataFieldListItem(9, "Co rok"));
-            this.Add(new DataFieldListItem(10, "Co dwa lata"));
+            this.Add(new DataFieldListItem(Jednorazowo, "Jednorazowo"));
+            this.Add(new DataFieldListItem(Codziennie, "Codziennie"));
+            this.Add(new DataFieldListItem(Tydzien, "Co tydzień"));
+            this.Add(new DataFieldListItem(DwaTygodnie, "Co dwa tygodnie"));
+            this.Add(new DataFieldListItem(Miesiac, "Co miesiąc"));
+            this.Add(new DataFieldListItem(DwaMiesiace, "Co dwa miesiące"));
+            this.Add(new DataFieldListItem(Kwartal, "Co kwartał"));
+            this.Add(new DataFieldListItem(PolRoku, "Co pół roku"));
+            this.Add(new DataFieldListItem(Rok, "Co rok"));
+            this.Add(new DataFieldListItem(DwaLata, "Co dwa lata"));
         }
         #endregion
     }
