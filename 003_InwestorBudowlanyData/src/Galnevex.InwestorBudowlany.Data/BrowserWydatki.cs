@@ -27,88 +27,88 @@ namespace Galnevex.InwestorBudowlany.Data
 
             switch (Settings.ReadInt("Wydatki", "LeftTop"))
             {
-                case 1:
+                case DrzewaFiltrow.Data:
                     SetLeftTopTreeDate("Daty", "DATA", "WYDATEK");
                     break;
-                case 2:
+                case DrzewaFiltrow.Etap:
                     SetLeftTopTreeCategory("Etapy budowy", "NAZWA", "ETAP", "", "", "etapy.png", typeof(EditorEtapy));
                     break;
-                case 3:
+                case DrzewaFiltrow.Rodzaj:
                     SetLeftTopTreeList("Rodzaje opłat", "NAZWA", "RODZAJ", "", "", "formyzaplaty.png", typeof(EditorRodzajeOplat));
                     break;
-                case 4:
+                case DrzewaFiltrow.DostawcaWykonawca:
                     SetLeftTopTreeList("Dostawcy lub wykonawcy", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", "", "", "dostawcywykonawcy.png", typeof(EditorDostawcyWykonawcy));
                     break;
-                case 5:
+                case DrzewaFiltrow.Platnosc:
                     SetLeftTopTreeList("Formy zapłaty", "NAZWA", "PLATNOSC", "", "", "formyzaplaty.png", typeof(EditorFormyZaplaty));
                     break;
-                case 6:
+                case DrzewaFiltrow.Status:
                     SetLeftTopTreeList("Statusy", "NAZWA", "STATUS", "", "", "statusy.png", typeof(EditorStatusy));
                     break;
             }
 
             switch (Settings.ReadInt("Wydatki", "LeftBottom"))
             {
-                case 1:
+                case DrzewaFiltrow.Data:
                     SetLeftBottomTreeDate("Daty", "DATA", "WYDATEK");
                     break;
-                case 2:
+                case DrzewaFiltrow.Etap:
                     SetLeftBottomTreeCategory("Etapy budowy", "NAZWA", "ETAP", "", "", "etapy.png", typeof(EditorEtapy));
                     break;
-                case 3:
+                case DrzewaFiltrow.Rodzaj:
                     SetLeftBottomTreeList("Rodzaje opłat", "NAZWA", "RODZAJ", "", "", "formyzaplaty.png", typeof(EditorRodzajeOplat));
                     break;
-                case 4:
+                case DrzewaFiltrow.DostawcaWykonawca:
                     SetLeftBottomTreeList("Dostawcy lub wykonawcy", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", "", "", "dostawcywykonawcy.png", typeof(EditorDostawcyWykonawcy));
                     break;
-                case 5:
+                case DrzewaFiltrow.Platnosc:
                     SetLeftBottomTreeList("Formy zapłaty", "NAZWA", "PLATNOSC", "", "", "formyzaplaty.png", typeof(EditorFormyZaplaty));
                     break;
-                case 6:
+                case DrzewaFiltrow.Status:
                     SetLeftBottomTreeList("Statusy", "NAZWA", "STATUS", "", "", "statusy.png", typeof(EditorStatusy));
                     break;
             }
 
             switch (Settings.ReadInt("Wydatki", "RightTop"))
             {
-                case 1:
+                case DrzewaFiltrow.Data:
                     SetRightTopTreeDate("Daty", "DATA", "WYDATEK");
                     break;
-                case 2:
+                case DrzewaFiltrow.Etap:
                     SetRightTopTreeCategory("Etapy budowy", "NAZWA", "ETAP", "", "", "etapy.png", typeof(EditorEtapy));
                     break;
-                case 3:
+                case DrzewaFiltrow.Rodzaj:
                     SetRightTopTreeList("Rodzaje opłat", "NAZWA", "RODZAJ", "", "", "formyzaplaty.png", typeof(EditorRodzajeOplat));
                     break;
-                case 4:
+                case DrzewaFiltrow.DostawcaWykonawca:
                     SetRightTopTreeList("Dostawcy lub wykonawcy", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", "", "", "dostawcywykonawcy.png", typeof(EditorDostawcyWykonawcy));
                     break;
-                case 5:
+                case DrzewaFiltrow.Platnosc:
                     SetRightTopTreeList("Formy zapłaty", "NAZWA", "PLATNOSC", "", "", "formyzaplaty.png", typeof(EditorFormyZaplaty));
                     break;
-                case 6:
+                case DrzewaFiltrow.Status:
                     SetRightTopTreeList("Statusy", "NAZWA", "STATUS", "", "", "statusy.png", typeof(EditorStatusy));
                     break;
             }
 
             switch (Settings.ReadInt("Wydatki", "RightBottom"))
             {
-                case 1:
+                case DrzewaFiltrow.Data:
                     SetRightBottomTreeDate("Daty", "DATA", "WYDATEK");
                     break;
-                case 2:
+                case DrzewaFiltrow.Etap:
                     SetRightBottomTreeCategory("Etapy budowy", "NAZWA", "ETAP", "", "", "etapy.png", typeof(EditorEtapy));
                     break;
-                case 3:
+                case DrzewaFiltrow.Rodzaj:
                     SetRightBottomTreeList("Rodzaje opłat", "NAZWA", "RODZAJ", "", "", "formyzaplaty.png", typeof(EditorRodzajeOplat));
                     break;
-                case 4:
+                case DrzewaFiltrow.DostawcaWykonawca:
                     SetRightBottomTreeList("Dostawcy lub wykonawcy", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", "", "", "dostawcywykonawcy.png", typeof(EditorDostawcyWykonawcy));
                     break;
-                case 5:
+                case DrzewaFiltrow.Platnosc:
                     SetRightBottomTreeList("Formy zapłaty", "NAZWA", "PLATNOSC", "", "", "formyzaplaty.png", typeof(EditorFormyZaplaty));
                     break;
-                case 6:
+                case DrzewaFiltrow.Status:
                     SetRightBottomTreeList("Statusy", "NAZWA", "STATUS", "", "", "statusy.png", typeof(EditorStatusy));
                     break;
             }

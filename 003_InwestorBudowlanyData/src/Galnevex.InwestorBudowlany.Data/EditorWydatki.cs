@@ -32,7 +32,7 @@ namespace Galnevex.InwestorBudowlany.Data
 
         protected override void SetDefault()
         {
-            if (Settings.ReadInt("Wydatki", "PodpowiadanieDat") == 1)
+            if (Settings.ReadInt("Wydatki", "PodpowiadanieDat") == PodpowiadanieDat.Aktualna)
             {
                 this["DATA"].Value = Now;
             }
