@@ -46,7 +46,7 @@ namespace Galnevex.InwestorBudowlany.Data
 
       if (this["RODZAJ_RAT"].AsInt == KalkulatorKredytowyRodzajRat.Malejace)
       {
-        decimal kapmies = kapital / (decimal)iloscrat;
+        decimal kapmies = kapital / iloscrat;
 
         for (int i = 1; i <= iloscrat; i++)
         {
@@ -77,7 +77,7 @@ namespace Galnevex.InwestorBudowlany.Data
 
         try
         {
-          rata = miesprocent == 0 ? kapital / (decimal)iloscrat : (decimal)((double)kapital * ((double)miesprocent * Math.Pow(1d + (double)miesprocent, (double)iloscrat) / (Math.Pow(1d + (double)miesprocent, (double)iloscrat) - 1)));
+          rata = miesprocent == 0 ? kapital / iloscrat : (decimal)((double)kapital * ((double)miesprocent * Math.Pow(1d + (double)miesprocent, iloscrat) / (Math.Pow(1d + (double)miesprocent, iloscrat) - 1)));
         }
         catch (Exception)
         {
