@@ -2,7 +2,7 @@ namespace Galnevex.Library.Data
 {
     public class Device
     {
-        public static bool IsDestkop
+        public static bool IsDesktop
         {
             get
             {
@@ -14,7 +14,7 @@ namespace Galnevex.Library.Data
         {
             get
             {
-                return !IsDestkop;
+                return !IsDesktop;
             }
         }
 
