@@ -81,11 +81,11 @@ namespace Galnevex.Library.Data
 
         public static void SetNames(
             string singulars,
-            string plurars
+            string plurals
             )
         {
             DataBaseManager.singulars = singulars;
-            DataBaseManager.plurars = plurars;
+            DataBaseManager.plurals = plurals;
         }
 
         public static DataBaseItem[] DataBaseItems
@@ -147,13 +147,13 @@ namespace Galnevex.Library.Data
 
         }
 
-        public static string GetPlurarDataName(int instance, bool toLower)
+        public static string GetPluralDataName(int instance, bool toLower)
         {
-            string[] plurarDataNames = plurars.Split(',');
+            string[] pluralDataNames = plurals.Split(',');
             if (toLower)
-                return plurarDataNames[instance - 1].Trim().ToLower();
+                return pluralDataNames[instance - 1].Trim().ToLower();
             else
-                return plurarDataNames[instance - 1].Trim();
+                return pluralDataNames[instance - 1].Trim();
         }
 
         /// Ilość baz danych
@@ -211,7 +211,7 @@ namespace Galnevex.Library.Data
         }
 
         private static string singulars = "Baza danych, Bazy danych, Bazie danych, Bazę danych, Bazą danych, Bazie danych";
-        private static string plurars = "Bazy danych, Baz danych, Bazom danych, Bazy danych, Bazami danych, Bazach danych";
+        private static string plurals = "Bazy danych, Baz danych, Bazom danych, Bazy danych, Bazami danych, Bazach danych";
 
         private static string imageFileName = "database.png";
 
