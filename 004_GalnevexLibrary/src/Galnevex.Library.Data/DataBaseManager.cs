@@ -100,13 +100,13 @@ namespace Galnevex.Library.Data
         {
             get
             {
-                DateTime maxDataTime = new DateTime(2000, 1, 1);
+                DateTime maxDateTime = new DateTime(2000, 1, 1);
                 DataBaseItem selectedDataBaseItem = null;
                 foreach(DataBaseItem dataBaseItem in dataBaseItems)
                 {
-                    if(dataBaseItem.DateTime > maxDataTime)
+                    if(dataBaseItem.DateTime > maxDateTime)
                     {
-                        maxDataTime = dataBaseItem.DateTime;
+                        maxDateTime = dataBaseItem.DateTime;
                         selectedDataBaseItem = dataBaseItem;
                     }
                 }
@@ -200,11 +200,11 @@ namespace Galnevex.Library.Data
                 if (dataBaseEngine == DataBaseEngine.MySQL)
                     return connectionString;
 
-                string[] aNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
+                string[] fileNames = Directory.GetFiles(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "*.db");
 
-                foreach (string aName in aNames)
-                    if (aName != TemplateFileName)
-                        return aName;
+                foreach (string fileName in fileNames)
+                    if (fileName != TemplateFileName)
+                        return fileName;
 
                 return "";
             }
