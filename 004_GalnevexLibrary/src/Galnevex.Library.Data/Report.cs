@@ -31,26 +31,26 @@ namespace Galnevex.Library.Data
 
         public void Open()
         {
-            string tmp = query;
-            tmp = tmp.Replace("%BEGIN_DATE%", "'" + dateBegin.ToString("yyyy-MM-dd") + "'");
-            tmp = tmp.Replace("%END_DATE%", "'" + dateEnd.ToString("yyyy-MM-dd") + "'");
+            string sql = query;
+            sql = sql.Replace("%BEGIN_DATE%", "'" + dateBegin.ToString("yyyy-MM-dd") + "'");
+            sql = sql.Replace("%END_DATE%", "'" + dateEnd.ToString("yyyy-MM-dd") + "'");
             if (sort == 0)
             {
-                tmp += " ORDER BY 1";
+                sql += " ORDER BY 1";
             }
             else
             {
-                tmp += " ORDER BY 2";
+                sql += " ORDER BY 2";
             }
             if (direction == 0)
             {
-                tmp += " ASC";
+                sql += " ASC";
             }
             else
             {
-                tmp += " DESC";
+                sql += " DESC";
             }
-            dataTable = DataBase.Select(tmp);
+            dataTable = DataBase.Select(sql);
             FirstDraw = true;
         }
 
