@@ -60,12 +60,12 @@ namespace Galnevex.Library.Data
                 }
                 for (int y = minYear; y <= maxYear; y++)
                 {
-                    Options yo = new Options();
+                    Options yearOptions = new Options();
                     if (accountingViewPeriod == AccountingViewPeriod.Monthly)
                     {
                         for (int m = 1; m <= 12; m++)
                         {
-                            yo.Add((sender, e) =>
+                            yearOptions.Add((sender, e) =>
                              {
                                  DateTime date = Utils.ToDateTime((sender as Option).Tag);
                                  Year = date.Year;
@@ -79,7 +79,7 @@ namespace Galnevex.Library.Data
                     {
                         for (int q = 1; q <= 4; q++)
                         {
-                            yo.Add((sender, e) =>
+                            yearOptions.Add((sender, e) =>
                             {
                                 DateTime date = Utils.ToDateTime((sender as Option).Tag);
                                 Year = date.Year;
@@ -89,7 +89,7 @@ namespace Galnevex.Library.Data
                             }, Utils.ToQuarterString(q)).Tag = new DateTime(y, Utils.QuarterToMonth(q), 1);
                         }
                     }
-                    optionsPeriod.Add(yo, y.ToString());
+                    optionsPeriod.Add(yearOptions, y.ToString());
                 }
                 if (accountingViewPeriod == AccountingViewPeriod.Monthly)
                 {
@@ -179,17 +179,17 @@ namespace Galnevex.Library.Data
                 }
             }
 
-            var s = Year.ToString();
+            var yearText = Year.ToString();
 
             foreach (Option y in optionsPeriod)
             {
-                y.Check = (y.Text == s);
+                y.Check = (y.Text == yearText);
                 if (y.IsOptions)
                 {
                     foreach (Option m in y.Options)
                     {
                         var dt = Utils.ToDateTime(m.Tag);
-                        m.Check = (y.Text == s && dt.Month == Month);
+                        m.Check = (y.Text == yearText && dt.Month == Month);
                     }
                 }
             }
