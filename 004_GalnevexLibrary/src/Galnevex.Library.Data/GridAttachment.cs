@@ -25,11 +25,11 @@ namespace Galnevex.Library.Data
         {
             try
             {
-                var data = DataBase.TopSelect("*", TableName, DataFunctions.WhereIdentity(TableName, Id), "", "");
-                if (data != null && data["DATA"] != null)
+                var dataRow = DataBase.TopSelect("*", TableName, DataFunctions.WhereIdentity(TableName, Id), "", "");
+                if (dataRow != null && dataRow["DATA"] != null)
                 {
-                    string fileName = "temp_" + data["FILENAME"].ToString();
-                    System.IO.File.WriteAllBytes(fileName, (byte[])data["DATA"]);
+                    string fileName = "temp_" + dataRow["FILENAME"].ToString();
+                    System.IO.File.WriteAllBytes(fileName, (byte[])dataRow["DATA"]);
                     Process.Start(fileName);
                 }
             }
