@@ -8,19 +8,19 @@ namespace Galnevex.WinForms
 {
     public class Report: Galnevex.Library.Data.Report
     {
-        double rp1 = 133;
-        double rp2 = 97;
-        double gp1 = 193;
-        double gp2 = 164;
-        double bp1 = 52;
-        double bp2 = 11;
-        double rm1 = 225;
-        double rm2 = 195;
-        double gm1;
-        double gm2;
-        double bm1;
-        double bm2;
-        double d = 0.8;
+        double redPositiveStart = 133;
+        double redPositiveEnd = 97;
+        double greenPositiveStart = 193;
+        double greenPositiveEnd = 164;
+        double bluePositiveStart = 52;
+        double bluePositiveEnd = 11;
+        double redNegativeStart = 225;
+        double redNegativeEnd = 195;
+        double greenNegativeStart;
+        double greenNegativeEnd;
+        double blueNegativeStart;
+        double blueNegativeEnd;
+        double shade = 0.8;
         double marginTop;
         double marginBottom = 200;
         double marginLeft = 60;
@@ -75,17 +75,17 @@ namespace Galnevex.WinForms
             Pen pen;
             if (sign < 0)
             {
-                r = rm1;
-                g = gm1;
-                b = bm1;
-                pen = new Pen(Color.FromArgb((int)(rm2 * d), (int)(gm2 * d), (int)(bm2 * d)));
+                r = redNegativeStart;
+                g = greenNegativeStart;
+                b = blueNegativeStart;
+                pen = new Pen(Color.FromArgb((int)(redNegativeEnd * shade), (int)(greenNegativeEnd * shade), (int)(blueNegativeEnd * shade)));
             }
             else
             {
-                r = rp1;
-                g = gp1;
-                b = bp1;
-                pen = new Pen(Color.FromArgb((int)(rp2 * d), (int)(gp2 * d), (int)(bp2 * d)));
+                r = redPositiveStart;
+                g = greenPositiveStart;
+                b = bluePositiveStart;
+                pen = new Pen(Color.FromArgb((int)(redPositiveEnd * shade), (int)(greenPositiveEnd * shade), (int)(bluePositiveEnd * shade)));
             }
             for (int i = 0; i < barWidth; i++)
             {
@@ -95,9 +95,9 @@ namespace Galnevex.WinForms
                     {
                         graphics.FillRectangle(brush, (int)(left + i + marginLeft), (int)(this.height - marginBottom - zero), 1, (int)(height + 1));
                     }
-                    r += (rm2 - rm1) / barWidth;
-                    g += (gm2 - gm1) / barWidth;
-                    b += (bm2 - bm1) / barWidth;
+                    r += (redNegativeEnd - redNegativeStart) / barWidth;
+                    g += (greenNegativeEnd - greenNegativeStart) / barWidth;
+                    b += (blueNegativeEnd - blueNegativeStart) / barWidth;
                 }
                 else
                 {
@@ -105,9 +105,9 @@ namespace Galnevex.WinForms
                     {
                         graphics.FillRectangle(brush, (int)(left + i + marginLeft), (int)(this.height - height - marginBottom - zero), 1, (int)(height + 1));
                     }
-                    r += (rp2 - rp1) / barWidth;
-                    g += (gp2 - gp1) / barWidth;
-                    b += (bp2 - bp1) / barWidth;
+                    r += (redPositiveEnd - redPositiveStart) / barWidth;
+                    g += (greenPositiveEnd - greenPositiveStart) / barWidth;
+                    b += (bluePositiveEnd - bluePositiveStart) / barWidth;
                 }
             }
             if (sign < 0)
@@ -127,9 +127,9 @@ namespace Galnevex.WinForms
         protected override void DrawHorizontalLabel(double left, double height, string argument, double value)
         {
             int width = (int)graphics.MeasureString(value.ToString("N2"), font).Width;
-            int heights = (int)graphics.MeasureString(value.ToString("N2"), font).Height;
+            int textHeight = (int)graphics.MeasureString(value.ToString("N2"), font).Height;
 
-            double flagY = this.height - height - marginBottom - heights - 4 - 10 - zero;
+            double flagY = this.height - height - marginBottom - textHeight - 4 - 10 - zero;
             if (flagY < marginTop)
             {
                 flagY = (int)(marginTop - flagY) + 1;
@@ -140,24 +140,24 @@ namespace Galnevex.WinForms
             }
             if (value < 0)
             {
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255)), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - zero - marginBottom - heights - 4 - 10), width + 10, heights + 4);
-                graphics.DrawRectangle(new Pen(Color.FromArgb((int)(rm2 * d), (int)(gm2 * d), (int)(bm2 * d))), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - zero - marginBottom - heights - 4 - 10), width + 10, heights + 4);
-                graphics.DrawLine(new Pen(Color.FromArgb((int)(rm2 * d), (int)(gm2 * d), (int)(bm2 * d))), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - zero - 10), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - zero));
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255)), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - zero - marginBottom - textHeight - 4 - 10), width + 10, textHeight + 4);
+                graphics.DrawRectangle(new Pen(Color.FromArgb((int)(redNegativeEnd * shade), (int)(greenNegativeEnd * shade), (int)(blueNegativeEnd * shade))), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - zero - marginBottom - textHeight - 4 - 10), width + 10, textHeight + 4);
+                graphics.DrawLine(new Pen(Color.FromArgb((int)(redNegativeEnd * shade), (int)(greenNegativeEnd * shade), (int)(blueNegativeEnd * shade))), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - zero - 10), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - zero));
             }
             else
             {
-                graphics.DrawLine(new Pen(Color.FromArgb((int)(rp2 * d), (int)(gp2 * d), (int)(bp2 * d))), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - height - 10 - zero), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - height - zero));
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255)), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - height - marginBottom - heights - 4 - 10 - zero + flagY), width + 10, heights + 4);
-                graphics.DrawRectangle(new Pen(Color.FromArgb((int)(rp2 * d), (int)(gp2 * d), (int)(bp2 * d))), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - height - marginBottom - heights - 4 - 10 - zero + flagY), width + 10, heights + 4);
+                graphics.DrawLine(new Pen(Color.FromArgb((int)(redPositiveEnd * shade), (int)(greenPositiveEnd * shade), (int)(bluePositiveEnd * shade))), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - height - 10 - zero), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom - height - zero));
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255)), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - height - marginBottom - textHeight - 4 - 10 - zero + flagY), width + 10, textHeight + 4);
+                graphics.DrawRectangle(new Pen(Color.FromArgb((int)(redPositiveEnd * shade), (int)(greenPositiveEnd * shade), (int)(bluePositiveEnd * shade))), (int)(marginLeft + left + barWidth / 2 - width / 2 - 5), (int)(this.height - height - marginBottom - textHeight - 4 - 10 - zero + flagY), width + 10, textHeight + 4);
             }
             graphics.DrawLine(new Pen(Color.FromArgb(138, 138, 138)), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom), (int)(marginLeft + left + barWidth / 2), (int)(this.height - marginBottom + 10));
             if (value < 0)
             {
-                graphics.DrawString(value.ToString("N2"), font, new SolidBrush(Color.FromArgb((int)(rm2 * d), (int)(gm2 * d), (int)(bm2 * d))), (int)(marginLeft + left + barWidth / 2 - width / 2), (int)(this.height - marginBottom - zero - heights - 2 - 10));
+                graphics.DrawString(value.ToString("N2"), font, new SolidBrush(Color.FromArgb((int)(redNegativeEnd * shade), (int)(greenNegativeEnd * shade), (int)(blueNegativeEnd * shade))), (int)(marginLeft + left + barWidth / 2 - width / 2), (int)(this.height - marginBottom - zero - textHeight - 2 - 10));
             }
             else
             {
-                graphics.DrawString(value.ToString("N2"), font, new SolidBrush(Color.FromArgb((int)(rp2 * d), (int)(gp2 * d), (int)(bp2 * d))), (int)(marginLeft + left + barWidth / 2 - width / 2), (int)(this.height - marginBottom - height - heights - 2 - 10 - zero + flagY));
+                graphics.DrawString(value.ToString("N2"), font, new SolidBrush(Color.FromArgb((int)(redPositiveEnd * shade), (int)(greenPositiveEnd * shade), (int)(bluePositiveEnd * shade))), (int)(marginLeft + left + barWidth / 2 - width / 2), (int)(this.height - marginBottom - height - textHeight - 2 - 10 - zero + flagY));
             }
             StringFormat format = new StringFormat();
             int labelHeight = (int)graphics.MeasureString(argument, font).Height;
@@ -378,8 +378,8 @@ namespace Galnevex.WinForms
             if (DataTable == null || DataTable.Rows.Count == 0)
             {
                 string message = "Brak danych spełniających wybrane kryteria.";
-                SizeF canSize = graphics.MeasureString(message, new Font("Arial", Schemas.TextScale(12)));
-                graphics.DrawString(message, new Font("Arial", Schemas.TextScale(12)), new SolidBrush(Color.Red), (int)(this.width / 2 - canSize.Width / 2), (int)(this.height / 2 - canSize.Height / 2) - 30);
+                SizeF messageSize = graphics.MeasureString(message, new Font("Arial", Schemas.TextScale(12)));
+                graphics.DrawString(message, new Font("Arial", Schemas.TextScale(12)), new SolidBrush(Color.Red), (int)(this.width / 2 - messageSize.Width / 2), (int)(this.height / 2 - messageSize.Height / 2) - 30);
                 return;
             }
             double scrollMax = (barWidth + barSpace) * DataTable.Rows.Count - (this.width - marginLeft - marginRight) + barSpace / 2;
