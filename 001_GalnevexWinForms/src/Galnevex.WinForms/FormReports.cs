@@ -69,16 +69,16 @@ namespace Galnevex.WinForms
 
             locked = true;
 
-            ContextMenuStrip cms1 = new ContextMenuStrip();
-            AddToolStripMenuItem(cms1, "Kopiuj", "copy.png", CopyToClipboardClick, "Control, C");
-            AddToolStripSeparator(cms1);
-            AddToolStripMenuItem(cms1, "Zaznacz wszystko", "selectall.png", SelectAllClick, "Control, A");
-            dataGridView.ContextMenuStrip = cms1;
+            ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
+            AddToolStripMenuItem(contextMenuStrip, "Kopiuj", "copy.png", CopyToClipboardClick, "Control, C");
+            AddToolStripSeparator(contextMenuStrip);
+            AddToolStripMenuItem(contextMenuStrip, "Zaznacz wszystko", "selectall.png", SelectAllClick, "Control, A");
+            dataGridView.ContextMenuStrip = contextMenuStrip;
 
-            cms1 = new ContextMenuStrip();
-            AddToolStripMenuItem(cms1, "Zapisz grafikę do...", "save.png", SaveToFileClick, "");
-            AddToolStripMenuItem(cms1, "Kopiuj grafikę do schowka", "copy.png", CopyToClipboardClick, "");
-            pictureBox.ContextMenuStrip = cms1;
+            contextMenuStrip = new ContextMenuStrip();
+            AddToolStripMenuItem(contextMenuStrip, "Zapisz grafikę do...", "save.png", SaveToFileClick, "");
+            AddToolStripMenuItem(contextMenuStrip, "Kopiuj grafikę do schowka", "copy.png", CopyToClipboardClick, "");
+            pictureBox.ContextMenuStrip = contextMenuStrip;
         }
 
         protected override void LoadSettings()
@@ -145,13 +145,13 @@ namespace Galnevex.WinForms
             AddToolStripMenuItem(toolStripMenuItemEdit, "Z&aznacz wszystko", "selectall.png", SelectAllClick, "A, Control");
 
             toolStripMenuItemType = AddToolStripMenuItem(toolStripMenuItemView, "Rodzaj zestawienia", null, null, "");
-            foreach (var s in (Array)Galnevex.Library.Data.Reports.ReportsList)
+            foreach (var reportTitle in Galnevex.Library.Data.Reports.ReportsList)
             {
-                ToolStripMenuItem i = toolStripMenuItemType.DropDownItems.Add(s.ToString()) as ToolStripMenuItem;
-                i.CheckOnClick = true;
-                i.Checked = toolStripMenuItemType.DropDownItems.Count - 1 == reports.CurrentReportIndex;
-                i.Tag = toolStripMenuItemType.DropDownItems.Count - 1;
-                i.Click += ToolStripMenuItemTypeChanged;
+                ToolStripMenuItem toolStripMenuItem = toolStripMenuItemType.DropDownItems.Add(reportTitle.ToString()) as ToolStripMenuItem;
+                toolStripMenuItem.CheckOnClick = true;
+                toolStripMenuItem.Checked = toolStripMenuItemType.DropDownItems.Count - 1 == reports.CurrentReportIndex;
+                toolStripMenuItem.Tag = toolStripMenuItemType.DropDownItems.Count - 1;
+                toolStripMenuItem.Click += ToolStripMenuItemTypeChanged;
             }
 
             AddToolStripMenuSeparator(toolStripMenuItemView);
@@ -197,9 +197,9 @@ namespace Galnevex.WinForms
 
         private void ToolStripMenuItemTypeChanged(object sender, EventArgs e)
         {
-            foreach (ToolStripMenuItem i in toolStripMenuItemType.DropDownItems)
+            foreach (ToolStripMenuItem toolStripMenuItem in toolStripMenuItemType.DropDownItems)
             {
-                i.Checked = sender == i;
+                toolStripMenuItem.Checked = sender == toolStripMenuItem;
             }
 
             toolStripComboBoxType.SelectedIndex = (int)(sender as ToolStripMenuItem).Tag;
@@ -312,17 +312,17 @@ namespace Galnevex.WinForms
 
         private void FormReportsResize(object sender, EventArgs e)
         {
-            int i = 0;
+            int itemsWidth = 0;
 
             foreach (ToolStripItem item in toolStripSmall.Items)
             {
                 if (item != toolStripComboBoxType)
                 {
-                    i += item.Width;
+                    itemsWidth += item.Width;
                 }
             }
 
-            int w = toolStripSmall.Width - i - 30;
+            int w = toolStripSmall.Width - itemsWidth - 30;
 
             if (w > 450)
             {
@@ -504,30 +504,30 @@ namespace Galnevex.WinForms
 
         private void CopyClick(object sender, EventArgs e)
         {
-            string s = "";
+            string text = "";
 
-            s += dataGridView.Columns[0].HeaderText;
-            s += "\t";
-            s += dataGridView.Columns[1].HeaderText;
-            s += "\r\n";
+            text += dataGridView.Columns[0].HeaderText;
+            text += "\t";
+            text += dataGridView.Columns[1].HeaderText;
+            text += "\r\n";
 
             for (int i = 0; i < dataGridView.SelectedRows.Count; i++)
             {
                 if (dataGridView.SelectedRows[i].Cells[0].Value is DateTime)
                 {
-                    s += Library.Data.Utils.ToDateString(dataGridView.SelectedRows[i].Cells[0].Value);
+                    text += Library.Data.Utils.ToDateString(dataGridView.SelectedRows[i].Cells[0].Value);
                 }
                 else
                 {
-                    s += dataGridView.SelectedRows[i].Cells[0].Value?.ToString();
+                    text += dataGridView.SelectedRows[i].Cells[0].Value?.ToString();
                 }
 
-                s += "\t";
-                s += Library.Data.Utils.ToDoubleStringDot(dataGridView.SelectedRows[i].Cells[1].Value, 2).Replace(".", ",");
-                s += "\r\n";
+                text += "\t";
+                text += Library.Data.Utils.ToDoubleStringDot(dataGridView.SelectedRows[i].Cells[1].Value, 2).Replace(".", ",");
+                text += "\r\n";
             }
 
-            Clipboard.SetText(s);
+            Clipboard.SetText(text);
         }
 
         private void SelectAllClick(object sender, EventArgs e)
@@ -551,16 +551,16 @@ namespace Galnevex.WinForms
 
         private void SaveToFileClick(object sender, EventArgs e)
         {
-            string s = Library.Data.Controller.SaveFileBox("Zapisz wykres", "Portable Network Graphics (*.png)|*.png|Joint Photographic Experts Group (*.jpg)|*.jpg|Graphics Interchange Format (*.gif)|*.gif|Bitmap (*.bmp)|*.bmp", "png", reports.Title);
+            string fileName = Library.Data.Controller.SaveFileBox("Zapisz wykres", "Portable Network Graphics (*.png)|*.png|Joint Photographic Experts Group (*.jpg)|*.jpg|Graphics Interchange Format (*.gif)|*.gif|Bitmap (*.bmp)|*.bmp", "png", reports.Title);
 
-            if (!string.IsNullOrEmpty(s))
+            if (!string.IsNullOrEmpty(fileName))
             {
-                switch (Path.GetExtension(s).ToLower())
+                switch (Path.GetExtension(fileName).ToLower())
                 {
-                    case ".png": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Png); break;
-                    case ".jpg": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Jpeg); break;
-                    case ".gif": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Gif); break;
-                    case ".bmp": pictureBox.Image.Save(s, System.Drawing.Imaging.ImageFormat.Bmp); break;
+                    case ".png": pictureBox.Image.Save(fileName, System.Drawing.Imaging.ImageFormat.Png); break;
+                    case ".jpg": pictureBox.Image.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg); break;
+                    case ".gif": pictureBox.Image.Save(fileName, System.Drawing.Imaging.ImageFormat.Gif); break;
+                    case ".bmp": pictureBox.Image.Save(fileName, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     default: Library.Data.Controller.Error("Nieobsługiwany format."); break;
                 }
             }
