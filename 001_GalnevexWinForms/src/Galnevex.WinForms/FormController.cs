@@ -154,22 +154,22 @@ namespace Galnevex.WinForms
                 option.OnClick(option, e);
         }
 
-        public static void MenuStripOpened(ToolStripItemCollection toolStrips)
+        public static void MenuStripOpened(ToolStripItemCollection toolStripItems)
         {
-            if (toolStrips == null)
+            if (toolStripItems == null)
                 return;
 
-            for (int i = 0; i < toolStrips.Count; i++)
+            for (int i = 0; i < toolStripItems.Count; i++)
             {
-                if (toolStrips[i] is ToolStripMenuItem)
+                if (toolStripItems[i] is ToolStripMenuItem)
                 {
-                    ToolStripMenuItem tsmi = toolStrips[i] as ToolStripMenuItem;
-                    if (tsmi.Tag is Option)
+                    ToolStripMenuItem toolStripMenuItem = toolStripItems[i] as ToolStripMenuItem;
+                    if (toolStripMenuItem.Tag is Option)
                     {
-                        Option option = tsmi.Tag as Option;
-                        tsmi.Text = option.Text;
-                        tsmi.Checked = option.Check;
-                        FormController.MenuStripOpened(tsmi.DropDownItems);
+                        Option option = toolStripMenuItem.Tag as Option;
+                        toolStripMenuItem.Text = option.Text;
+                        toolStripMenuItem.Checked = option.Check;
+                        FormController.MenuStripOpened(toolStripMenuItem.DropDownItems);
                     }
                 }
             }
