@@ -361,9 +361,9 @@ namespace Galnevex.WinForms
         public void StopTimer(string message = "")
         {
             if (message != "")
-                MessageBox.Show(message + "\r\nCzas: " + ((DateTime.Now.Ticks - startTimer) / 10000).ToString("F0"));
+                MessageBox.Show(message + "\r\nCzas: " + ((DateTime.Now.Ticks - startTimer) / TimeSpan.TicksPerMillisecond).ToString("F0"));
             else
-                MessageBox.Show("Czas: " + ((DateTime.Now.Ticks - startTimer) / 10000).ToString("F0"));
+                MessageBox.Show("Czas: " + ((DateTime.Now.Ticks - startTimer) / TimeSpan.TicksPerMillisecond).ToString("F0"));
         }
     }
 }
