@@ -47,15 +47,15 @@ namespace Galnevex.WinForms
 			}
 
 			string key = imageFileName + "_" + scaledWidth.ToString() + "x" + scaledHeight.ToString();
-			Image image0;
+			Image image;
 
-			if (!resizedImageCache.TryGetValue(key, out image0))
+			if (!resizedImageCache.TryGetValue(key, out image))
 			{
-				image0 = ResizeImage(Image(imageFileName), scaledWidth, scaledHeight);
-				resizedImageCache[key] = image0;
+				image = ResizeImage(Image(imageFileName), scaledWidth, scaledHeight);
+				resizedImageCache[key] = image;
 			}
 
-			return image0;
+			return image;
 		}
 
 		public static Font GetFont(float size = 8.25f)
@@ -129,7 +129,7 @@ namespace Galnevex.WinForms
 			this.tree.OnOpen = OnOpen;
 			this.treeView = treeView;
 			this.clicked = false;
-			this.parent = FormController.GetWindowParent(treeView) as FormWindow;
+			this.parent = FormController.GetWindowParent(treeView);
 			CreateTreeView();
 		}
 
@@ -239,7 +239,7 @@ namespace Galnevex.WinForms
 
 				tree.Select(selectedTreeElements);
 
-				if (long.TryParse(treeElement.Id, out long tag))
+				if (long.TryParse(treeElement.Id, out _))
 				{
 					tree.Id = treeElement.Id.ToLong();
 				}
@@ -463,11 +463,11 @@ namespace Galnevex.WinForms
 
 			set
 			{
-				TreeNode t = FindNodeByTag(this.treeView.Nodes, value.ToString());
-				if (t != null)
+				TreeNode node = FindNodeByTag(this.treeView.Nodes, value.ToString());
+				if (node != null)
 				{
 					this.tree.Id = value;
-					this.treeView.SelectedNode = t;
+					this.treeView.SelectedNode = node;
 				}
 
 				if (this.treeView.SelectedNode == null)
@@ -540,13 +540,13 @@ namespace Galnevex.WinForms
 
 			if (Controller.QuestionYesNo("Czy na pewno usunąć zaznaczony wpis?"))
 			{
-				TreeNode node1 = this.treeView.SelectedNode.PrevVisibleNode;
-				TreeNode node2 = this.treeView.SelectedNode.NextVisibleNode;
+				TreeNode previousNode = this.treeView.SelectedNode.PrevVisibleNode;
+				TreeNode nextNode = this.treeView.SelectedNode.NextVisibleNode;
 
 				this.tree.SaveData();
 				this.tree.Delete();
-				if (node2 != null) this.tree.Id = (node2.Tag as TreeElement).Id.ToLong();
-				else if (node1 != null) this.tree.Id = (node1.Tag as TreeElement).Id.ToLong();
+				if (nextNode != null) this.tree.Id = (nextNode.Tag as TreeElement).Id.ToLong();
+				else if (previousNode != null) this.tree.Id = (previousNode.Tag as TreeElement).Id.ToLong();
 
 				if (ViewManagerDataChange != null) ViewManagerDataChange(this);
 			}
