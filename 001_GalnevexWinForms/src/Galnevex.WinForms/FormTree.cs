@@ -167,11 +167,11 @@ namespace Galnevex.WinForms {
 		private void RefreshInformations() {
 			statusStrip.Items.Clear();
 			bool isFirst = true;
-			foreach(GridInformation informations in tree.Informations) {
+			foreach(GridInformation gridInformation in tree.Informations) {
 				if(!isFirst) statusStrip.Items.Add(new ToolStripSeparator());
-				if(informations.ImageFileName!="") statusStrip.Items.Add(informations.Text+":", Schemas.Image(informations.ImageFileName, 16, 16, true));
-				else statusStrip.Items.Add(informations.Text + ":");
-				ToolStripItem item = statusStrip.Items.Add(informations.Value);
+				if(gridInformation.ImageFileName!="") statusStrip.Items.Add(gridInformation.Text+":", Schemas.Image(gridInformation.ImageFileName, 16, 16, true));
+				else statusStrip.Items.Add(gridInformation.Text + ":");
+				ToolStripItem item = statusStrip.Items.Add(gridInformation.Value);
 				if(fontBold==null) fontBold = new Font(item.Font.FontFamily, item.Font.Size, FontStyle.Bold);
 				item.Font = fontBold;
 				isFirst = false;
