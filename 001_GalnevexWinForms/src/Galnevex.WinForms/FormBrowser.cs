@@ -818,9 +818,9 @@ namespace Galnevex.WinForms
                 (e.KeyChar >= 'A' && e.KeyChar <= 'Z') ||
                 (e.KeyChar >= '0' && e.KeyChar <= '9') ||
                 (e.KeyChar == ' ') ||
-                (e.KeyChar == (char)8) && textBoxSmallFilter.Text.Length > 0))
+                (e.KeyChar == (char)Keys.Back) && textBoxSmallFilter.Text.Length > 0))
             {
-                if (e.KeyChar == (char)8 && textBoxSmallFilter.Text.Length > 0)
+                if (e.KeyChar == (char)Keys.Back && textBoxSmallFilter.Text.Length > 0)
                     textBoxSmallFilter.Text = textBoxSmallFilter.Text.Substring(0, textBoxSmallFilter.Text.Length - 1);
                 else
                     textBoxSmallFilter.Text += e.KeyChar.ToString();
@@ -1169,14 +1169,14 @@ namespace Galnevex.WinForms
                 }
                 else
                     statusStrip.Items.Add(gridInformation.Text + ":");
-                ToolStripItem p;
+                ToolStripItem item;
                 if (gridInformation.Text.IndexOf("Identyfikator firmy") == 0 && Library.Data.License.IsMultiDataBase)
-                    p = statusStrip.Items.Add(gridInformation.Value, null, DataBaseRenameClick);
+                    item = statusStrip.Items.Add(gridInformation.Value, null, DataBaseRenameClick);
                 else
-                    p = statusStrip.Items.Add(gridInformation.Value);
+                    item = statusStrip.Items.Add(gridInformation.Value);
                 if (fontBold == null)
-                    fontBold = new Font(p.Font.FontFamily, p.Font.Size, FontStyle.Bold);
-                p.Font = fontBold;
+                    fontBold = new Font(item.Font.FontFamily, item.Font.Size, FontStyle.Bold);
+                item.Font = fontBold;
                 first = false;
             }
             statusStrip.Visible = !Browser.Informations.IsEmpty;
