@@ -25,30 +25,30 @@ namespace Galnevex.Library.Data
             string where = "";
 
             if (this.IsTreeLeftTop)
-                where += DataFunctions.Bracket(this.treeLeftTop.SelelectedConditional);
+                where += DataFunctions.Bracket(this.treeLeftTop.SelectedConditional);
 
             if (this.IsTreeLeftBottom)
             {
-                if (where.Length > 0 && this.treeLeftBottom.SelelectedConditional.Length > 0)
+                if (where.Length > 0 && this.treeLeftBottom.SelectedConditional.Length > 0)
                     where += " AND ";
 
-                where += DataFunctions.Bracket(this.treeLeftBottom.SelelectedConditional);
+                where += DataFunctions.Bracket(this.treeLeftBottom.SelectedConditional);
             }
 
             if (this.IsTreeRightTop)
             {
-                if (where.Length > 0 && this.treeRightTop.SelelectedConditional.Length > 0)
+                if (where.Length > 0 && this.treeRightTop.SelectedConditional.Length > 0)
                     where += " AND ";
 
-                where += DataFunctions.Bracket(this.treeRightTop.SelelectedConditional);
+                where += DataFunctions.Bracket(this.treeRightTop.SelectedConditional);
             }
 
             if (this.IsTreeRightBottom)
             {
-                if (where.Length > 0 && this.treeRightBottom.SelelectedConditional.Length > 0)
+                if (where.Length > 0 && this.treeRightBottom.SelectedConditional.Length > 0)
                     where += " AND ";
 
-                where += DataFunctions.Bracket(this.treeRightBottom.SelelectedConditional);
+                where += DataFunctions.Bracket(this.treeRightBottom.SelectedConditional);
             }
 
             this.SetWhere(12, where);

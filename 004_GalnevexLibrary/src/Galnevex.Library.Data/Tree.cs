@@ -150,7 +150,5 @@ namespace Galnevex.Library.Data
         {
             get { return selectedConditional; }
         }
-
-        public string SelelectedConditional => SelectedConditional;
     }
 }
