@@ -355,7 +355,7 @@ namespace Galnevex.WinForms
                 Size = new Size(labelWidth, Schemas.Scale(18)),
                 AutoEllipsis = true
             };
-            if (editorField.Requiered)
+            if (editorField.Required)
             {
                 label.Font = new Font(this.Font, FontStyle.Bold);
             }
@@ -425,7 +425,7 @@ namespace Galnevex.WinForms
                 case EditorFieldType.DateTime:
                     DateTimePicker dateTimePicker = new DateTimePicker()
                     {
-                        ShowCheckBox = !editorField.Requiered,
+                        ShowCheckBox = !editorField.Required,
                         Size = new Size(this.defaultWidth, height)
                     };
                     if (editorField.EditorFieldType == EditorFieldType.Date)
@@ -442,7 +442,7 @@ namespace Galnevex.WinForms
                         dateTimePicker.Format = DateTimePickerFormat.Custom;
                         dateTimePicker.CustomFormat = "yyyy-MM-dd HH:mm";
                     }
-                    if (editorField.Requiered && editorField.IsNull)
+                    if (editorField.Required && editorField.IsNull)
                     {
                         editorField.Value = dateTimePicker.Value;
                     }
@@ -567,7 +567,7 @@ namespace Galnevex.WinForms
             bool refreshingList = this.refreshing;
             this.refreshing = true;
             comboBox.Items.Clear();
-            if (!editorField.Requiered)
+            if (!editorField.Required)
             {
                 comboBox.Items.Add(new DataFieldListItem("", ""));
             }

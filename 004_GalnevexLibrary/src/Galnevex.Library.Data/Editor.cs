@@ -588,7 +588,7 @@ namespace Galnevex.Library.Data
             columnName = "";
             foreach (EditorField editorField in this.Fields)
             {
-                if (editorField.Requiered && editorField.AsString.Length == 0)
+                if (editorField.Required && editorField.AsString.Length == 0)
                 {
                     message = "Pole \"" + editorField.Caption + "\" jest wymagane.";
                     columnName = editorField.ColumnName;
@@ -600,7 +600,7 @@ namespace Galnevex.Library.Data
                     columnName = editorField.ColumnName;
                     return false;
                 }
-                if (editorField.Requiered || (!editorField.Requiered && editorField.AsString.Length > 0))
+                if (editorField.Required || (!editorField.Required && editorField.AsString.Length > 0))
                 {
                     if (editorField.Pattern.Length > 0)
                     {

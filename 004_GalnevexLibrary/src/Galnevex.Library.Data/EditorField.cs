@@ -233,7 +233,7 @@ namespace Galnevex.Library.Data
         /// <summary>
         /// True, wartość pola jest obowiązkowa.
         /// </summary>
-        public bool Requiered
+        public bool Required
         {
             get { return required; }
         }
