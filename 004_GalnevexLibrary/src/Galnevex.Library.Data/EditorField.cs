@@ -174,12 +174,11 @@ namespace Galnevex.Library.Data
             this.required = required;
             this.value = defaultValue;
 
-            Collection<DataFieldListItem> items1 = new Collection<DataFieldListItem>();
+            dataFieldListItems = new Collection<DataFieldListItem>();
             foreach (string item in items)
             {
-                items1.Add(new DataFieldListItem(item, item));
+                dataFieldListItems.Add(new DataFieldListItem(item, item));
             }
-            dataFieldListItems = items1;
             this.isSeparator = false;
             this.LockNotify = false;
             this.enabled = true;
