@@ -508,7 +508,7 @@ namespace Galnevex.Library.Data
                         TreeCategory treeCategory = new TreeCategory();
                         treeCategory.TableName = tableList;
                         treeCategory.ColumnName = fieldListText;
-                        treeCategory.SetWhere(0, whereList);
+                        treeCategory.SetWhere(GridWhere.Default, whereList);
                         treeCategory.Open();
                         foreach (TreeElement treeElement in treeCategory.TreeElements)
                         {
