@@ -259,7 +259,7 @@ namespace Galnevex.Library.Data
         public bool IsNull
         {
             get { return value == null || value.ToString() == ""; }
-      }
+        }
 
         /// <summary>
         /// Typ słownika wyboru dla EditorFieldType.Button.
