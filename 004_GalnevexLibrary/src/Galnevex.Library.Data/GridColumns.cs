@@ -108,10 +108,10 @@ namespace Galnevex.Library.Data {
       HeaderHeight = Utils.ToDouble(dataRowView["HEIGHT"]);
       foreach (GridColumn gridColumn in gridColumns) {
         DataRow dataRowColumn;
-        DataRow[] dataRows2 = dataTableColumn.Select("COLUMN_NAME = " + DataFunctions.Apostrophes(gridColumn.AliasName) + " AND ID__VIEW = " + dataRowView["ID__VIEW"].ToString(), "ID__VIEW_COLUMN");
-        if (dataRows2.Length > 0) {
+        DataRow[] rowsColumn = dataTableColumn.Select("COLUMN_NAME = " + DataFunctions.Apostrophes(gridColumn.AliasName) + " AND ID__VIEW = " + dataRowView["ID__VIEW"].ToString(), "ID__VIEW_COLUMN");
+        if (rowsColumn.Length > 0) {
           isLoadSettings = true;
-          dataRowColumn = dataRows2[0];
+          dataRowColumn = rowsColumn[0];
           gridColumn.Width = Utils.ToDouble(dataRowColumn["WIDTH"]);
           gridColumn.DisplayIndex = Utils.ToInt(dataRowColumn["DISPLAY_INDEX"]);
           gridColumn.Visible = Utils.ToBool(dataRowColumn["VISIBLE"]);
