@@ -35,19 +35,19 @@ namespace Galnevex.Library.Data
             else
                 dataTable = DataBase.Select("*", tableName, DataFunctions.WhereIdentity(tableName, id), "", "", 0);
 
-            foreach (DataRow dataRow1 in dataTable.Rows)
+            foreach (DataRow dataRow in dataTable.Rows)
             {
-                DataRow dataRow2 = DataBase.Insert(tableName);
+                DataRow newDataRow = DataBase.Insert(tableName);
 
                 foreach (DataColumn dataColumn in dataTable.Columns)
                     if (dataColumn.ColumnName != DataFunctions.Identity(tableName))
-                        dataRow2[dataColumn.ColumnName] = dataRow1[dataColumn.ColumnName];
+                        newDataRow[dataColumn.ColumnName] = dataRow[dataColumn.ColumnName];
 
                 if (replace)
-                    dataRow2[DataFunctions.Identity(subTableName)] = newId;
+                    newDataRow[DataFunctions.Identity(subTableName)] = newId;
 
-                cloneId = Utils.ToLong(dataRow2[0]);
-                DataBase.Post(dataRow2);
+                cloneId = Utils.ToLong(newDataRow[0]);
+                DataBase.Post(newDataRow);
 
                 foreach (DataTable dataTableRelation in DataBase.DataSet.Tables)
                 {
@@ -55,7 +55,7 @@ namespace Galnevex.Library.Data
                     {
                         foreach (DataRelation dataRelation in dataTableRelation.ChildRelations)
                         {
-                            Clone(dataRelation.ChildTable.TableName, Utils.ToLong(dataRow1[DataFunctions.Identity(tableName)]), true, true, tableName, Utils.ToLong(dataRow2[0]));
+                            Clone(dataRelation.ChildTable.TableName, Utils.ToLong(dataRow[DataFunctions.Identity(tableName)]), true, true, tableName, Utils.ToLong(newDataRow[0]));
                         }
                     }
                 }
