@@ -642,8 +642,8 @@ namespace Galnevex.Library.Data
                         }
                         break;
                     case EditorFieldType.Numeric:
-                        long numberLonger;
-                        if (!editorField.IsNull && !long.TryParse(editorField.AsString, out numberLonger))
+                        long numeric;
+                        if (!editorField.IsNull && !long.TryParse(editorField.AsString, out numeric))
                         {
                             message = "Nieprawidłowy format liczby całkowitej w polu \"" + editorField.Caption + "\".";
                             columnName = editorField.ColumnName;
