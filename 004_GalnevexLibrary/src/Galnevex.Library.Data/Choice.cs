@@ -102,7 +102,7 @@ namespace Galnevex.Library.Data
             get { return this.imageFileName; }
         }
 
-        public bool isViewMore
+        public bool IsViewMore
         {
             get { return this.viewMore != null; }
         }
