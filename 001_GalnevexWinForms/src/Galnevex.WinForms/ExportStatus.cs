@@ -3,7 +3,6 @@ namespace Galnevex.WinForms
     public enum ExportStatus
     {
         Exported,
-        Unchanged = Exported,
         Canceled,
         Error,
         DiskFull,

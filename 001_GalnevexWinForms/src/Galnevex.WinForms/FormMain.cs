@@ -367,7 +367,7 @@ namespace Galnevex.WinForms
                 ExportStatus exportStatus;
                 string fileNameBackup = export.GetAutoFileName();
                 exportStatus = export.ExportToFile(fileNameBackup);
-                if (exportStatus != ExportStatus.Unchanged)
+                if (exportStatus != ExportStatus.Exported)
                 {
                     if (License.IsRegister) FormMessageBox.Error("Wystąpił błąd podczas archiwizacji danych. Kopia danych nie została sporządzona. Sprawdź poprawność konfiguracji archiwizacji w Konfiguracji w zakładce Archiwizacja. W szczególności czy istnieje wskazany folder do zapisu danych i czy posiadasz do niego prawa zapisu plików.");
                 }
@@ -376,11 +376,11 @@ namespace Galnevex.WinForms
                     if (License.IsArchive && License.IsRegister)
                     {
                         exportStatus = export.ExportToRemote(fileNameBackup);
-                        if (exportStatus != ExportStatus.Unchanged) FormMessageBox.Error("Wystąpił błąd podczas zapisu danych do e-archiwum. Dane nie zostały zarchiwizowane.");
+                        if (exportStatus != ExportStatus.Exported) FormMessageBox.Error("Wystąpił błąd podczas zapisu danych do e-archiwum. Dane nie zostały zarchiwizowane.");
                     }
                 }
 
-                if (exportStatus == ExportStatus.Unchanged) BackupFrequency.ConfirmAction("BackupOnClose");
+                if (exportStatus == ExportStatus.Exported) BackupFrequency.ConfirmAction("BackupOnClose");
             }
 
             if (BackupFrequency.CheckTimeAction("Copy") && License.IsRegister)
@@ -393,7 +393,7 @@ namespace Galnevex.WinForms
                     {
                         string fileName = Path.Combine(folder.SelectedPath, Path.GetFileName(export.GetAutoFileName()));
 
-                        if (export.ExportToFile(fileName) == ExportStatus.Unchanged)
+                        if (export.ExportToFile(fileName) == ExportStatus.Exported)
                         {
                             BackupFrequency.ConfirmAction("Copy");
                             FormMessageBox.Information("Baza danych została wyeksportowana.");
