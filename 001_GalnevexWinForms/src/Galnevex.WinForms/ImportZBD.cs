@@ -73,7 +73,7 @@ namespace Galnevex.WinForms
 
         }
 
-        protected virtual void UntilRowCopy(String tableNameSource, DataRow dataRowSource, String tableNameDest, DataRow dataRowDest)
+        protected virtual void BeforeRowCopy(String tableNameSource, DataRow dataRowSource, String tableNameDest, DataRow dataRowDest)
         {
 
 
@@ -154,7 +154,7 @@ namespace Galnevex.WinForms
                     }
                 }
 
-                this.UntilRowCopy(tableNameSource, dataRowSource, tableNameDest, dataRowDest);
+                this.BeforeRowCopy(tableNameSource, dataRowSource, tableNameDest, dataRowDest);
 
                 dataTableDest.Rows.Add(dataRowDest);
                 DataBase.Post(dataRowDest);
