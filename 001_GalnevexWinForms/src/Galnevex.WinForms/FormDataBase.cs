@@ -11,7 +11,7 @@ namespace Galnevex.WinForms
     public class FormDataBase : Form
     {
         private readonly bool startup;
-        private bool choiced;
+        private bool chosen;
         private string fileName;
         private Label label;
         private ListBox listBox;
@@ -30,9 +30,9 @@ namespace Galnevex.WinForms
         /// <summary>
         /// True, gdy wybrano i otwarto bazę danych.
         /// </summary>
-        public bool Choiced
+        public bool Chosen
         {
-            get { return this.choiced; }
+            get { return this.chosen; }
         }
 
         private void FillList(DataBaseItem selectedItem)
@@ -70,7 +70,7 @@ namespace Galnevex.WinForms
                 this.fileName = dataBaseItem.FileName;
             }
 
-            this.choiced = true;
+            this.chosen = true;
             this.DialogResult = DialogResult.OK;
         }
 

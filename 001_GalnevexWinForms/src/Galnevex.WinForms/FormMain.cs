@@ -72,7 +72,7 @@ namespace Galnevex.WinForms
             {
                 FormDataBase formDataBase= new FormDataBase(true) { ShowInTaskbar = true };
                 formDataBase.ShowDialog();
-                if (!formDataBase.Choiced)
+                if (!formDataBase.Chosen)
                     Environment.Exit(1);
                 Application.DoEvents();
             }
