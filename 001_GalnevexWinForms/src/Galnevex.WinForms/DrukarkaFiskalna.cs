@@ -116,13 +116,11 @@ namespace Galnevex.WinForms
                 {
                     case 1:
                         var win1250 = Encoding.GetEncoding(1250);
-                        var win1250Bytes = win1250.GetBytes(tekst);
-                        return win1250Bytes;
+                        return win1250.GetBytes(tekst);
 
                     case 2:
                         var iso8859_2 = Encoding.GetEncoding(28592); // ISO-8859-2 (Latin-2)
-                        var iso8859_2Bytes = iso8859_2.GetBytes(tekst);
-                        return iso8859_2Bytes;
+                        return iso8859_2.GetBytes(tekst);
 
                     case 3:
                         return KonwertujNaMazovia(tekst);
@@ -412,8 +410,7 @@ namespace Galnevex.WinForms
             int sum = 0xFF;
             for (int i = 2; i < polecenie.Length; i++)
             {
-                int roznica = sum ^ StronaKodowa(polecenie.Substring(i, 1))[0];
-                sum = roznica;
+                sum = sum ^ StronaKodowa(polecenie.Substring(i, 1))[0];
             }
 
             polecenie += sum.ToString("X2");
