@@ -338,9 +338,7 @@ namespace Galnevex.WinForms
 				using (MySqlCommand command = new MySqlCommand(sql, connection, transaction))
 				{
 					Report(DateTime.Now, command.CommandText);
-					object result = command.ExecuteScalar();
-
-					return result;
+					return command.ExecuteScalar();
 				}
 			}
 			finally
@@ -456,10 +454,10 @@ namespace Galnevex.WinForms
 
 				if (dataRow.Table.Columns[0].AutoIncrement)
 				{
-					DataTable dataTable2 = Select("SELECT @@IDENTITY");
-					if (dataTable2 != null && dataTable2.Rows.Count > 0 && dataTable2.Columns.Count > 0)
+					DataTable identityTable = Select("SELECT @@IDENTITY");
+					if (identityTable != null && identityTable.Rows.Count > 0 && identityTable.Columns.Count > 0)
 					{
-						myRowId = Utils.ToLong(dataTable2.Rows[0][0]);
+						myRowId = Utils.ToLong(identityTable.Rows[0][0]);
 						dataRow.BeginEdit();
 						dataRow.Table.Columns[0].ReadOnly = false;
 						dataRow[0] = myRowId;
@@ -539,7 +537,7 @@ namespace Galnevex.WinForms
 					columnIndex = 1;
 				}
 
-				bool update2 = false;
+				bool modified = false;
 				for (int j = 0; j < dataColumns.Count; j++)
 				{
 					int maxLength = dataRow.Table.Columns[j].MaxLength;
@@ -598,7 +596,7 @@ namespace Galnevex.WinForms
 
 							update.Parameters.AddWithValue("@" + dataColumns[i].ColumnName, dataRow[i]);
 						}
-						update2 = true;
+						modified = true;
 					}
 				}
 
@@ -624,7 +622,7 @@ namespace Galnevex.WinForms
 					dataRow.EndEdit();
 					update.CommandText = "UPDATE " + dataTable.TableName + " SET " + parameters + " WHERE " + DataFunctions.WhereIdentity(dataTable.TableName, Utils.ToLong(dataRow[0]));
 				}
-				if (update2)
+				if (modified)
 				{
 					Report(start, command);
 
@@ -637,7 +635,7 @@ namespace Galnevex.WinForms
 						{
 							try
 							{
-								object result = select.ExecuteScalar();
+								select.ExecuteScalar();
 							}
 							catch (Exception e)
 							{
