@@ -18,7 +18,7 @@ namespace Galnevex.WinForms
 
 		static private bool DetectAce32()
 		{
-			List<string> strings = new List<string>();
+			List<string> versions = new List<string>();
 
 			string[] ace = {"14.0", "15.0", "16.0", "17.0", "18.0"};
 			string[] keys = {"SOFTWARE\\Microsoft\\Office\\", "SOFTWARE\\WOW6432Node\\Microsoft\\Office\\"};
@@ -32,13 +32,13 @@ namespace Galnevex.WinForms
 					{
 						if (subKey != null)
 						{
-							strings.Add(ace[index]);
+							versions.Add(ace[index]);
 						}
 					}
 				}
 			}
 
-			if (strings.Count > 0)
+			if (versions.Count > 0)
 			{
 				return true;
 			}
@@ -50,7 +50,7 @@ namespace Galnevex.WinForms
 
 		static private bool DetectAce64()
 		{
-			List<string> strings = new List<string>();
+			List<string> versions = new List<string>();
 
 			string[] ace = { "14.0", "15.0", "16.0", "17.0", "18.0" };
 
@@ -63,13 +63,13 @@ namespace Galnevex.WinForms
 					{
 						if (subKey != null)
 						{
-							strings.Add(ace[index]);
+							versions.Add(ace[index]);
 						}
 					}
 				}
 			}
 
-			if (strings.Count > 0)
+			if (versions.Count > 0)
 			{
 				return true;
 			}
@@ -573,7 +573,7 @@ namespace Galnevex.WinForms
 					}
 				}
 
-				bool happen_changed = false;
+				bool modified = false;
 
 				for (int index = 0; index < dataColumns.Count; index++)
 				{
@@ -655,7 +655,7 @@ namespace Galnevex.WinForms
 
 							command.Parameters.AddWithValue("@" + dataColumns[index].ColumnName, dataRow[index]);
 						}
-						happen_changed = true;
+						modified = true;
 					}
 				}
 
@@ -685,7 +685,7 @@ namespace Galnevex.WinForms
 					command.CommandText = "UPDATE " + dataTable.TableName + " SET " + values + " WHERE " + DataFunctions.WhereIdentity(dataTable.TableName, Convert.ToInt64(dataRow[0]));
 				}
 
-				if (happen_changed)
+				if (modified)
 				{
 					command.ExecuteNonQuery();
 					command.Parameters.Clear();
