@@ -689,7 +689,7 @@ namespace Galnevex.WinForms
 
 		public override DataBaseEngine GetDataBaseEngine()
 		{
-			return DataBaseEngine.MySql;
+			return DataBaseEngine.MySQL;
 		}
 
 	}

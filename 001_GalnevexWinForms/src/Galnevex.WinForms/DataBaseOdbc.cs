@@ -451,7 +451,7 @@ namespace Galnevex.WinForms
 
 		public override DataBaseEngine GetDataBaseEngine()
 		{
-			return DataBaseEngine.Microsoft_Access;
+			return DataBaseEngine.MicrosoftAccessDAO;
 		}
 		#endregion
 	}

@@ -702,7 +702,7 @@ namespace Galnevex.WinForms
 
 		public override DataBaseEngine GetDataBaseEngine()
 		{
-			return DataBaseEngine.AccessEngine;
+			return DataBaseEngine.MicrosoftAccessDAO;
 		}
 
 		public OleDbConnection Connection

@@ -50,7 +50,7 @@ namespace Galnevex.WinForms
 				case 2:
 					FormSendMail form = new FormSendMail(printItem, landscape);
 					form.Open();
-					if (form.Editor.EditorMode == EditorMode.STORE)
+					if (form.Editor.EditorMode == EditorMode.Commited)
 					{
 						if (printItem != null && printItem.PrintModule != null)
 							printItem.PrintModule.AfterSendMail();

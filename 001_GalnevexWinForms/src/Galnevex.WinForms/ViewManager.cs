@@ -260,7 +260,7 @@ namespace Galnevex.WinForms
             };
             formEditor.Update(view.Id);
 
-            if (formEditor.Editor.EditorMode == EditorMode.Refresh)
+            if (formEditor.Editor.EditorMode == EditorMode.Commited)
                 view.Open();
         }
 
