@@ -118,9 +118,9 @@ namespace Galnevex.BudzetDomowy.Data
             Editor = typeof(EditorDochody);
 
             AddColumn("Data", "DATA", GridColumnType.Date, true, 0.00, true, 0.00);
-            AddColumn("Źródło dochodu", "IDENTYFIKATOR", "ZRODLO", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Portfel", "IDENTYFIKATOR", "PORTFEL", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Opis", "OPIS", GridColumnType.String, true, 0.00, true, 0.00);
+            AddColumn("Źródło dochodu", "IDENTYFIKATOR", "ZRODLO", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Portfel", "IDENTYFIKATOR", "PORTFEL", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Opis", "OPIS", GridColumnType.Text, true, 0.00, true, 0.00);
             AddColumn("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", GridColumnType.Currency, true, 0.00, true, 0.00);
             AddSum("Suma dochodów", "KWOTA", Biblioteka.Waluta, "");
 
@@ -147,7 +147,7 @@ namespace Galnevex.BudzetDomowy.Data
             AddDataField("Data uzyskania dochodu", "DATA", EditorFieldType.Date, true);
             AddDataField("Źródło dochodu", "ID_ZRODLO", "ID_ZRODLO", "IDENTYFIKATOR", "ZRODLO", "", "", true, typeof(BrowserZrodlaDochodow), "ID_ZRODLO", false);
             AddDataField("Portfel", "ID_PORTFEL", "ID_PORTFEL", "IDENTYFIKATOR", "PORTFEL", "", "", true, typeof(BrowserPortfele), "ID_PORTFEL", false);
-            AddDataField("Opis", "OPIS", EditorFieldType.Memo, false);
+            AddDataField("Opis", "OPIS", EditorFieldType.LongText, false);
             AddDataField("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Currency, true);
 
             SetSaveFields("ID_ZRODLO, ID_PORTFEL, DATA");
@@ -381,7 +381,7 @@ namespace Galnevex.BudzetDomowy.Data
 
             Editor = typeof(EditorKategorie);
 
-            AddDetail("Nazwa kategori", "IDENTYFIKATOR", GridColumnType.String, true, true);
+            AddDetail("Nazwa kategori", "IDENTYFIKATOR", GridColumnType.Text, true, true);
             AddDetail("Limit wydatków dla kategori" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Currency, true, true);
 
             AddGridPreview(new BrowserWydatki(), "");
@@ -477,13 +477,13 @@ namespace Galnevex.BudzetDomowy.Data
 
             Editor = typeof(EditorMiejscaWydatkow);
 
-            AddColumn("Nazwa miejsca wydatków", "IDENTYFIKATOR", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Ulica, nr budynku, nr lokalu", "ADRES", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Kod pocztowy", "KOD", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Miejscowość", "MIEJSCOWOSC", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("Telefon", "TELEFON", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("E-mail", "EMAIL", GridColumnType.String, true, 0.00, true, 0.00);
-            AddColumn("www", "WWW", GridColumnType.String, true, 0.00, true, 0.00);
+            AddColumn("Nazwa miejsca wydatków", "IDENTYFIKATOR", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Ulica, nr budynku, nr lokalu", "ADRES", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Kod pocztowy", "KOD", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Miejscowość", "MIEJSCOWOSC", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("Telefon", "TELEFON", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("E-mail", "EMAIL", GridColumnType.Text, true, 0.00, true, 0.00);
+            AddColumn("www", "WWW", GridColumnType.Text, true, 0.00, true, 0.00);
             AddColumn("Limit wydatków w tym miejscu" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Currency, true, 0.00, true, 0.00);
 
             AddGridPreview(new BrowserWydatki(), "");
@@ -539,11 +539,11 @@ namespace Galnevex.BudzetDomowy.Data
 
 			Editor = typeof(EditorPortfele);
 
-			AddColumn("Nazwa portfela", "IDENTYFIKATOR", GridColumnType.String, true, 0.00, true, 0.00);
-			AddColumn("Opis", "OPIS", GridColumnType.String, true, 0.00, true, 0.00);
+			AddColumn("Nazwa portfela", "IDENTYFIKATOR", GridColumnType.Text, true, 0.00, true, 0.00);
+			AddColumn("Opis", "OPIS", GridColumnType.Text, true, 0.00, true, 0.00);
 			AddColumn("Powiązanie z kontem", "JESTKONTO", GridColumnType.Boolean, true, 0.00, true, 0.00);
-			AddColumn("Numer konta", "KONTO", GridColumnType.String, true, 0.00, true, 0.00);
-			AddColumn("Nazwa banku", "BANK", GridColumnType.String, true, 0.00, true, 0.00);
+			AddColumn("Numer konta", "KONTO", GridColumnType.Text, true, 0.00, true, 0.00);
+			AddColumn("Nazwa banku", "BANK", GridColumnType.Text, true, 0.00, true, 0.00);
 			AddColumn(0, "Wydatki" + Biblioteka.JednostkaWaluta, "(SELECT TOTAL(KWOTA) FROM WYDATEK WHERE ID_PORTFEL = PORTFEL.ID_PORTFEL) + (SELECT TOTAL(KWOTA) FROM TRANSFER WHERE ID_PORTFEL_ZRODLOWY = PORTFEL.ID_PORTFEL)", "WYDATKI", GridColumnType.Currency, true, 0.00, true, 0.00);
 			AddColumn(0, "Dochody" + Biblioteka.JednostkaWaluta, "(SELECT TOTAL(KWOTA) FROM DOCHOD WHERE ID_PORTFEL = PORTFEL.ID_PORTFEL) + (SELECT TOTAL(KWOTA) FROM TRANSFER WHERE ID_PORTFEL_DOCELOWY = PORTFEL.ID_PORTFEL)", "DOCHODY", GridColumnType.Currency, true, 0.00, true, 0.00);
 			AddColumn(0, "Dostępne środki" + Biblioteka.JednostkaWaluta, "(SELECT TOTAL(KWOTA) FROM DOCHOD WHERE ID_PORTFEL = PORTFEL.ID_PORTFEL) + (SELECT TOTAL(KWOTA) FROM TRANSFER WHERE ID_PORTFEL_DOCELOWY = PORTFEL.ID_PORTFEL) - (SELECT TOTAL(KWOTA) FROM WYDATEK WHERE ID_PORTFEL = PORTFEL.ID_PORTFEL) - (SELECT TOTAL(KWOTA) FROM TRANSFER WHERE ID_PORTFEL_ZRODLOWY = PORTFEL.ID_PORTFEL)", "DOSTEPNE", GridColumnType.Currency, true, 0.00, true, 0.00);
@@ -569,7 +569,7 @@ namespace Galnevex.BudzetDomowy.Data
 			AddSection("Dane podstawowe");
 			AddDataField("Nazwa portfela", "IDENTYFIKATOR", EditorFieldType.String, true);
 			AddDataField("Opis", "OPIS", EditorFieldType.String, false);
-			AddDataField("Powiązanie z kontem", "JESTKONTO", EditorFieldType.CheckBox, false);
+			AddDataField("Powiązanie z kontem", "JESTKONTO", EditorFieldType.Boolean, false);
 			AddDataField("Numer konta", "KONTO", EditorFieldType.String, false);
 			AddDataField("Nazwa banku", "BANK", EditorFieldType.String, false);
 			AddDataField("Limit wydatków dla portfela" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", EditorFieldType.Currency);

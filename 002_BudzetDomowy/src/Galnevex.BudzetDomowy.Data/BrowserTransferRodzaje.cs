@@ -47,7 +47,7 @@ namespace Galnevex.BudzetDomowy.Data
         protected override void Create()
         {
             AddSection("Dane podstawowe");
-            AddDataField("Nazwa transferu", "IDENTYFIKATOR", EditorFieldType.Text, true, 0, "", null);
+            AddDataField("Nazwa transferu", "IDENTYFIKATOR", EditorFieldType.String, true, 0, "", null);
             AddDataField("Limit kwoty wychodzącej" + Biblioteka.JednostkaWaluta, "LIMIT_KWOTY", EditorFieldType.Currency, false, 0, "", null);
         }
         #endregion

@@ -35,7 +35,7 @@ namespace Galnevex.BudzetDomowy.Data
             TreeRightTop.FilterColumnName = "ID_PORTFEL_ZRODLOWY";
             TreeRightBottom.FilterColumnName = "ID_PORTFEL_DOCELOWY";
 
-            AddOption(typeof(BrowserTransferRodzaje), OptionActions.Browser, "Rodzaje transferów", "transfery.png", "Rodzaje transferów...", "Control, R");
+            AddOption(typeof(BrowserTransferRodzaje), OptionActions.Browse, "Rodzaje transferów", "transfery.png", "Rodzaje transferów...", "Control, R");
         }
         #endregion
     }
@@ -73,7 +73,7 @@ namespace Galnevex.BudzetDomowy.Data
             AddDataField("Rodzaj transferu", "ID_TRANSFER_RODZAJ", "ID_TRANSFER_RODZAJ", "IDENTYFIKATOR", "TRANSFER_RODZAJ", "", "", true, typeof(BrowserTransferRodzaje), "ID_TRANSFER_RODZAJ");
             AddDataField("Portfel źródłowy", "ID_PORTFEL_ZRODLOWY", "ID_PORTFEL", "IDENTYFIKATOR", "PORTFEL", "", "", true, typeof(BrowserPortfele), "ID_PORTFEL");
             AddDataField("Portfel docelowy", "ID_PORTFEL_DOCELOWY", "ID_PORTFEL", "IDENTYFIKATOR", "PORTFEL", "", "", true, typeof(BrowserPortfele), "ID_PORTFEL");
-            AddDataField("Opis", "OPIS", EditorFieldType.Comment, false, 0);
+            AddDataField("Opis", "OPIS", EditorFieldType.LongText, false, 0);
             AddDataField("Kwota " + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Currency, true, 0);
         }
 

@@ -84,7 +84,7 @@ namespace Galnevex.BudzetDomowy.Data
             AddDataField("Kategoria wydatków", "ID_KATEGORIA", "ID_KATEGORIA", "IDENTYFIKATOR", "KATEGORIA", "", "", true, typeof(TreeKategorie), "ID_KATEGORIA");
             AddDataField("Miejsce powstania wydatku", "ID_MIEJSCE", "ID_MIEJSCE", "IDENTYFIKATOR", "MIEJSCE", "", "", true, typeof(BrowserMiejscaWydatkow), "ID_MIEJSCE");
             AddDataField("Portfel (sposób zapłaty)", "ID_PORTFEL", "ID_PORTFEL", "IDENTYFIKATOR", "PORTFEL", "", "", true, typeof(BrowserPortfele), "ID_PORTFEL");
-            AddDataField("Szczegółowy opis wydatku", "OPIS", EditorFieldType.Comment, false, 0);
+            AddDataField("Szczegółowy opis wydatku", "OPIS", EditorFieldType.LongText, false, 0);
             AddDataField("Kwota (dostępne: 00000,00)" + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Currency, true, 0);
 
             //Dołącza szczegóły zakupów
@@ -223,7 +223,7 @@ namespace Galnevex.BudzetDomowy.Data
             ImageFileName = "wydatki.png";
 
             AddSection("Dane podstawowe");
-            AddDataField("Nazwa produtku lub usługi", "NAZWA", EditorFieldType.Text, false, 0);
+            AddDataField("Nazwa produtku lub usługi", "NAZWA", EditorFieldType.String, false, 0);
             AddDataField("Kwota" + Biblioteka.JednostkaWaluta, "CENA", EditorFieldType.Currency, false, 0);
         }
         #endregion

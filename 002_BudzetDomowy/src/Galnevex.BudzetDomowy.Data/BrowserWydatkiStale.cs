@@ -74,7 +74,7 @@ namespace Galnevex.BudzetDomowy.Data
             AddColumn("Portfel", "IDENTYFIKATOR", "PORTFEL", GridColumnType.Text, true, 0, true, 0);
             AddColumn("Opis", "OPIS", GridColumnType.Text, true, 0, true, 0);
             AddColumn("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", GridColumnType.Currency, true, 0, true, 0);
-            AddColumn("Aktywne", "AKTYWNY", GridColumnType.Check, true, 0, true, 0);
+            AddColumn("Aktywne", "AKTYWNY", GridColumnType.Boolean, true, 0, true, 0);
 
             base.SetLeftTopTreeCategory("Kategorie", "IDENTYFIKATOR", "KATEGORIA", "", "", @"kategorie.png", typeof(EditorKategorie));
             base.SetRightTopTreeList("Miejsca wydatków", "IDENTYFIKATOR", "MIEJSCE", "", "", @"miejscawydatkow.png", typeof(EditorMiejscaWydatkow));
@@ -110,9 +110,9 @@ namespace Galnevex.BudzetDomowy.Data
             AddDataField("Kategoria wydatków", "ID_KATEGORIA", "ID_KATEGORIA", "IDENTYFIKATOR", "KATEGORIA", "", "", true, typeof(TreeKategorie), "ID_KATEGORIA");
             AddDataField("Miejsce powstania wydatku", "ID_MIEJSCE", "ID_MIEJSCE", "IDENTYFIKATOR", "MIEJSCE", "", "", true, typeof(BrowserMiejscaWydatkow), "ID_MIEJSCE");
             AddDataField("Portfel (sposób zapłaty)", "ID_PORTFEL", "ID_PORTFEL", "IDENTYFIKATOR", "PORTFEL", "", "", true, typeof(BrowserPortfele), "ID_PORTFEL");
-            AddDataField("Szczegółowy opis wydatku", "OPIS", EditorFieldType.Comment, false, 0);
+            AddDataField("Szczegółowy opis wydatku", "OPIS", EditorFieldType.LongText, false, 0);
             AddDataField("Szacowana kwota płatności" + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Currency, true, 0);
-            AddDataField("Aktywne", "AKTYWNY", EditorFieldType.Logical, false, 0);
+            AddDataField("Aktywne", "AKTYWNY", EditorFieldType.Boolean, false, 0);
             
             SetSaveFields("ID_KATEGORIA, ID_MIEJSCE, ID_PORTFEL, DATA, CZESTOTLIWOSC");
         }

@@ -16,8 +16,8 @@ namespace Galnevex.BudzetDomowy.Data
             this.DescriptionColumnName = "IDENTYFIKATOR";
             this.ImageFileName = "zrodladochodow.png";
             this.AddSection("Dane podstawowe");
-            this.AddDataField("Nazwa źródła dochodów", "IDENTYFIKATOR", EditorFieldType.Text, true, 0, "", null);
-            this.AddDataField("Opis", "OPIS", EditorFieldType.Memo, true, 0, "", null);
+            this.AddDataField("Nazwa źródła dochodów", "IDENTYFIKATOR", EditorFieldType.String, true, 0, "", null);
+            this.AddDataField("Opis", "OPIS", EditorFieldType.LongText, true, 0, "", null);
         }
     }
 }
