@@ -21,7 +21,7 @@ namespace Galnevex.InwestorBudowlany.Data
       AddColumn("Telefon", "TELEFON");
       AddColumn("E-mail", "EMAIL");
       AddColumn("www", "WWW");
-      AddColumn("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Money);
+      AddColumn("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Currency);
 
       AddGridPreview(new BrowserWydatki(), "");
 

@@ -14,13 +14,13 @@ namespace Galnevex.InwestorBudowlany.Data
             Editor = typeof(EditorWydatki);
 
             AddColumn("Data", "DATA", GridColumnType.Date);
-            AddColumn("Etap budowy", "NAZWA", "ETAP", GridColumnType.String);
-            AddColumn("Rodzaj opłaty", "NAZWA", "RODZAJ", GridColumnType.String);
-            AddColumn("Dostawca lub wykonawca", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", GridColumnType.String);
-            AddColumn("Forma zapłaty", "NAZWA", "PLATNOSC", GridColumnType.String);
-            AddColumn("Status", "NAZWA", "STATUS", GridColumnType.String);
-            AddColumn("Opis", "OPIS", GridColumnType.String);
-            AddColumn("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", GridColumnType.Money);
+            AddColumn("Etap budowy", "NAZWA", "ETAP", GridColumnType.Text);
+            AddColumn("Rodzaj opłaty", "NAZWA", "RODZAJ", GridColumnType.Text);
+            AddColumn("Dostawca lub wykonawca", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", GridColumnType.Text);
+            AddColumn("Forma zapłaty", "NAZWA", "PLATNOSC", GridColumnType.Text);
+            AddColumn("Status", "NAZWA", "STATUS", GridColumnType.Text);
+            AddColumn("Opis", "OPIS", GridColumnType.Text);
+            AddColumn("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", GridColumnType.Currency);
             AddColumn("Rozliczony", "ROZLICZONY", GridColumnType.Boolean);
 
             AddGridPreviewAttachments();

@@ -11,7 +11,7 @@ namespace Galnevex.InwestorBudowlany.Data
       AddDataField("NIP", "DaneFirmy", "NIP", EditorFieldType.CompanyNIP, false);
       AddDataField("Pełna nazwa firmy (lub imię i nazwisko)", "DaneFirmy", "Nazwa");
       AddDataField("Ulica, nr budynku, nr lokalu", "DaneFirmy", "Adres");
-      AddDataField("Kod pocztowy", "DaneFirmy", "KodPocztowy", EditorFieldType.PostalCode, false);
+      AddDataField("Kod pocztowy", "DaneFirmy", "KodPocztowy", EditorFieldType.PostCode, false);
       AddDataField("Miejscowość", "DaneFirmy", "Miejscowosc", EditorFieldType.City, false);
 
       AddSeparator("Dane kontaktowe");

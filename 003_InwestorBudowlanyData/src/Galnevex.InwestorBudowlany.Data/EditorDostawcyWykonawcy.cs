@@ -17,9 +17,9 @@ namespace Galnevex.InwestorBudowlany.Data
       AddDataField("NIP", "NIP");
       AddDataField("Nazwa firmy lub imię i nazwisko", "NAZWA");
       AddDataField("Ulica, nr budynku, nr lokalu", "ADRES");
-      AddDataField("Kod pocztowy", "KOD", EditorFieldType.PostalCode);
+      AddDataField("Kod pocztowy", "KOD", EditorFieldType.PostCode);
       AddDataField("Miejscowość", "MIEJSCOWOSC", EditorFieldType.City);
-      AddDataField("Numer konta", "KONTO", EditorFieldType.BankAccount);
+      AddDataField("Numer konta", "KONTO", EditorFieldType.IBAN);
 
       AddSeparator("Dane kontaktowe");
       AddDataField("Telefon", "TELEFON");
@@ -27,7 +27,7 @@ namespace Galnevex.InwestorBudowlany.Data
       AddDataField("www", "WWW");
 
       AddSeparator(" ");
-      AddDataField("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", EditorFieldType.TextBoxNumeric);
+      AddDataField("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", EditorFieldType.Currency);
     }
 
     protected override void ValueChanged(EditorField editorField)

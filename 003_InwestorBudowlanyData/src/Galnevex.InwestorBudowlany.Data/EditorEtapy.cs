@@ -13,7 +13,7 @@ namespace Galnevex.InwestorBudowlany.Data
       AddSection("Dane podstawowe");
       AddDataField("Etap nadrzędny", "ID_ETAP_ID", "ID_ETAP", "NAZWA", "ETAP");
       AddDataField("Nazwa etapu budowy", "NAZWA");
-      AddDataField("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", EditorFieldType.TextBoxNumeric);
+      AddDataField("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", EditorFieldType.Currency);
 
       SetSaveFields("ID_ETAP_ID"); 
     }

@@ -22,9 +22,9 @@ namespace Galnevex.InwestorBudowlany.Data
             AddDataField("Dostawca lub wykonawca", "ID_DOSTAWCA_WYKONAWCA", "ID_DOSTAWCA_WYKONAWCA", "IDENTYFIKATOR", "DOSTAWCA_WYKONAWCA", "", "IDENTYFIKATOR", true, typeof(BrowserDostawcyWykonawcy), "ID_DOSTAWCA_WYKONAWCA");
             AddDataField("Rodzaj opłaty", "ID_RODZAJ", "ID_RODZAJ", "NAZWA", "RODZAJ", "", "NAZWA", true, typeof(BrowserRodzajeOplat), "ID_RODZAJ");
             AddDataField("Forma zapłaty", "ID_PLATNOSC", "ID_PLATNOSC", "NAZWA", "PLATNOSC", "", "NAZWA", true, typeof(BrowserFormyZaplaty), "ID_PLATNOSC");
-            AddDataField("Opis", "OPIS", EditorFieldType.Memo, false);
-            AddDataField("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Money, true);
-            AddDataField("Płatność rozliczona", "ROZLICZONY", EditorFieldType.Check, false);
+            AddDataField("Opis", "OPIS", EditorFieldType.LongText, false);
+            AddDataField("Kwota" + Biblioteka.JednostkaWaluta, "KWOTA", EditorFieldType.Currency, true);
+            AddDataField("Płatność rozliczona", "ROZLICZONY", EditorFieldType.Boolean, false);
             AddDataField("Status", "ID_STATUS", "ID_STATUS", "NAZWA", "STATUS", "", "NAZWA", true, typeof(BrowserStatusy), "ID_STATUS");
 
             AddSectionAttachments();

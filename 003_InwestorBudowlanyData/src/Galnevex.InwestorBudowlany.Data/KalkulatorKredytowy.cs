@@ -11,9 +11,9 @@ namespace Galnevex.InwestorBudowlany.Data
       ImageFileName = "kredyt.png";
 
       AddSection("Informacje o kredycie");
-      AddDataField("Kwota kredytu" + Biblioteka.JednostkaWaluta, "KAPITAL", EditorFieldType.TextBoxNumeric);
-      AddDataField("Oprocentowanie [%]", "OPROCENTOWANIE", EditorFieldType.TextBoxNumeric);
-      AddDataField("Okres kredytowania", "OKRES", EditorFieldType.TextBoxIntegerPositive);
+      AddDataField("Kwota kredytu" + Biblioteka.JednostkaWaluta, "KAPITAL", EditorFieldType.Currency);
+      AddDataField("Oprocentowanie [%]", "OPROCENTOWANIE", EditorFieldType.Currency);
+      AddDataField("Okres kredytowania", "OKRES", EditorFieldType.Integer);
       AddDataField("", "RODZAJ_OKRESU", new KalkulatorKredytowyRodzajOkresu(), false, KalkulatorKredytowyRodzajOkresu.Lata);
       AddDataField("Rodzaj rat", "RODZAJ_RAT", new KalkulatorKredytowyRodzajRat(), false, KalkulatorKredytowyRodzajRat.Rowne);
 

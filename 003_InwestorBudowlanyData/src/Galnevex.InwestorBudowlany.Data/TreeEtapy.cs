@@ -13,7 +13,7 @@ namespace Galnevex.InwestorBudowlany.Data
       Editor = typeof(EditorEtapy);
 
       AddDetail("Nazwa etapu", "NAZWA");
-      AddDetail("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Money);
+      AddDetail("Limit wydatków" + Biblioteka.JednostkaWaluta, "LIMIT_WYDATKOW", GridColumnType.Currency);
 
       AddGridPreview(new BrowserWydatki(), "");
     }
