@@ -61,7 +61,7 @@ namespace Galnevex.Tests
             sendMail.Commit();
 
             string message = Directory.GetFiles(Environment.GetEnvironmentVariable("GALNEVEX_MAIL"), "*.eml").Select(File.ReadAllText).Single(text => text.Contains(marker));
-            Assert.Equal(EditorMode.STORE, sendMail.EditorMode);
+            Assert.Equal(EditorMode.Commited, sendMail.EditorMode);
             Assert.Contains("From: program@galnevex.example", message);
             Assert.Contains("To: inwestor@galnevex.example", message);
             Assert.Contains("Subject: " + printItem.PrintManager.Title, message);
@@ -84,11 +84,11 @@ namespace Galnevex.Tests
             sendMail.Commit();
 
             Assert.Contains("Nie udało się wysłać wiadomości", errors.Messages.Single());
-            Assert.NotEqual(EditorMode.STORE, sendMail.EditorMode);
+            Assert.NotEqual(EditorMode.Commited, sendMail.EditorMode);
             configuration["Mail.Server"].Value = "localhost";
             configuration.Commit();
             sendMail.Commit();
-            Assert.Equal(EditorMode.STORE, sendMail.EditorMode);
+            Assert.Equal(EditorMode.Commited, sendMail.EditorMode);
         }
 
         private class ErrorsController : IController

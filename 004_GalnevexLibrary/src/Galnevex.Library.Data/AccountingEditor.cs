@@ -41,7 +41,7 @@ namespace Galnevex.Library.Data
                 if (accountingPeriod.IsClose(this[FilterColumnName].AsDateTime.Year, this[FilterColumnName].AsDateTime.Month))
                 {
                     isClosed = true;
-                    if (EditorMode == EditorMode.Add)
+                    if (EditorMode == EditorMode.Insert)
                     {
                         Abort("Nie można dodać wpisu w zamkniętym miesiącu. Jeśli chcesz dodać wpis otwórz miesiąc.");
                         return;
@@ -53,7 +53,7 @@ namespace Galnevex.Library.Data
                 if (accountingPeriod.IsClose(this[FilterColumnName].AsDateTime.Year, Utils.MonthToQuarter(this[FilterColumnName].AsDateTime.Month)))
                 {
                     isClosed = true;
-                    if (EditorMode == EditorMode.Add)
+                    if (EditorMode == EditorMode.Insert)
                     {
                         Abort("Nie można dodać wpisu w zamkniętym kwartale. Jeśli chcesz dodać wpis otwórz kwartał.");
                     }

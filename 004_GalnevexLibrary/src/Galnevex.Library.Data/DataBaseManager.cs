@@ -55,10 +55,10 @@ namespace Galnevex.Library.Data
                             break;
                         case "ACE":
                         case "ACE OLEDB":
-                            dataBaseEngine = DataBaseEngine.AccessEngine;
+                            dataBaseEngine = DataBaseEngine.MicrosoftAccessDAO;
                             break;
                         case "ODBC":
-                            dataBaseEngine = DataBaseEngine.Microsoft_Access;
+                            dataBaseEngine = DataBaseEngine.MicrosoftAccessDAO;
                             break;
                     }
                 }

@@ -19,10 +19,10 @@ namespace Galnevex.Library.Data
 
             this.AddSection("Dane podstawowe");
 
-            this.AddDataField("Nazwa użytkownika", "USERNAME", EditorFieldType.Text, true);
-            this.AddDataField("Hasło", "PASSWORD", EditorFieldType.Text);
-            this.AddDataField("Imię", "FIRST_NAME", EditorFieldType.Text);
-            this.AddDataField("Nazwisko", "LAST_NAME", EditorFieldType.Text);
+            this.AddDataField("Nazwa użytkownika", "USERNAME", EditorFieldType.String, true);
+            this.AddDataField("Hasło", "PASSWORD", EditorFieldType.String);
+            this.AddDataField("Imię", "FIRST_NAME", EditorFieldType.String);
+            this.AddDataField("Nazwisko", "LAST_NAME", EditorFieldType.String);
             this.AddDataField("Aktywny", "ACTIVE", EditorFieldType.Boolean);
 
             (this.OwnerView as GridUsers).ExtendUsers(this);

@@ -3,37 +3,37 @@ using System.Data;
 
 namespace Galnevex.Library.Data
 {
-    // Typy kolumn siatki. Nazwy z dwóch generacji biblioteki są aliasami jednej wartości.
+    // Typy kolumn siatki.
     public enum GridColumnType
     {
-        String, Text = String, LongText, Integer, Float, Decimal, Currency, Money = Currency, Rate,
-        Date, Time, DateTime, Boolean, Check = Boolean, List, Hidden,
+        Text, LongText, Integer, Float, Decimal, Currency, Rate,
+        Date, Time, DateTime, Boolean, List, Hidden,
         Float0, Float1, Float2, Float3, Float4, Float5, Float6, Float7, Float8, Float9
     }
 
-    // Typy pól edytora. Nazwy z dwóch generacji biblioteki są aliasami jednej wartości.
+    // Typy pól edytora.
     public enum EditorFieldType
     {
-        String, Text = String, LongText, Memo = LongText, Comment = LongText,
-        Integer, TextBoxIntegerPositive = Integer, Float, Numeric,
-        Currency, Money = Currency, TextBoxNumeric = Currency, CurrencyReadOnly, Label,
-        Date, Time, DateTime, Boolean, Check = Boolean, CheckBox = Boolean, Logical = Boolean, BooleanLongText,
+        String, LongText,
+        Integer, Float, Numeric,
+        Currency, CurrencyReadOnly, Label,
+        Date, Time, DateTime, Boolean, BooleanLongText,
         List, Button, Search, Hidden, Internal, File,
-        NIP, CompanyNIP, NIPUE, PrefixUE, REGON, PESEL, IBAN, BankAccount = IBAN, EMail,
-        PostCode, PostalCode = PostCode, City
+        NIP, CompanyNIP, NIPUE, PrefixUE, REGON, PESEL, IBAN, EMail,
+        PostCode, City
     }
 
     public enum EditorMode
     {
-        None, Insert, Add = Insert, InsertLink, Update, View, Open,
-        Commited, Refresh = Commited, STORE = Commited, Rollbacked
+        None, Insert, InsertLink, Update, View, Open,
+        Commited, Rollbacked
     }
 
     public enum EditorGridPreferencesMode { Grid, Details }
 
     public enum DataBaseEngine
     {
-        SQLite, MySQL, MySql = MySQL, MicrosoftAccessDAO, AccessEngine = MicrosoftAccessDAO, Microsoft_Access = MicrosoftAccessDAO
+        SQLite, MySQL, MicrosoftAccessDAO
     }
 
     public enum ClipboardMethod { Copy, Cut }
@@ -47,7 +47,6 @@ namespace Galnevex.Library.Data
     {
         None = 0,
         Browse = 1,
-        Browser = Browse,
         Insert = 2,
         Edit = 4,
         InsertUpdate = Insert | Edit,

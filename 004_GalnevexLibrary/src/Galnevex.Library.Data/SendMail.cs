@@ -114,7 +114,7 @@ namespace Galnevex.Library.Data
                 return;
             }
             Settings.WriteString("Mail", "Recipient", this["RECIPIENT"].AsString);
-            EditorMode = EditorMode.STORE;
+            EditorMode = EditorMode.Commited;
             Modified = false;
         }
     }
